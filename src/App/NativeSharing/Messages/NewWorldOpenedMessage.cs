@@ -1,0 +1,16 @@
+using I2.Loc;
+using Welvalin.Shared.Scripts.Game;
+
+namespace Welvalin.App.NativeSharing.Messages
+{
+    public class NewWorldOpenedMessage : IBaseMessage
+    {
+        public MessageType MessageType => MessageType.NewWorldOpened;
+
+        public string BuildMessage()
+        {
+            return string.Format(ScriptLocalization.Main.native_sharing_message_new_world_no_link,
+                ScriptLocalization.Main.App_name) + " " + Config.AppLink;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Welvalin.Arkanoid
+{
+	public class IgnorePausing: MonoBehaviour 
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Welvalin.Bricks.BrickView
+{
+    public class BreederBrickView : BrickView
+    {
+        protected override void ChangeMaterial(Brick brick)
+        {
+        }
+    }
+}

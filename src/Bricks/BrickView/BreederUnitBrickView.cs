@@ -1,0 +1,9 @@
+namespace Welvalin.Bricks.BrickView
+{
+    public class BreederUnitBrickView : BrickView
+    {
+        protected override void ChangeMaterial(Brick brick)
+        {
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Welvalin.Enums;
+using I2.Loc;
+using Welvalin.Shared.Scripts.Game;
+using Welvalin.Arkanoid;
+using Welvalin.Level.Balls.Scripts;
+using UnityEngine;
+using Welvalin.Shared.Utils;
+using Welvalin.Level.Scenes.Scripts.ClickHandlers;
+using Welvalin.Level.Building.PoolSystem.InstanceGranter;
+using Welvalin.EventSystem;
+using Welvalin.EventSystem.Messages.LevelMessages;
+using Welvalin.Shared.Scripts.Model.Config;
+using Welvalin.Shared.ServiceManagers;
+
+namespace Welvalin.BuffsDebuffs.Bonuses
+{
+	public class BigBallBuff : BaseBonus
+	{
+		public float radiusMultiplier = 2f;
+		public float damageMultiplier = 2f;
+		public override BonusMode BonusMode => BonusMode.BigBall;
+	}
+}

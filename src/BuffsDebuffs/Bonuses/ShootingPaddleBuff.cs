@@ -1,0 +1,18 @@
+using Welvalin.Enums;
+using I2.Loc;
+using Welvalin.Level.Scenes.Scripts.ClickHandlers;
+using UnityEngine;
+using Welvalin.Shared.Scripts.Enums;
+using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Utils;
+using Welvalin.Arkanoid;
+using Welvalin.Level.Balls.Scripts;
+using Welvalin.Shared.ServiceManagers;
+
+namespace Welvalin.BuffsDebuffs.Bonuses
+{
+	public class ShootingPaddleBuff : BaseBonus
+	{
+		public override BonusMode BonusMode => BonusMode.ShootingPaddle;
+	}
+}

@@ -1,0 +1,19 @@
+using Welvalin.Enums;
+using I2.Loc;
+using Welvalin.Level.Scenes.Scripts.ClickHandlers;
+using UnityEngine;
+using Welvalin.Shared.Utils;
+using Welvalin.Arkanoid;
+using Welvalin.Level.Building.PoolSystem.InstanceGranter;
+using Welvalin.Shared.Scripts.Enums;
+using Welvalin.Shared.ServiceManagers;
+
+namespace Welvalin.BuffsDebuffs.Bonuses
+{
+	public class SmallBallDebuff : BaseBonus
+	{
+		public float radiusMultiplier = 0.5f;
+		public float damageMultiplier = 0.5f;
+		public override BonusMode BonusMode => BonusMode.SmallBall;
+	}
+}

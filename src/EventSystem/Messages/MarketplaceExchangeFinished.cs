@@ -1,0 +1,11 @@
+namespace Welvalin.EventSystem.Messages
+{
+    public class MarketplaceExchangeFinished : IMessage
+    {
+        #region IMessage
+
+        public MessageType Type => MessageType.MarketplaceExchangeFinished;
+
+        #endregion
+    }
+}

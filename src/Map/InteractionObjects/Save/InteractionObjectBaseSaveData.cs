@@ -1,0 +1,10 @@
+using Welvalin.Map.InteractionObjects.Enums;
+
+namespace Welvalin.Map.InteractionObjects.Save
+{
+    [System.Serializable]
+    public class InteractionObjectBaseSaveData
+    {
+        public InteractionObjectAlias Alias;
+    }
+}

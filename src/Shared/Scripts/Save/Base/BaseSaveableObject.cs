@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+namespace Welvalin.Shared.Scripts.Save.Base
+{
+    [Serializable]
+    public abstract class BaseSaveableObject : MonoBehaviour
+    {
+    }
+}

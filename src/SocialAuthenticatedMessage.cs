@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class SocialAuthenticatedMessage : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

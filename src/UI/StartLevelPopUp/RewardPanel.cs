@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace UI.StartLevelPopUp
+{
+    class RewardPanel : MonoBehaviour
+    {
+        public void Init()
+        {
+            
+        }
+    }
+}
