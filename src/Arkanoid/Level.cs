@@ -35,7 +35,7 @@ using Welvalin.Shared.Enums;
 using Welvalin.Shared.Library;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Helpers;
 using Welvalin.Shared.Scripts.Save.Configs;
 using Welvalin.Shared.Scripts.Settings;

@@ -5,7 +5,7 @@ using Welvalin.Balls.Enums;
 using Welvalin.Level.Balls.Scripts;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Utils;

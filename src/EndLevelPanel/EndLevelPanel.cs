@@ -18,7 +18,7 @@ using Welvalin.Map.CookingSlots.UI;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Save.JsonStructures.Player;

@@ -1,6 +1,6 @@
 using System;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.UI.Shop.Enums;
 

@@ -4,7 +4,7 @@ using Welvalin.App.Server.Manager;
 using Welvalin.App.Server.Managers;
 using Welvalin.App.Server.Teldevel.Enums;
 using Welvalin.App.Server.Teldevel.Requests;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Welvalin.SplashScreen;
 using UnityEngine;

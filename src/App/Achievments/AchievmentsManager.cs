@@ -5,7 +5,7 @@ using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;

@@ -1,7 +1,7 @@
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.Map.Houses.Models;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Welvalin.App.Achievments {
     public class HouseUpgradeAchievment : BaseAchievment {

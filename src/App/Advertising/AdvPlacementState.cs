@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 
 namespace Welvalin.App.Advertising {

@@ -6,7 +6,7 @@ using Welvalin.App.Advertising.TapDaq;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Shared.Scripts.Panels;
 using UnityEngine;

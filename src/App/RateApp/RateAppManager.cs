@@ -1,7 +1,7 @@
 using I2.Loc;
 using Welvalin.App.RateApp.Conditions;
 using Welvalin.DataManagement.Savables;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using UnityEngine.Purchasing;
 

@@ -1,6 +1,6 @@
 using System;
 using Welvalin.ArkanoidLevel.InfoCard;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

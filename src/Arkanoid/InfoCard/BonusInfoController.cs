@@ -2,7 +2,7 @@ using Welvalin.ArkanoidLevel.InfoCard;
 using Welvalin.Enums;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 

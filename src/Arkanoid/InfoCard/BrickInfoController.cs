@@ -5,7 +5,7 @@ using Welvalin.ArkanoidLevel.InfoCard;
 using Welvalin.Arkanoid.LevelMessages.Enums;
 using Welvalin.Bricks;
 using Welvalin.Bricks.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 
 namespace Welvalin.Arkanoid.InfoCard

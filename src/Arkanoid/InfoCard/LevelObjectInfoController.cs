@@ -1,6 +1,6 @@
 using Welvalin.ArkanoidLevel.InfoCard;
 using Welvalin.Arkanoid.LevelMessages.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 
 namespace Welvalin.Arkanoid.InfoCard

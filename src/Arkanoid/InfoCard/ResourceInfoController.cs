@@ -1,5 +1,5 @@
 using Welvalin.Arkanoid.LevelMessages.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 
 namespace Welvalin.Arkanoid.InfoCard

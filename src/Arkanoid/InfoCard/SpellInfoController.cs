@@ -3,7 +3,7 @@ using System.Linq;
 using Welvalin.ArkanoidLevel.InfoCard;
 using Welvalin.Arkanoid.LevelMessages.Enums;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 
 namespace Welvalin.Arkanoid.InfoCard

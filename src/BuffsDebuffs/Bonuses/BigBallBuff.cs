@@ -1,6 +1,6 @@
 using Welvalin.Enums;
 using I2.Loc;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Arkanoid;
 using Welvalin.Level.Balls.Scripts;
 using UnityEngine;

@@ -3,7 +3,7 @@ using I2.Loc;
 using Welvalin.Level.Scenes.Scripts.ClickHandlers;
 using UnityEngine;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Welvalin.Arkanoid;
 using Welvalin.Level.Balls.Scripts;

@@ -5,7 +5,7 @@ using Welvalin.Level.Balls.Scripts;
 using UnityEngine;
 using Welvalin.Shared.Utils;
 using Welvalin.Level.Scenes.Scripts.ClickHandlers;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Dynamic;
 using Welvalin.BuffsDebuffs.Spells;

@@ -3,7 +3,7 @@ using System.Linq;
 using Welvalin.Bricks;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Game.MapManager;
 using Welvalin.Shared.Utils;
 using UnityEngine;

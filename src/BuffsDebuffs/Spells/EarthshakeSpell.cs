@@ -4,7 +4,7 @@ using Welvalin.Level.Building.PoolSystem.InstanceGranter;
 using Welvalin.Level.Scenes.Scripts.Enums;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Game.MapManager;
 using Welvalin.Shared.Utils;
 using System.Collections;

@@ -1,6 +1,6 @@
 using Welvalin.Level.Scenes.Scripts.Enums;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Level.Scenes.Scripts;
 using UnityEngine;
 

@@ -7,7 +7,7 @@ using Welvalin.Map.Scripts.Controllers;
 using Welvalin.Quests.Behaviour;
 using Welvalin.Quests.Enums;
 using Welvalin.Quests.LongTimeQuests.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Game.SaveManager;
 using Welvalin.Shared.Utils;
 using Welvalin.UI;

@@ -4,7 +4,7 @@ using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.Advertising;
 using Welvalin.Map.Scripts.Controllers;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 
 namespace Welvalin.Quests.LongTimeQuests

@@ -7,7 +7,7 @@ using Welvalin.Quests.LongTimeQuests;
 using Welvalin.Quests.MiddleTimeQuests;
 using Welvalin.Quests.SmallTimeQuests;
 using Welvalin.Shared.Library;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using SaveManager = Welvalin.Shared.Scripts.Game.SaveManager;
 
 namespace Welvalin.Quests.QuestManagers

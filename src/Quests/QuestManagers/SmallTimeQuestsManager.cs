@@ -6,7 +6,7 @@ using Welvalin.Quests.Behaviour;
 using Welvalin.Quests.Enums;
 using Welvalin.Quests.SmallTimeQuests;
 using Welvalin.Services;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Save.JsonStructures.Player;
 
 namespace Welvalin.Quests.QuestManagers

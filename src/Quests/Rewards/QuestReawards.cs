@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Welvalin.Balls.Enums;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 
 namespace Welvalin.Quests.Rewards

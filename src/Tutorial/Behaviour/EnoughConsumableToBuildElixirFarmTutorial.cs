@@ -5,7 +5,7 @@ using Welvalin.EventSystem.Messages.Tutorial;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Quests.Behaviour;
 using Welvalin.Services.DevToDevStatistic;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Welvalin.UI;
 using System.Linq;

@@ -9,7 +9,7 @@ using Welvalin.Map.CookingSlots.UI;
 using Welvalin.Managers;
 using Welvalin.Purchasing;
 using Welvalin.Shared.Scripts;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.Shared.Utils;

@@ -5,7 +5,7 @@ using DG.Tweening;
 using FMODUnity;
 using Welvalin.Purchasing;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.UI.Shop.Enums;
 using Shared.Scripts.Panels;

@@ -4,7 +4,7 @@ using Welvalin.App.Advertising;
 using Welvalin.Map.InteractionObjects.UI;
 using Welvalin.Map.Houses.Models;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.UI.StartsProgressBar;
 using Welvalin.Shared.Scripts.Managers;

@@ -7,7 +7,7 @@ using Welvalin.Map.InteractionObjects.UI;
 using Welvalin.Map.Houses.Models;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.UI.StartsProgressBar;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.App.Advertising;

@@ -1,5 +1,5 @@
 using I2.Loc;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Welvalin.App.NativeSharing.Messages
 {

@@ -1,7 +1,7 @@
 using System;
 using Welvalin.App.Server.Teldevel.Heplers;
 using Welvalin.App.Server.Teldevel.Interfaces;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 
 namespace Welvalin.App.Server.Managers

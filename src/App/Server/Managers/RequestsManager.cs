@@ -10,7 +10,7 @@ using Welvalin.App.Server.Teldevel.Heplers;
 using Welvalin.App.Server.Teldevel.Interfaces;
 using Welvalin.App.Server.Teldevel.Requests;
 using Welvalin.Shared.Library;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Tutorial;
 using Welvalin.Utils;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using System;
 using DG.Tweening;
 using I2.Loc;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.UserManage.Records;
 using TMPro;
 using UnityEngine;

@@ -3,7 +3,7 @@ using Welvalin.Map.CookingSlots.Singletones;
 using Welvalin.Map.CookingSlots.UI.Modals;
 using Welvalin.Map.Houses.Models;
 using Welvalin.Map.InteractionObjects.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Utils;
 using UnityEngine;

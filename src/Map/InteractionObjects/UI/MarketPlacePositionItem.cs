@@ -1,6 +1,6 @@
 using Welvalin.Map.CookingSlots.UI;
 using Welvalin.Map.InteractionObjects.Json;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Utils;
 using TMPro;

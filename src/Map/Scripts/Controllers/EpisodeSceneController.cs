@@ -18,7 +18,7 @@ using Welvalin.Music;
 using Welvalin.Quests;
 using Welvalin.Quests.Behaviour;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Helpers;
 using Welvalin.UI;
 using Welvalin.UI.StartLevelPopUp;

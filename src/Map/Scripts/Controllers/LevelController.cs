@@ -6,7 +6,7 @@ using Welvalin.Map.Houses.Enums;
 using Welvalin.Map.Houses.Models;
 using Welvalin.Map.Scripts.Views;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.UI;
 using Shared.Enums;
 using Shared.Scripts.Panels;

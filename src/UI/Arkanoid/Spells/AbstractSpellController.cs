@@ -4,7 +4,7 @@ using Welvalin.Arkanoid.UI;
 using Welvalin.BuffsDebuffs.Spells;
 using Welvalin.Level.Scenes.Scripts.Enums;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -9,7 +9,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using DG.Tweening;
 
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 using UnityEngine.UI;
 

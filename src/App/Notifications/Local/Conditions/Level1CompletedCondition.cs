@@ -1,6 +1,6 @@
 using Welvalin.App.Notifications.Local.Enums;
 using Welvalin.App.Notifications.Local.Interfaces;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Welvalin.App.Notifications.Local.Conditions
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Welvalin.App.Server.Teldevel.Abstracts;
 using System.Linq;
 using Welvalin.App.Server.Teldevel.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Welvalin.App.Server.Teldevel.Requests
 {

@@ -7,7 +7,7 @@ using Welvalin.Managers;
 using Welvalin.Map.InteractionObjects.Json;
 using Welvalin.Purchasing;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.Shared.Utils;

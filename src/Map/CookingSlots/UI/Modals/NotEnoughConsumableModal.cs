@@ -3,7 +3,7 @@ using FMODUnity;
 using Welvalin.Map.Houses.Models;
 using Welvalin.Map.InteractionObjects.Json;
 using Welvalin.Map.Scripts.Controllers;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Utils;
 using Welvalin.UI;

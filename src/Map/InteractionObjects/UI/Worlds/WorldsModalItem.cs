@@ -1,5 +1,5 @@
 using FMODUnity;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 using UnityEngine.UI;
 

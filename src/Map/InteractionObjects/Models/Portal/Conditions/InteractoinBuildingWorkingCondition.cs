@@ -1,5 +1,5 @@
 using Welvalin.Map.InteractionObjects.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 
 namespace Welvalin.Map.InteractionObjects.Models.Portal.Conditions

@@ -1,6 +1,6 @@
 using Welvalin.Map.Houses.Models;
 using Welvalin.Map.InteractionObjects.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 
 namespace Welvalin.Map.InteractionObjects.Models.Portal.Conditions
