@@ -46,7 +46,6 @@ using Welvalin.UI;
 using Welvalin.UI.Arkanoid.Combo;
 using Welvalin.UI.Arkanoid.Spells;
 using UnityEngine;
-using SceneManager = Welvalin.Shared.Scripts.Game.SceneManager;
 
 namespace Welvalin.Arkanoid
 {
@@ -605,7 +604,7 @@ namespace Welvalin.Arkanoid
 
         private void BonusCountIncreased(BallCategory category, BonusIncreaseType type, int count)
         {
-            BallController.SelectBall(category, true, true);
+            BallController.SelectBall(category, true, type == BonusIncreaseType.FreePrize);
         }
 
         private void InitResourceDrops()
@@ -623,7 +622,7 @@ namespace Welvalin.Arkanoid
             }
 
             var dropableResources = MaxLevelResources.GetDropableResource(bricks.Length);
-            var bricksInRow = Mathf.FloorToInt(bricks.Length / dropableResources.Count);
+            var bricksInRow = Mathf.FloorToInt(bricks.Length / Mathf.Max(1, dropableResources.Count));
 
             bricks.Shuffle();
             var resourceIndex = 0;
@@ -1180,7 +1179,7 @@ namespace Welvalin.Arkanoid
                             Physics.IgnoreCollision(ball.Collider, ballItem.Collider);
                         }
 
-                        var direction = Vector3.one * Mathf.Sin(startAngle * Mathf.Deg2Rad);
+                        var direction = new Vector3(Mathf.Cos(startAngle * Mathf.Deg2Rad), 0f, Mathf.Sin(startAngle * Mathf.Deg2Rad));
                         direction.y = 0;
                         ball.IsAdditionalBall = true;
                         ball.Spawn(basisBall.Position, direction);

@@ -67,8 +67,6 @@ namespace Welvalin.Bricks
         protected override void OnEnable()
         {
             base.OnEnable();
-            ShieldBrickAnimator anim = (ShieldBrickAnimator)BrickAnimator;
-            anim.BrickDestroyEnd += StartDefferedDestroy;
             Orientation = BrickConfig.ShieldOrientation;
         }
 

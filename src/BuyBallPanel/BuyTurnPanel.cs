@@ -72,13 +72,13 @@ namespace Welvalin.BuyBallPanel
         private void InitAdvButton()
         {
             var addingTurns = 1;
-            if (AdvertisingManager.IsVideoAdvLimitExceededOnLevel(AdvTypeOnLevel.ExtraStep) && 
-                AdvertisingManager.GetTimeToNextFreeAdvOnLevel(AdvTypeOnLevel.ExtraStep) > 0)
+            if (Game.AdvertisingManager.IsVideoAdvLimitExceededOnLevel(AdvTypeOnLevel.ExtraStep) && 
+                Game.AdvertisingManager.GetTimeToNextFreeAdvOnLevel(AdvTypeOnLevel.ExtraStep) > 0)
             {
-                _advButton.InitLimitExceeded(addingTurns, () => AdvertisingManager.GetTimeToNextFreeAdvOnLevel(AdvTypeOnLevel.ExtraStep),
+                _advButton.InitLimitExceeded(addingTurns, () => Game.AdvertisingManager.GetTimeToNextFreeAdvOnLevel(AdvTypeOnLevel.ExtraStep),
                     InitAdvButton);
             }
-            else if (!AdvertisingManager.CanViewVideoAdvOnLevel(AdvTypeOnLevel.ExtraStep))
+            else if (!Game.AdvertisingManager.CanViewVideoAdvOnLevel(AdvTypeOnLevel.ExtraStep))
             {
                 _advButton.InitWatched(addingTurns);
             }
@@ -110,7 +110,7 @@ namespace Welvalin.BuyBallPanel
                     {
                         _advButton.InitNotAvailable();
                     };
-                    AdvertisingManager.ShowVideoOnLevel(advCb, AdvTypeOnLevel.ExtraStep);
+                    Game.AdvertisingManager.ShowVideoOnLevel(advCb, AdvTypeOnLevel.ExtraStep);
                 });   
             }
         }
@@ -192,9 +192,15 @@ namespace Welvalin.BuyBallPanel
             }
             else
             {
-                var panel = (ShopPanel)MonoSingleton<global::Shared.Scripts.Panels.PanelsManager>.Instance.GetPanel(ModalPanelType.Shop);
+                var panel = (ShopPanel)MonoSingleton<global::Shared.Scripts.Panels.PanelsManager>.Instance.GetPanel(ModalPanelType.ShopPanel);
                 panel.Init(() =>
                 {
+                    if (!Player.TakeResources(priceItem))
+                    {
+                        _denyCallback.Invoke();
+                        return;
+                    }
+
                     SuccessfullyGetAdditionalStep(BuyExtraStepCost, ResourceType.Coin);
                     ContinueGame();
                     Level.LevelMessagesManager.Run();

@@ -7,6 +7,7 @@ using Welvalin.Arkanoid;
 using Welvalin.Map.CookingSlots.UI;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts.Enums;
+using Welvalin.Shared.Scripts;
 using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Scripts.Panels;
@@ -22,6 +23,8 @@ using UnityEngine.UI;
 
 namespace Welvalin.BuySpellPanel
 {
+    using Level = Welvalin.Arkanoid.Level;
+
     public class BuySpellPanel : ModalPanel
     {
         [SerializeField] private BuySpellButton[] _buySpellButtons;
@@ -74,7 +77,7 @@ namespace Welvalin.BuySpellPanel
 
             if (Player.Coin >= _currentSpellPacks[buttonId].Price)
             {
-                RuntimeManager.PlayOneShot(this.ButtonClickEvent);
+                RuntimeManager.PlayOneShot(ButtonClickEvent);
 
                 DevToDevController.Instance.SendInAppPurchaseSpell(_currentSpellPacks[buttonId],
                     ResourceType.Coin.ToString());
@@ -113,7 +116,7 @@ namespace Welvalin.BuySpellPanel
                         }
                     });
 
-                RuntimeManager.PlayOneShot(this.ButtonNotAvailableEvent);
+                RuntimeManager.PlayOneShot(ButtonNotAvailableEvent);
             }
         }
 

@@ -7,8 +7,6 @@ using Welvalin.Dialogs;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.Dialogs;
-using Welvalin.EventSystem.Messages.TutorialEvent;
-using Welvalin.EventSystem.Messages.UI;
 using Welvalin.Shared.Scripts.Save.JsonStructures.Player;
 using Welvalin.Shared.Utils;
 using UnityEngine;

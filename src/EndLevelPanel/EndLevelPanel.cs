@@ -9,7 +9,6 @@ using I2.Loc;
 using Welvalin.App.NativeSharing;
 using Welvalin.App.NativeSharing.Messages;
 using Welvalin.Arkanoid;
-using Welvalin.Arkanoid.Consts;
 using Welvalin.Music;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
@@ -76,6 +75,7 @@ namespace Welvalin.EndLevelPanel
         private EventInstance _musicEv;
         private ReplayController _replayController;
         private bool _isPreviewReplayButtonClicked;
+        private RewardToTake _reward;
 
         private Welvalin.Arkanoid.Level Level => _level ?? (_level = FindObjectOfType<Welvalin.Arkanoid.Level>());
 
@@ -85,6 +85,7 @@ namespace Welvalin.EndLevelPanel
         public void Init(bool isWin)
         {
             _points = Level.TotalPoints;
+            _reward = null;
 
             var previosPoints = Level.HouseModel.Points - _points;
 
@@ -108,7 +109,7 @@ namespace Welvalin.EndLevelPanel
             _exitButton.onClick.RemoveAllListeners();
             _exitButton.onClick.AddListener(OnCloseButtonClick);
 
-            _levelNumberWinText.text = SceneManager.CurrentLevelId.ToString();
+            _levelNumberWinText.text = Game.SceneManager.CurrentLevelId.ToString();
 
             ManageReplayPreviewButton(isWin);
 
@@ -148,7 +149,7 @@ namespace Welvalin.EndLevelPanel
                 {
                     _rewardTemplateController.Init(Level.CollectedResources, Level.Consumable);
 
-                    var nextRw = new RewardToTake();
+                    var nextRw = _reward = new RewardToTake();
                     var rws = new List<Reward>();
 
                     foreach (var kv in Level.CollectedResources)
@@ -162,7 +163,7 @@ namespace Welvalin.EndLevelPanel
                             });
                         }
                     }
-                    nextRw.LevelId = SceneManager.CurrentLevelId;
+                    nextRw.LevelId = Game.SceneManager.CurrentLevelId;
                     nextRw.Rewards = rws.ToArray();
                     Player.SetNextReward(nextRw);
                 }
@@ -209,7 +210,7 @@ namespace Welvalin.EndLevelPanel
 
         private void InitAdvButton()
         {
-            var isAdvButtonActive = AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.DoubleLevelReward)
+            var isAdvButtonActive = Game.AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.DoubleLevelReward)
                                     && Level.HouseModel.TimesCompleted == 1;
 
             _advButton.gameObject.SetActive(isAdvButtonActive);
@@ -219,12 +220,12 @@ namespace Welvalin.EndLevelPanel
                 return;
             }
 
-            if (AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.DoubleLevelReward)
-                && AdvertisingManager.GetTimeToNextFreeAdvOnEpisode(EpisodeAdvPlacement.DoubleLevelReward) > 0)
+            if (Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.DoubleLevelReward)
+                && Game.AdvertisingManager.GetTimeToNextFreeAdvOnEpisode(EpisodeAdvPlacement.DoubleLevelReward) > 0)
             {
                 _advButton.InitLimitExceeded(() =>
                     {
-                        return AdvertisingManager.GetTimeToNextFreeAdvOnEpisode(EpisodeAdvPlacement
+                        return Game.AdvertisingManager.GetTimeToNextFreeAdvOnEpisode(EpisodeAdvPlacement
                             .DoubleLevelReward);
                     },
                     InitAdvButton);
@@ -240,7 +241,7 @@ namespace Welvalin.EndLevelPanel
                 },
             };
 
-            _advButton.Init(() => { AdvertisingManager.ShowVideoOnEpisode(callbacks, EpisodeAdvPlacement.DoubleLevelReward); },
+            _advButton.Init(() => { Game.AdvertisingManager.ShowVideoOnEpisode(callbacks, EpisodeAdvPlacement.DoubleLevelReward); },
                 ScriptLocalization.Main.modal_end_level_double_bonus);
         }
 
@@ -255,7 +256,7 @@ namespace Welvalin.EndLevelPanel
             _rewardTemplateController.Init(Level.CollectedResources, Level.Consumable);
             _rewardTemplateController.PlayAnimation();
             
-            foreach (var reward in Player.GetNextReward().Rewards)
+            foreach (var reward in _reward?.Rewards ?? new Reward[0])
             {
                 reward.Value *= 2;
             }
@@ -266,7 +267,7 @@ namespace Welvalin.EndLevelPanel
             RuntimeManager.PlayOneShot(ButtonClickEvent);
             MonoSingleton<MusicController>.Instance.ExitFromArkanoid();
             base.Close(isSuccessClose);
-            SceneManager.LoadEpisode(SceneManager.CurrentEpisodeId);
+            Game.SceneManager.LoadEpisode(Game.SceneManager.CurrentEpisodeId);
         }
 
         private void OnCloseButtonClick()

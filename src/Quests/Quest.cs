@@ -70,6 +70,7 @@ namespace Welvalin.Quests
                     case QuestState.Started:
                         MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new QuestStartedMessage(SortId, Type));
                         break;
+                    case QuestState.Watched:
                     case QuestState.Opening:
                         break;
                     case QuestState.Finished:
@@ -277,7 +278,7 @@ namespace Welvalin.Quests
         /// <summary>
         /// Настройка уровня для квеста.
         /// </summary>
-        public virtual bool InitLevel(Level level)
+        public virtual bool InitLevel(Arkanoid.Level level)
         {
             return false;
         }

@@ -1,6 +1,5 @@
 using System;
 using Welvalin.App.Advertising;
-using Welvalin.Map.Characters.NPC;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.Models;
 using Welvalin.Purchasing;
@@ -67,7 +66,7 @@ namespace Welvalin.UI
                 {
                     _advButton.Init(() =>
                     {
-                        AdvertisingManager.ShowVideoOnEpisode(new AdvCallbacks { OnSuccessShowed = closeAndPerform, OnFailed = () => { _advButton.InitNotAvailable(); } }, EpisodeAdvPlacement.AdvChest);
+                        Shared.Scripts.Game.AdvertisingManager.ShowVideoOnEpisode(new AdvCallbacks { OnSuccessShowed = closeAndPerform, OnFailed = () => { _advButton.InitNotAvailable(); } }, EpisodeAdvPlacement.AdvChest);
                     });
                 }
                 else

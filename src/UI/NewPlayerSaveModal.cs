@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Welvalin.App.Server.Manager;
 using Welvalin.App.Server.Managers;
 using Welvalin.App.Server.Teldevel.Enums;
 using Welvalin.App.Server.Teldevel.Requests;
@@ -123,7 +122,7 @@ namespace Welvalin.UI
 
             switch (selectUserRequest.Result)
             {
-                case AppReponseStatus.Success:
+                case AppReponseStatus.StatusOk:
                     onSuccess();
                     break;
                 default:

@@ -1,4 +1,4 @@
-using Welvalin.App.Server.Manager;
+using Welvalin.Shared.Utils;
 using Welvalin.App.Server.Managers;
 using Welvalin.App.Server.Teldevel.Requests;
 using UnityEngine;

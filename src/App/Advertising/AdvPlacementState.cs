@@ -38,7 +38,7 @@ namespace Welvalin.App.Advertising {
         }
 
         private void UpdateWatchStatisticList() {
-            var hoursAgo = MapManager.CurrentUnixTimestamp() - _availableWatchPeriodInMinutes * 60;
+            var hoursAgo = CurrentUnixTimestamp() - _availableWatchPeriodInMinutes * 60;
             _watchStatistic = _watchStatistic.FindAll(x => x > hoursAgo);
         }
 
@@ -48,7 +48,7 @@ namespace Welvalin.App.Advertising {
         }
 
         public void IncrementWatchStatistic() {
-            _watchStatistic.Add(MapManager.CurrentUnixTimestamp());
+            _watchStatistic.Add(CurrentUnixTimestamp());
             SaveWatchStatistic();
         }
 
@@ -87,7 +87,7 @@ namespace Welvalin.App.Advertising {
             }
 
             var minTime = _watchStatistic.Min();
-            return Mathf.Max(0, _availableWatchPeriodInMinutes * 60 - (MapManager.CurrentUnixTimestamp() - minTime));
+            return Mathf.Max(0, _availableWatchPeriodInMinutes * 60 - (CurrentUnixTimestamp() - minTime));
         }
 
         public bool IsVideoAdvLimitExceeded() {
@@ -105,7 +105,7 @@ namespace Welvalin.App.Advertising {
             }
 
             var maxTime = _watchStatistic.Max();
-            var timeLeft = Mathf.Max(0, _cooldown * 60 - (MapManager.CurrentUnixTimestamp() - maxTime));
+            var timeLeft = Mathf.Max(0, _cooldown * 60 - (CurrentUnixTimestamp() - maxTime));
 
             return timeLeft;
         }

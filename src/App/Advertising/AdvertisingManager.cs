@@ -77,7 +77,7 @@ namespace Welvalin.App.Advertising {
 
                 var interstitialKeyName = interstitial + "AdvStat";
 
-                var interstitialState = new InterstitialAdvPlacementState(interstitialKeyName, interstitialAdvSettings);
+                var interstitialState = new InterstitialAdvPlacementState(interstitialKeyName, interstitialAdvSettings ?? new InterstitialAdvSettings());
 
                 _interstitialAdvSettings.Add(interstitial, interstitialState);
             }

@@ -1,6 +1,5 @@
 using I2.Loc;
 using Welvalin.App.RateApp.Conditions;
-using Welvalin.DataManagement.Savables;
 using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using UnityEngine.Purchasing;

@@ -45,7 +45,7 @@ namespace Welvalin.Bricks.BrickView
         public void ShowMarker()
         {
             if (Marker != null &&
-                Brick.BrickConfig.ProtectiveWallCategory != ProtectiveWallCategory.Unknown)
+                Brick.BrickConfig.ProtectiveWallCategory != ProtectiveWallCategory.None)
             {
                 Marker.SetActive(true);
             }
@@ -107,7 +107,7 @@ namespace Welvalin.Bricks.BrickView
         private void InitMarker()
         {
             if (transform.parent.CompareTag("BreederBrickUnit2") || 
-                Brick.BrickConfig.ProtectiveWallCategory == ProtectiveWallCategory.Unknown)
+                Brick.BrickConfig.ProtectiveWallCategory == ProtectiveWallCategory.None)
             {
                 return;
             }

@@ -37,7 +37,7 @@ namespace Welvalin.Bricks.BrickView
 
         private void Start()
         {
-            if (WallConfig.ProtectiveWallCategory != ProtectiveWallCategory.Unknown)
+            if (WallConfig.ProtectiveWallCategory != ProtectiveWallCategory.None)
             {
                 ChangeMaterial(WallConfig.ProtectiveWallCategory);
             }

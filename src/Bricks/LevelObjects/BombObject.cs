@@ -3,7 +3,6 @@ using Welvalin.Level.Balls.Scripts;
 using Welvalin.Paddle;
 using UnityEngine;
 using FMODUnity;
-using Welvalin.Arkanoid.Audio;
 
 namespace Welvalin.Bricks.LevelObjects
 {

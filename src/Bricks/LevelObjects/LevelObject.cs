@@ -1,4 +1,3 @@
-using Welvalin.Balls.Scripts.Helper;
 using Welvalin.Level.Balls.Scripts;
 using Welvalin.Level.Scenes.Scripts.Base;
 using Welvalin.Paddle;

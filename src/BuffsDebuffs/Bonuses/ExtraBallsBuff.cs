@@ -3,10 +3,7 @@ using Welvalin.Arkanoid;
 using Welvalin.Enums;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages.LevelMessages;
-using Welvalin.Level.Building.PoolSystem.InstanceGranter;
-using Welvalin.Level.Scenes.Scripts.ClickHandlers;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.ServiceManagers;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 

@@ -3,10 +3,7 @@ using I2.Loc;
 using Welvalin.Arkanoid;
 using Welvalin.Level.Balls.Scripts;
 using UnityEngine;
-using Welvalin.Level.Scenes.Scripts.ClickHandlers;
-using Welvalin.Level.Building.PoolSystem.InstanceGranter;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.ServiceManagers;
 
 namespace Welvalin.BuffsDebuffs.Bonuses
 {

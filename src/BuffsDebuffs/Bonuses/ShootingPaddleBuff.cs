@@ -1,13 +1,11 @@
 using Welvalin.Enums;
 using I2.Loc;
-using Welvalin.Level.Scenes.Scripts.ClickHandlers;
 using UnityEngine;
 using Welvalin.Shared.Scripts.Enums;
 using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Welvalin.Arkanoid;
 using Welvalin.Level.Balls.Scripts;
-using Welvalin.Shared.ServiceManagers;
 
 namespace Welvalin.BuffsDebuffs.Bonuses
 {

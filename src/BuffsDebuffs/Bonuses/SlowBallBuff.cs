@@ -4,12 +4,8 @@ using Welvalin.Arkanoid;
 using Welvalin.Level.Balls.Scripts;
 using UnityEngine;
 using Welvalin.Shared.Utils;
-using Welvalin.Level.Scenes.Scripts.ClickHandlers;
-using Welvalin.Level.Building.PoolSystem.InstanceGranter;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages.LevelMessages;
-using Welvalin.Shared.Scripts.Model.Config;
-using Welvalin.Shared.ServiceManagers;
 
 namespace Welvalin.BuffsDebuffs.Bonuses
 {

@@ -1,12 +1,9 @@
 using Welvalin.Enums;
 using I2.Loc;
-using Welvalin.Level.Scenes.Scripts.ClickHandlers;
 using UnityEngine;
 using Welvalin.Shared.Utils;
 using Welvalin.Arkanoid;
-using Welvalin.Level.Building.PoolSystem.InstanceGranter;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.ServiceManagers;
 
 namespace Welvalin.BuffsDebuffs.Bonuses
 {

@@ -43,7 +43,7 @@ namespace Welvalin.BuffsDebuffs.Spells
 
         void Update()
         {
-            if (Level.Paused && Level.LevelPhase != LevelPhase.Game)
+            if (Level.Paused)
                 return;
 
             _speed = (_speed * Time.deltaTime) + _gravity;

@@ -4,7 +4,6 @@ using Welvalin.Bricks;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts.Enums;
 using static Welvalin.Shared.Scripts.Game;
-using Welvalin.Shared.Scripts.Game.MapManager;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 

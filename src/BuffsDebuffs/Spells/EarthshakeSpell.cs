@@ -1,11 +1,9 @@
 using Welvalin.Arkanoid;
 using Welvalin.Bricks;
-using Welvalin.Level.Building.PoolSystem.InstanceGranter;
 using Welvalin.Level.Scenes.Scripts.Enums;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
 using static Welvalin.Shared.Scripts.Game;
-using Welvalin.Shared.Scripts.Game.MapManager;
 using Welvalin.Shared.Utils;
 using System.Collections;
 using System.Collections.Generic;
@@ -40,7 +38,7 @@ namespace Welvalin.BuffsDebuffs.Spells
             float waitFor = Duration / shakeIterations;
             int damageBricksPerShake = Mathf.CeilToInt((float) bricks.Count / shakeIterations);
             StartCoroutine(DamageBrick(bricks, waitFor, damageBricksPerShake, shakeIterations));
-            SpellHintCounterHelper.OnSpellUsedOnLevel(Level.HouseModel.Settings.Id);
+            MapManager.SpellHintCounterHelper.OnSpellUsedOnLevel(Level.HouseModel.Settings.Id);
 
         }
 
@@ -55,7 +53,7 @@ namespace Welvalin.BuffsDebuffs.Spells
                     if (brick == null)
                         continue;
                     
-                    brick.CauseDamage(damage: _brickDamage, ignoreSounds: false);
+                    brick.CauseDamage(damage: _brickDamage);
                     bricks.Remove(brick);
                 }
 

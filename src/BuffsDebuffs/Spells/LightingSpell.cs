@@ -5,7 +5,6 @@ using Welvalin.Arkanoid;
 using Welvalin.Bricks;
 using Welvalin.Level.Scenes.Scripts.Enums;
 using Welvalin.Managers;
-using Welvalin.Scripts.Decorations;
 using Welvalin.Shared.Scripts;
 using System.Collections;
 using System.Collections.Generic;

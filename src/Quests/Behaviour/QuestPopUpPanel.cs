@@ -6,8 +6,7 @@ using FMODUnity;
 using I2.Loc;
 using Welvalin.Quests.Enums;
 using Welvalin.Shared.Library;
-using Welvalin.Shared.Scripts.Base;
-using Welvalin.Shared.Scripts.Game.SaveManager;
+using static Welvalin.Shared.Scripts.Game;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -162,7 +161,7 @@ namespace Welvalin.Quests.Behaviour
             _questsButtonAnimator.SetBool(IsActiveTrigger, amount > 0);
 
             if (needRefreshSaves)
-                PlayerSaveController.Save();
+                SaveManager.PlayerSaveController.Save();
 
             OnPanelOpened.Invoke();
         }
@@ -178,7 +177,7 @@ namespace Welvalin.Quests.Behaviour
             {
                 if (q1.Type == q2.Type)
                 {
-                    if (q1.Type == QuestType.SmallTimeQuest)
+                    if (q1.Type == QuestType.SmallTime)
                     {
                         var sq1 = (SmallTimeQuests.SmallTimeQuest) q1;
                         var sq2 = (SmallTimeQuests.SmallTimeQuest) q2;
@@ -247,7 +246,7 @@ namespace Welvalin.Quests.Behaviour
                 itemTransform.localPosition = position;
                 itemTransform.gameObject.name = string.Format($"{index}");
 
-                item.Init(quest);
+                item.Init(quest, true);
                 item.OnGoToQuest += OnGoToQuest;
                 item.OnTakeQuest += OnTakeItem;
                 _questItems.Add(item);

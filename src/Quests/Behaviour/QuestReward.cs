@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Welvalin.Quests.Rewards;
-using Welvalin.Shared.Scripts.Base;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Utils;
 using TMPro;

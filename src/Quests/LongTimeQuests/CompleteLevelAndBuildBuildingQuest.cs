@@ -3,12 +3,10 @@ using System.Linq;
 using Welvalin.EventSystem;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.Models;
-using Welvalin.Map.Scripts.Controllers;
+using EpisodeSceneController = Welvalin.Map.Scripts.Controllers.EpisodeSceneController;
 using Welvalin.Quests.Behaviour;
 using Welvalin.Quests.Enums;
-using Welvalin.Quests.LongTimeQuests.Enums;
 using static Welvalin.Shared.Scripts.Game;
-using Welvalin.Shared.Scripts.Game.SaveManager;
 using Welvalin.Shared.Utils;
 using Welvalin.UI;
 using UnityEngine;
@@ -233,7 +231,7 @@ namespace Welvalin.Quests.LongTimeQuests
             MonoSingleton<MessagingSystem>.Instance.RemoveListener(EventSystem.Messages.MessageType.InteractiveObjectBuilded,
                 HandleInteractiveObjectBuildedMessage);
 
-            PlayerSaveController.Save();
+            SaveManager.PlayerSaveController.Save();
             return false;
         }
 

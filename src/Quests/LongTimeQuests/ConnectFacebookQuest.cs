@@ -39,7 +39,7 @@ namespace Welvalin.Quests.LongTimeQuests
                 popUpPanel.OpenPanelClickHandler();
             }
 
-            FacebookConnectModal panel = (FacebookConnectModal) PanelsManager.Instance.GetPanel(ModalPanelType.FacebookLogInPanel);
+            FacebookConnectModal panel = (FacebookConnectModal) PanelsManager.Instance.GetPanel(ModalPanelType.FacebookConnect);
             panel.Init();
             PanelsManager.Instance.ShowPanel(panel);
         }
@@ -97,7 +97,7 @@ namespace Welvalin.Quests.LongTimeQuests
 
         private bool HandleSocialNetworkConnectedMessage(IMessage msg)
         {
-            if (QuestState == QuestState.Started || QuestState == QuestState.Finished ||
+            if (QuestState == QuestState.Pending || QuestState == QuestState.Finished ||
                 QuestState == QuestState.Closed)
                 return false;
             SocialNetworkConnectedMessage message = (SocialNetworkConnectedMessage) msg;

@@ -1,8 +1,8 @@
 using System;
-using Welvalin.App.Advertising;
+using AdvCallbacks = Welvalin.App.Advertising.AdvCallbacks;
+using EpisodeAdvPlacement = Welvalin.App.Advertising.EpisodeAdvPlacement;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
-using Welvalin.EventSystem.Messages.Advertising;
 using Welvalin.Map.Scripts.Controllers;
 using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
@@ -78,7 +78,7 @@ namespace Welvalin.Quests.LongTimeQuests
 
         public override void BindListener()
         {
-            if (QuestState == Enums.QuestState.Started || QuestState == Enums.QuestState.Finished ||
+            if (QuestState == Enums.QuestState.Pending || QuestState == Enums.QuestState.Finished ||
                 QuestState == Enums.QuestState.Closed)
                 return;
             MessagingSystem.Instance.AddListener(MessageType.RewardedAdvWatched, HandleRewardedAdvWatchedMessage);

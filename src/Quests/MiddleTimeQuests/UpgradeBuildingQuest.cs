@@ -10,9 +10,9 @@ namespace Welvalin.Quests.MiddleTimeQuests
     using Map.InteractionObjects.Controllers;
     using Map.InteractionObjects.Enums;
     using Map.InteractionObjects.Models;
-    using Map.Scripts.Controllers;
+    using EpisodeSceneController = Map.Scripts.Controllers.EpisodeSceneController;
     using Welvalin.Quests.Behaviour;
-    using Shared.Scripts.Game;
+    using static Welvalin.Shared.Scripts.Game;
     using UI;
     using UnityEngine;
 
@@ -205,7 +205,7 @@ namespace Welvalin.Quests.MiddleTimeQuests
 
         private bool HandleLevelCompleteMessage(IMessage msg)
         {
-            if (QuestState == Enums.QuestState.Started || QuestState == Enums.QuestState.Finished ||
+            if (QuestState == Enums.QuestState.Pending || QuestState == Enums.QuestState.Finished ||
                 QuestState == Enums.QuestState.Closed)
                 return false;
             LevelCompleteMessage message = (LevelCompleteMessage) msg;

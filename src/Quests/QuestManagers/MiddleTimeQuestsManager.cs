@@ -37,7 +37,7 @@ namespace Welvalin.Quests.QuestManagers
                 if (quest.Trigger.IsTriggered)
                 {
                     if (quest.QuestState != QuestState.Pending) continue;
-                    if (quest.Category == MiddleTimeQuestType.UpgradingBuildings)
+                    if (quest.Category == MiddleTimeQuestCategory.UpgradeBuilding)
                     {
                         var upgradeQuest = (UpgradeBuildingQuest) quest;
                         var smallTimeQuests = activeQuests.Where(q => q.Type == QuestType.SmallTime)

@@ -8,7 +8,6 @@ using Welvalin.Quests.MiddleTimeQuests;
 using Welvalin.Quests.SmallTimeQuests;
 using Welvalin.Shared.Library;
 using static Welvalin.Shared.Scripts.Game;
-using SaveManager = Welvalin.Shared.Scripts.Game.SaveManager;
 
 namespace Welvalin.Quests.QuestManagers
 {
@@ -212,7 +211,7 @@ namespace Welvalin.Quests.QuestManagers
         /// <summary>
         /// Корректировка параметров уровня в соответствии с квестами.
         /// </summary>
-        public void InitLevel(Level level)
+        public void InitLevel(Arkanoid.Level level)
         {
             if (ActiveQuests == null || ActiveQuests.Count <= 0) return;
 

@@ -32,7 +32,7 @@ namespace Welvalin.Quests.SmallTimeQuests
             return base.IsEqual(quest) && BonusMode == ((AntibonusQuest) quest).BonusMode;
         }
 
-        public override bool InitLevel( Level level )
+        public override bool InitLevel( Arkanoid.Level level )
         {
             if( base.InitLevel( level ) ) {
                 level.DefaultLevelBonus = BonusMode;

@@ -1,19 +1,14 @@
 using Lean.Touch;
 using DG.Tweening;
-using Welvalin.Map.Characters.NPC;
 using Welvalin.Shared.Scripts.Enums;
 using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Helpers;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Settings;
-using Welvalin.Shared.TextBundleLogic;
-using Welvalin.UI.Forge;
 using Welvalin.UI.ContextPopup;
-using Welvalin.UI.Tooltips;
 using UnityEngine;
 using UnityEngine.UI;
 using Welvalin.Shared.Utils;
-using LogType = Welvalin.Shared.Scripts.Enums.LogType;
 using System;
 
 namespace Welvalin.UI.ContextPopup

@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using Facebook.Unity;
 using Welvalin.App.Server.Managers;
 using Welvalin.App.Server.Teldevel.Requests;
-using Welvalin.SoundControllers;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Services;
 using Welvalin.Services.DevToDevStatistic;

@@ -4,7 +4,6 @@ using System.Linq;
 using I2.Loc;
 using Welvalin.App.Advertising;
 using Welvalin.FlyingResources;
-using Welvalin.Map.CookingSlots.Enums;
 using Welvalin.Map.CookingSlots.UI;
 using Welvalin.Managers;
 using Welvalin.Purchasing;
@@ -62,7 +61,7 @@ namespace Welvalin.UI.GetShopItemPanel
         
         private void InitAdvButton()
         {
-            var show = _needAdvButton && AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.DoubleChestReward) && !AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.DoubleChestReward);
+            var show = _needAdvButton && Game.AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.DoubleChestReward) && !Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.DoubleChestReward);
             if (!show)
             {
                 return;
@@ -70,7 +69,7 @@ namespace Welvalin.UI.GetShopItemPanel
 
             _advButton.Init(() =>
             {
-                AdvertisingManager.ShowVideoOnEpisode(new AdvCallbacks
+                Game.AdvertisingManager.ShowVideoOnEpisode(new AdvCallbacks
                 {
                     OnSuccessShowed = BoostReward,
                     OnFailed = () => _advButton.InitNotAvailable()
@@ -85,6 +84,10 @@ namespace Welvalin.UI.GetShopItemPanel
                 var startFrom = _itemData.Items[i].Count;
 
                 _itemData.Items[i].Count *= 2;
+                if (_itemData.Items[i] is ResourceContentItem resourceItem)
+                {
+                    Player.AddResources(resourceItem.ResourceType, startFrom);
+                }
                 
                 AnimateResource(_currentShopItemContents[i], _itemData.Items[i], startFrom);
             }

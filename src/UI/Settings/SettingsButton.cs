@@ -13,6 +13,7 @@ namespace Welvalin.UI.Settings
 
         private void OnEnable()
         {
+            _button.onClick.RemoveAllListeners();
             _button.onClick.AddListener(() =>
             {
                 RuntimeManager.PlayOneShot("event:/UI/button_press");

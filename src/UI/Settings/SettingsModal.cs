@@ -33,7 +33,9 @@ namespace Welvalin.UI.Settings
                 Close(true);
             });
 
+            _achievments.onClick.RemoveAllListeners();
             _achievments.onClick.AddListener(OpenAchievments);
+            _leaderboard.onClick.RemoveAllListeners();
             _leaderboard.onClick.AddListener(() => { LeaderBoardManager.Instance.ShowLeaderBordUi(); });
         }
 

@@ -31,7 +31,7 @@ namespace Welvalin.UI.StartLevelPopUp
         [SerializeField] private Button _playTabButton;
         [SerializeField] private Image _playTabButtonImage;
         [SerializeField] private GameObject _playTab;
-        [SerializeField] private StartLevelModalReward _startLevelModalReward;
+        [SerializeField] private WinRewards _startLevelModalReward;
         [SerializeField] private TextMeshProUGUI _levelTargetText;
         [SerializeField] private BallsCountIcon _ballsCountIcon;
 
@@ -102,8 +102,8 @@ namespace Welvalin.UI.StartLevelPopUp
                     int numberOfLossesToSkipLevel =
                         MapManager.SettingsController.MarketingSettings.NumberOfLoosesToSkipLevel;
                     if (selectedHouse.TimesLost >= numberOfLossesToSkipLevel
-                        && AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.SkipLevel)
-                        && !AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.SkipLevel))
+                        && Shared.Scripts.Game.AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.SkipLevel)
+                        && !Shared.Scripts.Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.SkipLevel))
                     {
                         var tooDifficultPopup = (TooDifficultPopup) PanelsManager.Instance.GetPanel(ModalPanelType.TooDifficultPopup);
                         tooDifficultPopup.Init(selectedHouse);
@@ -118,6 +118,14 @@ namespace Welvalin.UI.StartLevelPopUp
             PanelsManager.Instance.ShowPanel(startLevelModal, callback: closeCallback);
         }
 
+
+        public static void OpenUpgrade(HouseModel selectedHouse)
+        {
+            var popup = (NewStartLevelPopup) PanelsManager.Instance.GetPanel(ModalPanelType.NewStartLevelPopup);
+            popup.Init(selectedHouse);
+            popup.ShowUpgradeTab();
+            PanelsManager.Instance.ShowPanel(popup);
+        }
 
         public void Init(HouseModel level)
         {
@@ -228,7 +236,7 @@ namespace Welvalin.UI.StartLevelPopUp
         {
             if (!UpgradeHouse())
             {
-                var notEnoughResourcesModal = (NotEnoughResourcesModal) PanelsManager.Instance.GetPanel(ModalPanelType.NotEnoughResourcesModal);
+                var notEnoughResourcesModal = (NotEnoughResourcesModal) PanelsManager.Instance.GetPanel(ModalPanelType.NotEnoughResources);
                 notEnoughResourcesModal.Init(_selectedHouse.GetUpgradePrice(), () => UpgradeHouse());
                 PanelsManager.Instance.ShowPanel(notEnoughResourcesModal);
             }
@@ -259,7 +267,7 @@ namespace Welvalin.UI.StartLevelPopUp
 
         private void LoadLevel()
         {
-            SceneManager.LoadLevel(_selectedHouse.Settings.Id);
+            Shared.Scripts.Game.SceneManager.LoadLevel(_selectedHouse.Settings.Id);
         }
     }
 }

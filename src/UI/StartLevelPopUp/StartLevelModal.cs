@@ -11,7 +11,6 @@ using static Welvalin.Shared.Scripts.Game;
 using Welvalin.UI.StartsProgressBar;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.App.Advertising;
-using Shared.Scripts.Settings;
 using Welvalin.Map.CookingSlots.Singletones;
 using Welvalin.Map.CookingSlots.UI.Modals;
 using UnityEngine;
@@ -51,8 +50,8 @@ namespace Welvalin.UI.StartLevelPopUp
                     int numberOfLossesToSkipLevel =
                         MapManager.SettingsController.MarketingSettings.NumberOfLoosesToSkipLevel;
                     if (selectedHouse.TimesLost >= numberOfLossesToSkipLevel
-                        && AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.SkipLevel)
-                        && !AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.SkipLevel))
+                        && Shared.Scripts.Game.AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.SkipLevel)
+                        && !Shared.Scripts.Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.SkipLevel))
                     {
                         var tooDifficultPopup = (TooDifficultPopup) PanelsManager.Instance.GetPanel(ModalPanelType.TooDifficultPopup);
                         tooDifficultPopup.Init(selectedHouse);
@@ -98,7 +97,7 @@ namespace Welvalin.UI.StartLevelPopUp
 	        _resourceLimitSlider.Init(_selectedHouse, () =>
 	        {
 		        Close();
-		        UpgradeHouseModal.Open(_selectedHouse);
+		        NewStartLevelPopup.OpenUpgrade(_selectedHouse);
 	        });
 	        
 	        DevToDevController.Instance.SendNpe_LevelUiOpened(level.Settings.Id);
@@ -132,7 +131,7 @@ namespace Welvalin.UI.StartLevelPopUp
 
         private void LoadLevel()
         {
-            SceneManager.LoadLevel(_selectedHouse.Settings.Id);
+            Shared.Scripts.Game.SceneManager.LoadLevel(_selectedHouse.Settings.Id);
         }
 	}
 }

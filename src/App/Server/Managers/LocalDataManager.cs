@@ -132,7 +132,7 @@ namespace Welvalin.App.Server.Managers
 		}
 
 		public string GetVersion() {
-			return GameVersion.BundleVersion;
+			return Shared.Scripts.Game.GameVersion.BundleVersion;
 		}
 
 		public void ResetSavedLocalData() {

@@ -12,7 +12,6 @@ using Welvalin.App.Server.Teldevel.Requests;
 using Welvalin.Shared.Library;
 using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Tutorial;
-using Welvalin.Utils;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 

@@ -36,9 +36,9 @@ namespace Welvalin.Map.InteractionObjects.Models
                 Game.Player.AddResources(priceItem.Resource, priceItem.Count);
             }
 
+            var neverOpenedBefore = IsNeverOpened();
             TimeLastOpened = Game.CurrentUnixTimestamp();
             OnCollected();
-            var neverOpenedBefore = IsNeverOpened();
             MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(
                 new ChestOpenedMessage(ChestType, neverOpenedBefore),2f);
         }

@@ -40,7 +40,7 @@ namespace Welvalin.Map.InteractionObjects.Models
             {
                 return MarketPlaceExchangeStatus.None;
             } 
-            return GetExchangeTimeLeft() <= 0 ? MarketPlaceExchangeStatus.Finished : MarketPlaceExchangeStatus.InProcess;
+            return GetExchangeTimeLeft() <= 0 ? MarketPlaceExchangeStatus.Finished : MarketPlaceExchangeStatus.Exchanging;
         }
         
         public bool IsExchanging()

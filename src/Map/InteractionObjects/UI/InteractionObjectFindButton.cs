@@ -8,7 +8,6 @@ using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using Scene = Welvalin.Shared.Scripts.Game.SceneManager;
 
 namespace Welvalin.Map.InteractionObjects.UI
 {
@@ -80,7 +79,7 @@ namespace Welvalin.Map.InteractionObjects.UI
                 _closeParentPanel();
                 return;
             }
-            Scene.LoadLevel(house.Settings.Id);
+            Shared.Scripts.Game.SceneManager.LoadLevel(house.Settings.Id);
         }
     }
 }

@@ -163,7 +163,7 @@ namespace Welvalin.Map.InteractionObjects.UI
                 else
                 {
                     //NotEnough resources
-                    var modal = (NotEnoughResourcesModal)MonoSingleton<global::Shared.Scripts.Panels.PanelsManager>.Instance.GetPanel(ModalPanelType.MapEpisodesScene_NotEnoughResourcesModalPanel);
+                    var modal = (NotEnoughResourcesModal)MonoSingleton<global::Shared.Scripts.Panels.PanelsManager>.Instance.GetPanel(ModalPanelType.NotEnoughResources);
                     modal.Init(_interactionObject.Settings.RepairPrice.Resources, () => { Build(); });
                     MonoSingleton<global::Shared.Scripts.Panels.PanelsManager>.Instance.ShowPanel(modal);
                 }

@@ -27,12 +27,12 @@ namespace Welvalin.Map.Scripts.Controllers
 
         public bool CanLoad()
         {
-            return MapManager.IsPlayable(Id);
+            return Shared.Scripts.Game.MapManager.IsPlayable(Id);
         }
 
         public bool IsComingSoon()
         {
-            return MapManager.IsComingSoon(Id);
+            return Shared.Scripts.Game.MapManager.IsComingSoon(Id);
         }
 
         private void Start()

@@ -152,9 +152,9 @@ namespace Welvalin.Map.Scripts.Controllers
 
             if (_sessionFirstEpisodeOpen)
             {
-                if (MapManager.DailyChest.IsReadyToOpen())
+                if (Shared.Scripts.Game.MapManager.DailyChest.IsReadyToOpen())
                 {
-                    MapManager.DailyChest.TryCollectReward();
+                    Shared.Scripts.Game.MapManager.DailyChest.TryCollectReward();
                 }
             }
 

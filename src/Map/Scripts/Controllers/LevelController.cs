@@ -39,12 +39,12 @@ namespace Welvalin.Map.Scripts.Controllers
 
         public bool ContinueCompleteLevelAnimation()
         {
-            if (MapManager.SaveController.SessionLastWinHouseId <= 0)
+            if (Shared.Scripts.Game.MapManager.SaveController.SessionLastWinHouseId <= 0)
             {
                 return false;
             }
 
-            int nextLevel = MapManager.SaveController.SessionLastWinHouseId + 1;
+            int nextLevel = Shared.Scripts.Game.MapManager.SaveController.SessionLastWinHouseId + 1;
             if (!_episodeSceneController.LevelControllers.TryGetValue(nextLevel, out var controller))
             {
                 return false;
@@ -98,7 +98,7 @@ namespace Welvalin.Map.Scripts.Controllers
         
         private void OnEnable()
         {
-            HouseModel = MapManager.GetHouseById(_id);
+            HouseModel = Shared.Scripts.Game.MapManager.GetHouseById(_id);
             HouseModel.OnConsumableChanged += ConsumableChanged;
             HouseModel.OnLevelUpgraded += HouseUpgraded;
             HouseModel.OnStatusChanged += OnStatusChanged;
@@ -119,7 +119,7 @@ namespace Welvalin.Map.Scripts.Controllers
 
         private string GetLocalizedBlockerName()
         {
-            var blockerInteractionObject = MapManager.GetInteractionObjectByAlias(HouseModel.Settings.BlockerAlias);
+            var blockerInteractionObject = Shared.Scripts.Game.MapManager.GetInteractionObjectByAlias(HouseModel.Settings.BlockerAlias);
             return blockerInteractionObject == null
                 ? string.Empty
                 : ScriptLocalization.Get(blockerInteractionObject.Settings.NameLocalizationKey);

@@ -14,7 +14,6 @@ using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Scripts.Save.Controllers;
 using Welvalin.Shared.Utils;
-using SceneManager = Welvalin.Shared.Scripts.Game.SceneManager;
 
 namespace Welvalin.Map.Scripts.Controllers
 {
@@ -68,7 +67,7 @@ namespace Welvalin.Map.Scripts.Controllers
 
         public bool CanDropResources()
         {
-            if (SceneManager.IsEditorSceneLoaded())
+            if (Shared.Scripts.Game.SceneManager.IsEditorSceneLoaded())
             {
                 return true;
             }
@@ -78,7 +77,7 @@ namespace Welvalin.Map.Scripts.Controllers
 
         public bool CanShowSpells()
         {
-            if (SceneManager.IsEditorSceneLoaded())
+            if (Shared.Scripts.Game.SceneManager.IsEditorSceneLoaded())
             {
                 return true;
             }

@@ -21,7 +21,6 @@ using Welvalin.Quests.Behaviour;
 using Welvalin.Quests;
 using Welvalin.Quests.MiddleTimeQuests;
 using Welvalin.Tutorial;
-using Welvalin.Tutorial.Messages;
 
 namespace Welvalin.Shared.Scripts.Managers
 {
@@ -327,7 +326,7 @@ namespace Welvalin.Shared.Scripts.Managers
 
         public int GetBallCount(BallCategory category)
         {
-            int prizeValue = _prizeBuffs[category] ? 1 : 0;
+            int prizeValue = _prizeBuffs.TryGetValue(category, out var prize) && prize ? 1 : 0;
             switch (category)
             {
                 case BallCategory.None:
@@ -380,7 +379,7 @@ namespace Welvalin.Shared.Scripts.Managers
             {
                 _prizeBuffs[category] = true;
             }
-            else
+            else if (_ballCounts.ContainsKey(category))
                 _ballCounts[category] += count;
             
             OnBonusCountIncreased.Invoke(category, type, GetBallCount(category));
@@ -404,14 +403,13 @@ namespace Welvalin.Shared.Scripts.Managers
         
         public void DecreaseBallCount(BallCategory category, int count = 1)
         {
-            if (_prizeBuffs[category])
+            if (_prizeBuffs.TryGetValue(category, out var prize) && prize)
             {
                 _prizeBuffs[category] = false;
                 return;
             }
             
-            var lastValue = _ballCounts[category];
-            if (lastValue - count < 0)
+            if (!_ballCounts.TryGetValue(category, out var lastValue) || lastValue - count < 0)
                 return;
             _ballCounts[category] -= count;
             OnBallCountDecreased.Invoke(category, GetBallCount(category));

@@ -81,7 +81,7 @@ namespace Shared.Scripts.Panels
 
         public DummyPopUpPanel ShowPopup(string text, Vector3 pos, GameObject go)
         {
-            var dummy = (DummyPopUpPanel)GetPanel(Enums.PopUpPanelType.Dummy);
+            var dummy = (DummyPopUpPanel)GetPanel(Enums.PopUpPanelType.DummyPanel);
             dummy.Init(text, pos, go, DummyPopupPanelStyle.Big);
             ShowPanel(dummy);
             return dummy;

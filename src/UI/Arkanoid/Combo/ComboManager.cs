@@ -220,7 +220,7 @@ namespace Welvalin.UI.Arkanoid.Combo
 
         private void Activate(TextAction action)
         {
-            if (action.ActionType == ActionType.None)
+            if (action.TextActionType == TextActionType.None)
             {
                 return;
             }

@@ -3,7 +3,6 @@ using Welvalin.App;
 using Welvalin.Arkanoid;
 using Welvalin.Bricks;
 using Welvalin.EventSystem;
-using Welvalin.EventSystem.DataContainers;
 using Welvalin.EventSystem.Messages;
 using Welvalin.Level.Scenes.Scripts.Enums;
 using Welvalin.Shared.Utils;

@@ -161,6 +161,7 @@ namespace Welvalin.App.Server.Teldevel.Abstracts
 					? AppReponseStatus.StatusEmptyToken : AppReponseStatus.StatusError;
 				}
 				else {
+					Result = AppReponseStatus.StatusOk;
 					var actionSuccessResult = ResponseActionsManager.RunActions(this);
 					Result = actionSuccessResult ? AppReponseStatus.StatusOk : AppReponseStatus.StatusError;
 				}

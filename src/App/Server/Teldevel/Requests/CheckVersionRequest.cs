@@ -57,7 +57,7 @@ namespace Welvalin.App.Server.Teldevel.Requests
                 return;
             }
             
-            if (IsUpdateNeeded(GameVersion.BundleVersion, mainParamSectionAsDictionary[storeVersionKey]))
+            if (IsUpdateNeeded(Shared.Scripts.Game.GameVersion.BundleVersion, mainParamSectionAsDictionary[storeVersionKey]))
             {
                 Result = AppReponseStatus.StatusWaitForInteraction;
                 RequestManager.NewVersionRevealed(mainParamSectionAsDictionary[storeVersionKey], mainParamSectionAsDictionary[storeLinkKey]);

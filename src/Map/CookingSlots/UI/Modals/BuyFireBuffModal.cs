@@ -162,14 +162,14 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
         private void InitAdvButton()
         {
             var rewardCount = _obeliskSettings.AdRewardCount;
-            if (AdvertisingManager.IsVideoAdvLimitExceededOnLevel(AdvTypeOnLevel.FireBuff) && AdvertisingManager.GetTimeToNextFreeAdvOnLevel(AdvTypeOnLevel.FireBuff) > 0)
+            if (Shared.Scripts.Game.AdvertisingManager.IsVideoAdvLimitExceededOnLevel(AdvTypeOnLevel.FireBuff) && Shared.Scripts.Game.AdvertisingManager.GetTimeToNextFreeAdvOnLevel(AdvTypeOnLevel.FireBuff) > 0)
             {
                 _advButton.InitLimitExceeded(rewardCount,
-                    () => AdvertisingManager.GetTimeToNextFreeAdvOnLevel(AdvTypeOnLevel.FireBuff), InitAdvButton);
+                    () => Shared.Scripts.Game.AdvertisingManager.GetTimeToNextFreeAdvOnLevel(AdvTypeOnLevel.FireBuff), InitAdvButton);
                 return;
             }
 
-            if (!AdvertisingManager.CanViewVideoAdvOnLevel(AdvTypeOnLevel.FireBuff))
+            if (!Shared.Scripts.Game.AdvertisingManager.CanViewVideoAdvOnLevel(AdvTypeOnLevel.FireBuff))
             {
                 _advButton.InitWatched(rewardCount);
                 return;
@@ -192,7 +192,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
             };
 
             _advButton.Init(_obeliskSettings.AdRewardCount,
-                () => AdvertisingManager.ShowVideoOnLevel(advCallbacks, AdvTypeOnLevel.FireBuff));
+                () => Shared.Scripts.Game.AdvertisingManager.ShowVideoOnLevel(advCallbacks, AdvTypeOnLevel.FireBuff));
         }
         
         public override void Close(bool isSuccessClose = true)

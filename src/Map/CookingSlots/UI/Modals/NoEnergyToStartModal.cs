@@ -79,11 +79,11 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
 
       private int _needEnergyCount;
 
-      public static void Show(EnergyRecoverySlotModel cookingSlotModel, HouseModel selectedHouse,
-         bool startOnBuy = false, Action onCancel = null, int needEnergyCount = 0)
+      public static void Show(EnergyRecoverySlotModel cookingSlotModel, HouseModel selectedHouse = null,
+         bool startOnBuy = false, Action callback = null, int neededEnergy = 0)
       {
          var panel = (NoEnergyToStartModal) PanelsManager.Instance.GetPanel(ModalPanelType.NoEnergy);
-         panel.Init(cookingSlotModel, selectedHouse, startOnBuy, onCancel, needEnergyCount);
+         panel.Init(cookingSlotModel, selectedHouse, startOnBuy, callback, neededEnergy);
          PanelsManager.Instance.ShowPanel(panel);
       }
 
@@ -161,7 +161,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
 
          _advButton.Init(costCount, () =>
          {
-            AdvertisingManager.ShowVideoOnEpisode(callbacks, EpisodeAdvPlacement.NotEnoughEnergy);
+            Shared.Scripts.Game.AdvertisingManager.ShowVideoOnEpisode(callbacks, EpisodeAdvPlacement.NotEnoughEnergy);
          });
       }
 
@@ -169,7 +169,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
       {
          int costCount = Player.EnergyCountNeededToStartLevel(_selectedHouseModel.GetEnergyCost());
          _advButton.InitLimitExceeded(costCount,
-            () => AdvertisingManager.GetTimeToNextFreeAdvOnEpisode(EpisodeAdvPlacement.NotEnoughEnergy), InitAdvButton_NormalState);
+            () => Shared.Scripts.Game.AdvertisingManager.GetTimeToNextFreeAdvOnEpisode(EpisodeAdvPlacement.NotEnoughEnergy), InitAdvButton_NormalState);
       }
 
       private void RefreshView()
@@ -233,7 +233,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
 
          if (_selectedHouseModel != null)
          {
-            if (!AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.NotEnoughEnergy))
+            if (!Shared.Scripts.Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.NotEnoughEnergy))
             {
                InitAdvButton_NormalState();
             }

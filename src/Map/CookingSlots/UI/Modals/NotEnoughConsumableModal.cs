@@ -45,7 +45,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
          {
             RuntimeManager.PlayOneShot(ButtonClickEvent);
             _gotoButton.onClick.RemoveAllListeners();
-            HouseModel model = MapManager.Houses.Values.FirstOrDefault(x => x.Consumable == _repairPrice.Consumable.Consumable);
+            HouseModel model = Shared.Scripts.Game.MapManager.Houses.Values.FirstOrDefault(x => x.Consumable == _repairPrice.Consumable.Consumable);
             var episodeSceneController = FindObjectOfType<EpisodeSceneController>();
             if (model == null || episodeSceneController == null || !episodeSceneController.LevelControllers.ContainsKey(model.Settings.Id))
             {

@@ -1,5 +1,4 @@
 using Welvalin.Bricks;
-using Welvalin.Bricks.Agro;
 using Welvalin.Bricks.King;
 using Welvalin.Bricks.LevelObjects;
 using Welvalin.Shared.Scripts.Save.JsonStructures.Level;

@@ -72,6 +72,7 @@ namespace Welvalin.Shared.Scripts.Save.JsonStructures.Player
             LastRefreshDate = data["LastRefreshDate"].i;
             IsRatedApp = data.GetIsAppRated();
             IsPaying = data.GetIsPayingUser();
+            TotalScore = data.HasField("TotalScore") ? (int)data["TotalScore"].i : 0;
             Energy = data.GetEnergySave();
             
             if (!data["Quests"].IsNull)

@@ -88,6 +88,7 @@ namespace Welvalin.Shared.Scripts.Save.JsonStructures.Player
             jsonObject.AddField("Tutorial", data.TutorialJsonData);
             jsonObject.AddField(IsAppRatedKey, data.IsRatedApp);
             jsonObject.AddField(IsPayingUserKey, data.IsPaying);
+            jsonObject.AddField("TotalScore", data.TotalScore);
             return jsonObject;
         }
 
@@ -264,8 +265,8 @@ namespace Welvalin.Shared.Scripts.Save.JsonStructures.Player
                 var dataJson = data.list[i];
                 rewards[i] = new Reward
                 {
-                    ResourceType = (ResourceType)(int)dataJson[ResourceTypeKey].i,
-                    Value = (int)dataJson[ValueKey].i,
+                    ResourceType = (ResourceType)int.Parse(dataJson[ResourceTypeKey].str),
+                    Value = int.Parse(dataJson[ValueKey].str),
                 };
             }
 

@@ -1,0 +1,8 @@
+namespace Welvalin.App.Advertising
+{
+    public enum InterstitialType
+    {
+        LevelCompleted = 0,
+        GameWaked = 1
+    }
+}

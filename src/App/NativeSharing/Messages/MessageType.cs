@@ -1,0 +1,9 @@
+namespace Welvalin.App.NativeSharing.Messages
+{
+    public enum MessageType
+    {
+        AchievementCompleted,
+        LevelCompletedFirstTime,
+        NewWorldOpened
+    }
+}

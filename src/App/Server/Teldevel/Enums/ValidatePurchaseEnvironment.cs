@@ -1,0 +1,7 @@
+namespace Welvalin.App.Server.Teldevel.Enums
+{
+    public enum ValidatePurchaseEnvironment
+    {
+        Production = 0
+    }
+}

@@ -1,0 +1,9 @@
+namespace Welvalin.Arkanoid.LevelMessages.Enums
+{
+    public enum LevelMessageType
+    {
+        Dialog,
+        InfoCard,
+        ComixEffect
+    }
+}

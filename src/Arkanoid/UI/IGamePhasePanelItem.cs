@@ -1,0 +1,11 @@
+namespace Welvalin.Arkanoid.UI
+{
+    public interface IGamePhasePanelItem
+    {
+        bool CanBeOpened { get; }
+
+        void Open();
+
+        void Close();
+    }
+}

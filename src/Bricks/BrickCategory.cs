@@ -1,0 +1,12 @@
+namespace Welvalin.Bricks
+{
+    public enum BrickCategory
+    {
+        Simple,
+        Simple2,
+        Simple5,
+        Shield,
+        Breeder,
+        King
+    }
+}

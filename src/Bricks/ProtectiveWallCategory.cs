@@ -1,0 +1,11 @@
+namespace Welvalin.Bricks
+{
+    public enum ProtectiveWallCategory
+    {
+        None,
+        Blue,
+        DarkBlue,
+        DarkPurple,
+        Purple
+    }
+}

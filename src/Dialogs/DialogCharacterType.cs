@@ -1,0 +1,8 @@
+namespace Welvalin.Dialogs
+{
+    public enum DialogCharacterType
+    {
+        Ball = 0,
+        King = 1
+    }
+}

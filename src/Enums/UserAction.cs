@@ -1,0 +1,8 @@
+namespace Welvalin.Enums
+{
+    public enum UserAction
+    {
+        InfoCardFireballShowed,
+        InfoCardBonusShowed
+    }
+}

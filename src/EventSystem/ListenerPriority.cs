@@ -1,0 +1,9 @@
+namespace Welvalin.EventSystem
+{
+    public enum ListenerPriority
+    {
+        LowLevel,
+        MiddleLevel,
+        HighLevel
+    }
+}

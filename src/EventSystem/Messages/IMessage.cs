@@ -1,0 +1,7 @@
+namespace Welvalin.EventSystem.Messages
+{
+    public interface IMessage
+    {
+        MessageType Type { get; }
+    }
+}

@@ -1,0 +1,3 @@
+namespace Welvalin.Follower.Enums
+{
+}

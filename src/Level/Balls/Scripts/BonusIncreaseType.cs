@@ -1,0 +1,10 @@
+namespace Welvalin.Level.Balls.Scripts
+{
+    public enum BonusIncreaseType
+    {
+        FreePrize,
+        ByModal,
+        Buy,
+        VideoReward
+    }
+}

@@ -1,0 +1,9 @@
+namespace Welvalin.Level.Balls.Scripts
+{
+    public enum EnergyIncreaseType
+    {
+        TimeRecovery,
+        VideoReward,
+        RecoverySpeedUp
+    }
+}

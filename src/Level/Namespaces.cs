@@ -1,0 +1,7 @@
+namespace Welvalin.Level.Scenes.Scripts.Interfaces
+{
+}
+
+namespace Welvalin.Balls.Scripts.Helper
+{
+}

@@ -1,0 +1,9 @@
+namespace Welvalin.Level.Scenes.Scripts
+{
+    public enum BallAnimationState
+    {
+        Win,
+        IdleWin,
+        Lose
+    }
+}

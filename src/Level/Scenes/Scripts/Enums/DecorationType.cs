@@ -1,0 +1,9 @@
+namespace Welvalin.Level.Scenes.Scripts.Enums
+{
+    public enum DecorationType
+    {
+        Simple,
+        Iron,
+        Winter
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Welvalin.Map.InteractionObjects.Controllers
+{
+    public class ChestController : MonoBehaviour
+    {
+    }
+}

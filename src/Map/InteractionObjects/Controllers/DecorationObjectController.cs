@@ -1,0 +1,6 @@
+namespace Welvalin.Map.InteractionObjects.Controllers
+{
+    public class DecorationObjectController : InteractionObjectBaseController
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Welvalin.Map.InteractionObjects.Enums
+{
+    public enum ChestBonusType
+    {
+        Adv,
+        Daily
+    }
+}

@@ -1,0 +1,7 @@
+namespace Welvalin.Map.InteractionObjects.Enums
+{
+    public enum InteractionObjectConsumable
+    {
+        None = 0
+    }
+}

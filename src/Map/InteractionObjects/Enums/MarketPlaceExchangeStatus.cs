@@ -1,0 +1,9 @@
+namespace Welvalin.Map.InteractionObjects.Enums
+{
+    public enum MarketPlaceExchangeStatus
+    {
+        None,
+        Exchanging,
+        Finished
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welvalin.Map.InteractionObjects.Models
+{
+    public interface IInteractionObject
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using Welvalin.Map.Houses.Enums;
+using UnityEngine;
+
+namespace Welvalin.Map.ScriptableObjects
+{
+    [Serializable]
+    public class HouseAnimations
+    {
+        public HouseAnimationType HouseAnimationType;
+        public Transform Prefab;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Welvalin.Purchasing
+{
+    public enum PackItemType
+    {
+        Resource,
+        Spell
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welvalin.Quests.Enums
+{
+    public enum QuestRewardType
+    {
+    }
+}

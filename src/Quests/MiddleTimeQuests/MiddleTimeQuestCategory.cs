@@ -1,0 +1,7 @@
+namespace Welvalin.Quests.MiddleTimeQuests
+{
+    public enum MiddleTimeQuestCategory
+    {
+        UpgradeBuilding = 0
+    }
+}

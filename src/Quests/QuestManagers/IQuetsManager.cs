@@ -1,0 +1,7 @@
+namespace Welvalin.Quests.QuestManagers
+{
+    public interface IQuetsManager
+    {
+        void UpdateQuests();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Welvalin.Services.DevToDevStatistic.Enums
+{
+    public enum FinishLevelStatus
+    {
+        Exit,
+        True,
+        False
+    }
+}

@@ -1,0 +1,8 @@
+namespace Welvalin.Shared.Scripts.Enums
+{
+    public enum AudioType
+    {
+        Music,
+        Effects
+    }
+}

@@ -1,0 +1,8 @@
+namespace Welvalin.Shared.Scripts.Enums
+{
+    public enum DummyPopupPanelStyle
+    {
+        Big = 1,
+        Small = 2
+    }
+}

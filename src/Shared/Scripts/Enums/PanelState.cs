@@ -1,0 +1,10 @@
+namespace Welvalin.Shared.Scripts.Enums
+{
+    public enum PanelState
+    {
+        Closed = 0,
+        Opening,
+        Opened,
+        Closing
+    }
+}

@@ -1,0 +1,9 @@
+namespace Welvalin.Shared.Scripts.Enums
+{
+    public enum PanelType
+    {
+        Base,
+        Modal,
+        PopUp
+    }
+}

@@ -1,0 +1,9 @@
+namespace Welvalin.Shared.Scripts.Settings
+{
+    public class FacebookAppSettings
+    {
+        public string Name { get; set; }
+        public string AppId { get; set; }
+        public string ClientToken { get; set; }
+    }
+}

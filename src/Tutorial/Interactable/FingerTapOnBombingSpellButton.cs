@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Welvalin.Tutorial.Interactable
+{
+    public class FingerTapOnBombingSpellButton : InterpretableObjectBase
+    {
+        private Button _button;
+
+        public void SetButton(Button button, Transform target)
+        {
+            _button = button;
+            transform.position = target.position;
+            _button.onClick.AddListener(OnButtonClick);
+        }
+
+        private void OnButtonClick()
+        {
+            _button.onClick.RemoveListener(OnButtonClick);
+            Complete();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Welvalin.UI.Arkanoid.Combo.Enums;
+
+namespace Welvalin.UI.Arkanoid.Combo.Actions
+{
+    public interface IBaseComboAction
+    {
+        ComboActionType ActionType { get; }
+    }
+}

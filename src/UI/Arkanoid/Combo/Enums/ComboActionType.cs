@@ -1,0 +1,9 @@
+namespace Welvalin.UI.Arkanoid.Combo.Enums
+{
+    public enum ComboActionType
+    {
+        Text,
+        LightingSpell,
+        BombingSpell
+    }
+}

@@ -1,0 +1,10 @@
+namespace Welvalin.UI.ContextPopup
+{
+    public enum ContextPopupElementType
+    {
+        InfoButton,
+        BuyButton,
+        SpeedUpButton,
+        Message
+    }
+}

@@ -1,0 +1,31 @@
+// Stands in for Google Play Games (GooglePlayGames): PlayGamesPlatform is the local game service (UnityEngine.SocialPlatforms.Local) that Activate makes the active platform; BasicApi, which src imports, holds only the sign-in status enum.
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+namespace GooglePlayGames
+{
+    public class PlayGamesPlatform : Local
+    {
+        public static bool DebugLogEnabled { get; set; }
+
+        public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
+
+        protected override string Name => "GooglePlayGames";
+
+        public static PlayGamesPlatform Activate()
+        {
+            Social.Active = Instance;
+            Instance.Log("activated");
+            return Instance;
+        }
+    }
+}
+
+namespace GooglePlayGames.BasicApi
+{
+    public enum SignInStatus
+    {
+        Success,
+        Canceled
+    }
+}

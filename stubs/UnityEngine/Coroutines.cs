@@ -1,0 +1,283 @@
+// Stand-in for the Unity engine: coroutines and yield instructions, run on the frame loop.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+    public class YieldInstruction
+    {
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour _owner;
+        internal readonly IEnumerator _routine;
+        internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
+        internal object _wait;
+        internal int _waitFrame;
+        internal double _resumeAt;
+        internal bool _done;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            _owner = owner;
+            _routine = routine;
+            _stack.Push(routine);
+        }
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float _seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            _seconds = seconds;
+        }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    public sealed class WaitForFixedUpdate : YieldInstruction
+    {
+    }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current => null;
+
+        public bool MoveNext() => keepWaiting;
+
+        public virtual void Reset()
+        {
+        }
+    }
+
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        private readonly double _until;
+
+        public WaitForSecondsRealtime(float time)
+        {
+            _until = Time.realtimeSinceStartupAsDouble + time;
+        }
+
+        public override bool keepWaiting => Time.realtimeSinceStartupAsDouble < _until;
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+
+        public WaitUntil(Func<bool> predicate)
+        {
+            _predicate = predicate;
+        }
+
+        public override bool keepWaiting => !_predicate();
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+
+        public WaitWhile(Func<bool> predicate)
+        {
+            _predicate = predicate;
+        }
+
+        public override bool keepWaiting => _predicate();
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        private Action<AsyncOperation> _completed;
+
+        public bool isDone { get; internal set; }
+
+        public float progress { get; internal set; }
+
+        public bool allowSceneActivation { get; set; } = true;
+
+        public event Action<AsyncOperation> completed
+        {
+            add
+            {
+                if (isDone)
+                {
+                    value(this);
+                }
+                else
+                {
+                    _completed += value;
+                }
+            }
+            remove => _completed -= value;
+        }
+
+        internal void Complete()
+        {
+            progress = 1f;
+            isDone = true;
+            var c = _completed;
+            _completed = null;
+            Messages.Guard(() => c?.Invoke(this));
+        }
+    }
+}
+
+namespace UnityEngine.StandIn
+{
+    internal static class Coroutines
+    {
+        internal const int FramePhase = 0;
+        internal const int FixedPhase = 1;
+        internal const int EndOfFramePhase = 2;
+
+        private static readonly List<Coroutine> Running = new List<Coroutine>();
+
+        internal static void Clear() => Running.Clear();
+
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
+        {
+            if (routine == null)
+            {
+                throw new NullReferenceException("routine is null");
+            }
+            if (!Object.Alive(owner) || !owner.gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner?.name + "' is inactive!");
+                return null;
+            }
+            var c = new Coroutine(owner, routine);
+            Running.Add(c);
+            Advance(c);
+            return c;
+        }
+
+        internal static void Stop(MonoBehaviour owner, Coroutine c)
+        {
+            if (c != null && c._owner == owner)
+            {
+                Finish(c);
+            }
+        }
+
+        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
+        {
+            foreach (var c in Running.ToArray())
+            {
+                if (c._owner == owner && c._routine == routine)
+                {
+                    Finish(c);
+                }
+            }
+        }
+
+        internal static void StopAll(MonoBehaviour owner)
+        {
+            foreach (var c in Running.ToArray())
+            {
+                if (ReferenceEquals(c._owner, owner))
+                {
+                    Finish(c);
+                }
+            }
+        }
+
+        private static void Finish(Coroutine c)
+        {
+            c._done = true;
+            c._stack.Clear();
+            c._wait = null;
+        }
+
+        private static void Advance(Coroutine c)
+        {
+            while (!c._done)
+            {
+                var e = c._stack.Peek();
+                bool moved;
+                try
+                {
+                    moved = e.MoveNext();
+                }
+                catch (Exception ex)
+                {
+                    Debug.LogException(ex);
+                    Finish(c);
+                    return;
+                }
+                if (c._done)
+                {
+                    return;
+                }
+                if (!moved)
+                {
+                    c._stack.Pop();
+                    if (c._stack.Count == 0)
+                    {
+                        Finish(c);
+                        return;
+                    }
+                    continue;
+                }
+                var y = e.Current;
+                if (y is IEnumerator nested)
+                {
+                    c._stack.Push(nested);
+                    continue;
+                }
+                if (y is Coroutine other && other._done)
+                {
+                    continue;
+                }
+                c._wait = y;
+                c._waitFrame = Time.frameCount;
+                if (y is WaitForSeconds w)
+                {
+                    c._resumeAt = Time.timeAsDouble + w._seconds;
+                }
+                return;
+            }
+        }
+
+        private static bool Ready(Coroutine c, int phase)
+        {
+            switch (c._wait)
+            {
+                case WaitForFixedUpdate _:
+                    return phase == FixedPhase;
+                case WaitForEndOfFrame _:
+                    return phase == EndOfFramePhase;
+                case WaitForSeconds _:
+                    return phase == FramePhase && Time.frameCount > c._waitFrame && Time.timeAsDouble >= c._resumeAt - 1e-6;
+                case Coroutine other:
+                    return phase == FramePhase && other._done;
+                case AsyncOperation op:
+                    return phase == FramePhase && op.isDone;
+                default:
+                    return phase == FramePhase && Time.frameCount > c._waitFrame;
+            }
+        }
+
+        internal static void Run(int phase)
+        {
+            foreach (var c in Running.ToArray())
+            {
+                if (!c._done && Ready(c, phase))
+                {
+                    c._wait = null;
+                    Advance(c);
+                }
+            }
+            Running.RemoveAll(c => c._done);
+        }
+    }
+}
