@@ -38,7 +38,11 @@ namespace Welvalin.UI
                 {
                     Hide();
                     MonoSingleton<SplashScreen.SplashScreen>.Instance.ReloadGame();
-                }, Hide));
+                }, () =>
+                {
+                    MonoSingleton<SplashScreen.SplashScreen>.Instance.StopLoading = false;
+                    Hide();
+                }));
             });
 
             _buttonCancel.onClick.RemoveAllListeners();

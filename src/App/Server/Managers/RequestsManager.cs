@@ -48,7 +48,7 @@ namespace Welvalin.App.Server.Managers
 		}
 
 		public override string ApiKey {
-			get {return "ENCRYPTED_API_KEY_PLACEHOLDER";}
+			get {return Config.ApiKey;}
 		}
 
 		public override string ApiKeySecret {

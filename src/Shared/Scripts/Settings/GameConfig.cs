@@ -1,6 +1,7 @@
 using Welvalin.App.Advertising;
 using Welvalin.App.Server.Teldevel.Enums;
 using Welvalin.Shared.Scripts.Enums;
+using UnityEngine;
 
 namespace Welvalin.Shared.Scripts.Settings
 {
@@ -13,7 +14,8 @@ namespace Welvalin.Shared.Scripts.Settings
         public readonly string AndroidPackageName = "com.garrono.welvalin";
         public readonly string AndroidAppId = "YOUR_ANDROID_APP_ID";
         
-        public readonly string ApiEndPoint = "https://game-gateway.example/api-gw";
+        public string ApiEndPoint => ServerSettings["ApiEndPoint"].str;
+        public string ApiKey => ServerSettings["ApiKey"].str;
         public readonly ValidatePurchaseEnvironment ValidatePurchaseEnvironment = ValidatePurchaseEnvironment.Production;
 
         public readonly string ShopProductIdPrefix = "com.garrono.welvalin";
@@ -29,6 +31,8 @@ namespace Welvalin.Shared.Scripts.Settings
         public readonly string LeaderBoardId = "YOUR_LEADERBOARD_ID";
         public readonly string NativeSharingUrlSuffix = "f";
         public readonly string AppLink = "https://play.google.com/store/apps/details?id=com.garrono.welvalin";
+
+        private static JSONObject ServerSettings => new JSONObject(((TextAsset)Resources.Load("Data/Settings/Server", typeof(TextAsset))).text);
 
         public GameConfig()
         {

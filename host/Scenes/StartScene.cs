@@ -1,0 +1,86 @@
+using FMODUnity;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Welvalin.App;
+using Welvalin.App.Achievments;
+using Welvalin.App.Cheats;
+using Welvalin.App.LeaderBoard;
+using Welvalin.App.NativeSharing;
+using Welvalin.App.Notifications.Local;
+using Welvalin.App.Server.Managers;
+using Welvalin.Dialogs;
+using Welvalin.EventSystem;
+using Welvalin.Music;
+using Welvalin.Quests.Behaviour;
+using Welvalin.Services;
+using Welvalin.Services.DevToDevStatistic;
+using Welvalin.Shared.Scripts;
+using Welvalin.Shared.Scripts.Managers;
+using Welvalin.SplashScreen;
+using Welvalin.Tutorial;
+using Welvalin.UI;
+using static Welvalin.Host.Wiring;
+
+namespace Welvalin.Host.Scenes
+{
+    // "Start": the build's first scene. It holds StartScene and the managers that live on through DontDestroyOnLoad.
+    public static class StartSceneBuilder
+    {
+        public const string Name = "Start";
+
+        public static void Register() => Scene(Name, Build);
+
+        private static void Build()
+        {
+            Persistent<MessagingSystem>();
+            Persistent<DevToDevController>();
+            Persistent<RequestsManager>(r => Set(r, "_disableServerRequests", GameHost.DisableServerRequests));
+            Persistent<SplashScreen.SplashScreen>(s =>
+            {
+                var animator = s.GetComponent<Animator>();
+                animator.runtimeAnimatorController = new RuntimeAnimatorController(SplashController);
+                Set(s, "_animator", animator);
+                Set(s, "_splashScreenSprites", new[]
+                {
+                    new SplashScreenSprite { PublisherType = Game.Config.PublisherType, LocalizedSprites = new LocalizedSplashScreenSprite[0], DefaultSprite = new Sprite() }
+                });
+            });
+            Persistent<MusicController>();
+            Persistent<QuestController>(q =>
+            {
+                Set(q, "_maxQuestCount", 3);
+                Set(q, "_refreshTimeInMinutes", 1440);
+            });
+            Persistent<DialogsController>(d => Set(d, "_dialogBehaviour", Template<DialogBehaviour>("DialogBehaviour")));
+            Persistent<TutorialController>();
+            Persistent<AchievmentsManager>();
+            Persistent<LeaderBoardManager>();
+            Persistent<NativeSharingManager>();
+            Persistent<LocalNotificationsManager>();
+            Persistent<CheatManager>();
+            Persistent<SpriteManager>();
+            Persistent<FacebookService>();
+            Make<TouchInputSwitcher>("TouchInputSwitcher");
+
+            var canvas = Canvas("Canvas").transform;
+            StartModal<NewVersionModal>(canvas, "button");
+            StartModal<NewPlayerSaveModal>(canvas, "buttonLoad", "buttonCancel");
+
+            Make<Welvalin.StartScene.StartScene>("StartScene");
+        }
+
+        // A modal of the start scene: its buttons sit in its hidden panel.
+        private static void StartModal<T>(Transform canvas, params string[] buttons) where T : MonoBehaviour
+        {
+            var modal = Node(typeof(T).Name, canvas);
+            var panel = Node("panel", modal.transform, null, false).transform;
+            var component = modal.AddComponent<T>();
+            Set(component, "_panel", panel);
+            foreach (var button in buttons)
+            {
+                Set(component, "_" + button, Button(button, panel));
+            }
+            Fill(component, panel);
+        }
+    }
+}

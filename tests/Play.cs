@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Welvalin.GameServer;
+using Welvalin.Host;
+using Welvalin.Map.Scripts.Controllers;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Welvalin.Tests
+{
+    // Shared set-up: folders, the server stand-in, a start of the host's "Start" scene in this process.
+    public static class Play
+    {
+        public const string NoServer = "http://127.0.0.1:1/api-gw";
+
+        public static string NewDir()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "welvalin-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        public static Server Server()
+        {
+            var server = new Server(NewDir());
+            server.Start(0);
+            return server;
+        }
+
+        public static void Start(string apiEndPoint, string save, string device = "device-1", bool disableServerRequests = false)
+        {
+            SystemInfo.deviceUniqueIdentifier = device;
+            GameHost.Start(null, save, apiEndPoint, disableServerRequests);
+        }
+
+        // House 1 won (through the game's cheat, as the debug panel does), then the app is paused: save and upload.
+        public static void WinHouse1AndPause()
+        {
+            GameHost.RunCommand("cheat FinishLevel 1");
+            GameHost.RunCommand("pause");
+        }
+
+        public static JSONObject Read(string save, string file) => new JSONObject(File.ReadAllText(Path.Combine(save, file)));
+
+        public static bool OnMap(int episode) =>
+            SceneManager.GetActiveScene().name == "EpisodeGui" && UnityEngine.Object.FindObjectOfType<EpisodeSceneController>()?.EpisodeId == episode;
+    }
+
+    // An endpoint that records what the game sends (path, signature header, cookie) and answers from Answer.
+    public sealed class Recorder : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        public readonly List<(string Path, string Signature, string Cookie)> Seen = new List<(string, string, string)>();
+        public Func<string, (string Body, string SetCookie)> Answer = path => ("{}", null);
+
+        public Recorder()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = "http://127.0.0.1:" + port + "/api-gw";
+            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            _listener.Start();
+            Task.Run(async () =>
+            {
+                while (_listener.IsListening)
+                {
+                    var context = await _listener.GetContextAsync();
+                    var path = context.Request.Url.AbsolutePath;
+                    lock (Seen)
+                    {
+                        Seen.Add((path, context.Request.Headers["X-Req-Struct-Signature"], context.Request.Headers["Cookie"]));
+                    }
+                    var (text, setCookie) = Answer(path);
+                    if (setCookie != null)
+                    {
+                        context.Response.Headers.Add("Set-Cookie", setCookie);
+                    }
+                    var body = System.Text.Encoding.UTF8.GetBytes(text);
+                    await context.Response.OutputStream.WriteAsync(body);
+                    context.Response.Close();
+                }
+            });
+        }
+
+        public string Url { get; }
+
+        public void Dispose() => _listener.Close();
+    }
+}
