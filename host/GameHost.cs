@@ -6,10 +6,10 @@ using System.Threading;
 using Lean.Touch;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
-using Welvalin.App.Cheats;
 using Welvalin.App.Server.Managers;
 using Welvalin.App.Server.Teldevel.Abstracts;
 using Welvalin.EventSystem;
@@ -28,10 +28,15 @@ namespace Welvalin.Host
         public static bool DisableServerRequests { get; private set; }
 
         // Starts the game in this process: the build's first scene "Start", then frames until start-up settles.
-        public static void Start(string dataDir = null, string saveDir = null, string apiEndPoint = null, bool disableServerRequests = false, float seconds = 10f)
+        public static void Start(string dataDir = null, string saveDir = null, string apiEndPoint = null, bool disableServerRequests = false, float seconds = 10f, bool debugInfo = false)
         {
             if (MessagingSystem.Instance != null)
             {
+                // The previous run ends as an app does: its objects go while the game is loaded (their OnDisable see it), then its statics.
+                foreach (var root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t != MessagingSystem.Instance.transform))
+                {
+                    Object.DestroyImmediate(root.gameObject);
+                }
                 Game.Reset();
             }
             Engine.Reset();
@@ -45,10 +50,15 @@ namespace Welvalin.Host
                 server.AddField("ApiKey", Game.Config.ApiKey);
                 Engine.RegisterAsset("Data/Settings/Server", new TextAsset(server.ToString()));
             }
+            if (debugInfo)
+            {
+                Engine.RegisterAsset("Data/Settings/Debug", new TextAsset("{\"IsDebugInfoEnabled\": true}"));
+            }
             Wiring.RegisterEngineTables();
+            QuestsWiring.RegisterClipEvents();
             StartSceneBuilder.Register();
             MapSceneBuilder.Register();
-            // "Empty" (the Arkanoid level) registers here when its builder exists.
+            LevelSceneBuilder.Register();
             Engine.LoadScene(StartSceneBuilder.Name);
             Run(seconds);
         }
@@ -86,17 +96,22 @@ namespace Welvalin.Host
                     Run(F(1));
                     return "";
                 case "tap" when parts.Length == 3:
-                    return After(LeanTouch.SimulateTap(F(1), F(2)), "tap");
+                    var icon = MapParts.IconAt(F(1), F(2));
+                    return After(icon != null ? icon.Press() : LeanTouch.SimulateTap(F(1), F(2)), "tap");
                 case "drag" when parts.Length == 5:
                     return After(LeanTouch.SimulateDrag(F(1), F(2), F(3), F(4)), "drag");
-                case "click" when parts.Length == 2:
-                    var button = ActiveButtons().FirstOrDefault(b => b.name == parts[1] || Path(b.transform).EndsWith("/" + parts[1]));
-                    return After(button != null && button.Press(), "click " + parts[1]);
-                case "cheat" when parts.Length >= 2:
-                    var cheat = typeof(CheatManager).GetMethod(parts[1]);
-                    cheat = cheat?.GetParameters().Length == parts.Length - 2 ? cheat : null;
-                    cheat?.Invoke(CheatManager.Instance, parts.Skip(2).Select(a => (object)int.Parse(a)).ToArray());
-                    return After(cheat != null, "cheat " + parts[1]);
+                case "click" when parts.Length >= 2:
+                    var name = string.Join(" ", parts.Skip(1));
+                    return After(Press(name) || Engine.PressGuiButton(name) || QuestsWiring.Tap(name), "click " + name);
+                case "key" when parts.Length == 2 && Enum.TryParse<KeyCode>(parts[1], true, out var key):
+                    Engine.PressKey(key);
+                    return After(true, "key");
+                case "hold" when parts.Length == 3:
+                    var target = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.gameObject.activeInHierarchy && (t.name == parts[1] || Path(t).EndsWith("/" + parts[1])));
+                    var held = target != null && ExecuteEvents.PointerDown(target.gameObject);
+                    Run(F(2));
+                    ExecuteEvents.PointerUp(target?.gameObject);
+                    return After(held, "hold " + parts[1]);
                 case "pause":
                     Engine.ApplicationPause(true);
                     return "";
@@ -109,7 +124,7 @@ namespace Welvalin.Host
                     Application.Quit();
                     return "";
                 default:
-                    return "commands: wait SECONDS | tap X Z | drag X1 Z1 X2 Z2 | click NAME | cheat METHOD [INT] | pause | resume | show | quit";
+                    return "commands: wait SECONDS | tap X Z | drag X1 Z1 X2 Z2 | click NAME[#N] | key NAME | hold NAME SECONDS | pause | resume | show | quit";
             }
         }
 
@@ -117,6 +132,20 @@ namespace Welvalin.Host
         {
             Run(0.5f);
             return done ? "" : what + ": nothing to take it";
+        }
+
+        // The active button of that name (or path end), "NAME#2" the second of them.
+        private static bool Press(string name)
+        {
+            var at = name.LastIndexOf('#');
+            if (!(at > 0 && int.TryParse(name.Substring(at + 1), out var nth)))
+            {
+                nth = 1;
+                at = name.Length;
+            }
+            name = name.Substring(0, at);
+            var button = ActiveButtons().Where(b => b.name == name || Path(b.transform).EndsWith("/" + name)).Skip(nth - 1).FirstOrDefault();
+            return button != null && button.Press();
         }
 
         private static Button[] ActiveButtons() => Object.FindObjectsOfType<Button>().Where(b => b.isActiveAndEnabled && b.interactable).ToArray();
@@ -155,14 +184,18 @@ namespace Welvalin.Host
             foreach (var level in Object.FindObjectsOfType<LevelController>().OrderBy(l => l.Id))
             {
                 var p = level.transform.position;
-                text.AppendLine($"house {level.Id}: {level.HouseModel?.Status}, level {level.HouseModel?.Level}, tap {p.x} {p.z}");
+                text.AppendLine($"house {level.Id}: {level.HouseModel?.Status}, level {level.HouseModel?.Level}{MapParts.House(level.HouseModel)}, tap {p.x} {p.z}");
             }
             foreach (var io in Object.FindObjectsOfType<InteractionObjectBaseController>())
             {
                 var p = io.transform.position;
                 var model = Game.MapManager?.GetInteractionObjectByAlias(io.Alias);
-                text.AppendLine($"object {io.Alias}: {model?.Status}, tap {p.x} {p.z}");
+                text.AppendLine($"object {io.Alias}: {model?.Status}{MapParts.Object(model)}, tap {p.x} {p.z}{MapParts.Icon(io)}");
             }
+            text.Append(LevelSceneBuilder.Describe());
+            text.Append(MapParts.Status());
+            text.Append(QuestsWiring.Status());
+            text.Append(AppWiring.Show());
             return text.ToString();
         }
 

@@ -3,7 +3,7 @@ using UnityEngine.StandIn;
 
 namespace Welvalin.Host
 {
-    // dotnet run --project host [-- --save DIR] [--device ID] [--server URL] [--no-server] [--data DIR]
+    // dotnet run --project host [-- --save DIR] [--device ID] [--server URL] [--no-server] [--data DIR] [--debug]
     // Then one command a line on standard input; the game's log goes to standard output.
     public static class Program
     {
@@ -16,7 +16,7 @@ namespace Welvalin.Host
             }
 
             UnityEngine.SystemInfo.deviceUniqueIdentifier = Arg("--device") ?? UnityEngine.SystemInfo.deviceUniqueIdentifier;
-            GameHost.Start(Arg("--data"), Arg("--save"), Arg("--server"), Array.IndexOf(args, "--no-server") >= 0);
+            GameHost.Start(Arg("--data"), Arg("--save"), Arg("--server"), Array.IndexOf(args, "--no-server") >= 0, 10f, Array.IndexOf(args, "--debug") >= 0);
             string line;
             while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
             {

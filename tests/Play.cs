@@ -40,10 +40,10 @@ namespace Welvalin.Tests
             GameHost.Start(null, save, apiEndPoint, disableServerRequests);
         }
 
-        // House 1 won (through the game's cheat, as the debug panel does), then the app is paused: save and upload.
+        // House 1 won through its level (LevelPlay), then the app is paused: save and upload.
         public static void WinHouse1AndPause()
         {
-            GameHost.RunCommand("cheat FinishLevel 1");
+            LevelPlay.WinHouse1();
             GameHost.RunCommand("pause");
         }
 

@@ -15,10 +15,10 @@ using Welvalin.Map.InteractionObjects.UI.Worlds;
 using Welvalin.Map.ScriptableObjects;
 using Welvalin.Map.Scripts.Controllers;
 using Welvalin.Map.Scripts.Views;
-using Welvalin.Quests.Behaviour;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Panels.Rewards;
 using Welvalin.UI;
+using Welvalin.UI.Settings;
 using static Welvalin.Host.Wiring;
 
 namespace Welvalin.Host.Scenes
@@ -33,6 +33,8 @@ namespace Welvalin.Host.Scenes
 
         public static void Register()
         {
+            MapParts.Register();
+            AppWiring.Register();
             Scene(GuiScene, BuildGui);
             for (var episode = 1; episode <= Episodes; episode++)
             {
@@ -50,14 +52,12 @@ namespace Welvalin.Host.Scenes
             Panels.Build(canvas);
             Make<ResourceController>("ResourceController", canvas.transform);
             Make<WorldsButton>("WorldsButton", canvas.transform);
-            Add<QuestPopUpPanel>(Node("QuestPopUpPanel", canvas.transform), q =>
-            {
-                q.gameObject.AddComponent<Animator>();
-                Set(q, "_questItemPrefab", Engine.Prefab(() => Add<QuestItem>(new GameObject("QuestItem", typeof(RectTransform), typeof(LayoutElement)))));
-                Set(q, "_questItemsContainer", Node("questItemsContainer", q.transform).AddComponent<VerticalLayoutGroup>().transform);
-            });
+            MapParts.Hud(canvas.transform);
+            QuestsWiring.QuestPanel(canvas.transform);
+            Make<SettingsButton>("SettingsButton", canvas.transform);
             Make<FlyingResourcesManager>("FlyingResourcesManager", canvas.transform);
-            Make<QuestArrow>("QuestArrow", canvas.transform);
+            AppWiring.Gui(canvas.transform);
+            Make<QuestArrow>("QuestArrow", canvas.transform, a => Set(a, "_arrow", Node("arrow", a.transform, null, false)));
             Make<RewardsController>("RewardsController");
             Make<EnergyRecoveryManager>("EnergyRecoveryManager");
             Make<LeanTouch>("LeanTouch");
@@ -96,6 +96,10 @@ namespace Welvalin.Host.Scenes
             {
                 InteractionObject(inEpisode[i], new Vector3(i * Spacing, 0f, ObjectsZ), canvas.transform);
             }
+            if (episode < Episodes)
+            {
+                MapParts.Portal(episode, houses.Last().Id, new Vector3(inEpisode.Length * Spacing, 0f, ObjectsZ));
+            }
         }
 
         private static void House(int id, Vector3 position)
@@ -119,6 +123,7 @@ namespace Welvalin.Host.Scenes
             go.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
             var controller = (InteractionObjectBaseController)go.AddComponent(Controllers[(int)data.BuildingType]);
             Set(controller, "_alias", data.Alias);
+            Set(controller, "_iconAnchor", Node("IconAnchor", go.transform, position + MapParts.IconOffset).transform);
             if (controller is MarketPlaceController)
             {
                 Set(controller, "_marketPlaceObjectModal", Panels.Panel(typeof(MarketPlaceObjectModal), canvas));
@@ -136,7 +141,7 @@ namespace Welvalin.Host.Scenes
                 .Select(a => new HouseAnimations { HouseAnimationType = a, Prefab = new GameObject(a + "Animation").transform }).ToArray();
             config.RepairInfoIcon = Make<RepairInfoIcon>("RepairInfoIcon");
             config.GeneratedResourcesIcon = Make<GeneratedResourcesIcon>("GeneratedResourcesIcon");
-            config.MarketPlaceExchangeTimeIcon = Make<MarketPlaceExchangeTimeIcon>("MarketPlaceExchangeTimeIcon");
+            config.MarketPlaceExchangeTimeIcon = MapParts.ExchangeTimeIcon();
             config.LastPlayedLevelCursor = Make<LastPlayedLevelCursor>("LastPlayedLevelCursor");
             return config;
         });

@@ -48,17 +48,22 @@ namespace Welvalin.Host.Scenes
             Persistent<MusicController>();
             Persistent<QuestController>(q =>
             {
-                Set(q, "_maxQuestCount", 3);
+                Set(q, "_maxQuestCount", 5);
                 Set(q, "_refreshTimeInMinutes", 1440);
             });
-            Persistent<DialogsController>(d => Set(d, "_dialogBehaviour", Template<DialogBehaviour>("DialogBehaviour")));
-            Persistent<TutorialController>();
+            Persistent<DialogsController>(d => Set(d, "_dialogBehaviour", QuestsWiring.Dialog()));
+            Persistent<TutorialController>(QuestsWiring.Tutorial);
             Persistent<AchievmentsManager>();
             Persistent<LeaderBoardManager>();
             Persistent<NativeSharingManager>();
-            Persistent<LocalNotificationsManager>();
+            Persistent<LocalNotificationsManager>(AppWiring.Notifications);
             Persistent<CheatManager>();
-            Persistent<SpriteManager>();
+            Persistent<SpriteManager>(m =>
+            {
+                MapParts.Sprites(m);
+                AppWiring.Sprites(m);
+                QuestsWiring.Sprites(m);
+            });
             Persistent<FacebookService>();
             Make<TouchInputSwitcher>("TouchInputSwitcher");
 
@@ -66,6 +71,7 @@ namespace Welvalin.Host.Scenes
             StartModal<NewVersionModal>(canvas, "button");
             StartModal<NewPlayerSaveModal>(canvas, "buttonLoad", "buttonCancel");
 
+            AppWiring.Start();
             Make<Welvalin.StartScene.StartScene>("StartScene");
         }
 

@@ -487,6 +487,7 @@ namespace Welvalin.Arkanoid
 
             _uiCameraContainer.SetActive(true);
             MonoSingleton<QuestController>.Instance.QuestManager.InitLevel(this);
+            MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new EnterToLevelMessage(HouseModel.Settings.Id));
 
             InitResourceDrops();
             AdvertisingManager.OnLevelEnter();

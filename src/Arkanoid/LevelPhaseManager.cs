@@ -43,6 +43,10 @@ namespace Welvalin.Arkanoid
                 case LevelPhase.Win:
                     ManageWinPhase();
                     break;
+
+                case LevelPhase.Loose:
+                    ManageLoosePhase();
+                    break;
             }
         }
 
@@ -76,6 +80,24 @@ namespace Welvalin.Arkanoid
                     )
                 );
             }
+        }
+
+        private void ManageLoosePhase()
+        {
+            var panelsManager = MonoSingleton<global::Shared.Scripts.Panels.PanelsManager>.Instance;
+            var buyTurnPanel = (BuyBallPanel.BuyTurnPanel)panelsManager.GetPanel(Welvalin.Shared.Scripts.Enums.ModalPanelType.BuyTurnPanel);
+            buyTurnPanel.Init(_ =>
+            {
+                _level.IncreaseBallCount();
+                _level.LevelPhase = LevelPhase.SelectBall;
+            }, () =>
+            {
+                _level.GameLost();
+                var endLevelPanel = (EndLevelPanel.EndLevelPanel)panelsManager.GetPanel(Welvalin.Shared.Scripts.Enums.ModalPanelType.EndLevel);
+                endLevelPanel.Init(isWin: false);
+                panelsManager.ShowPanel(endLevelPanel, null);
+            });
+            panelsManager.ShowPanel(buyTurnPanel, null);
         }
 
         void StartKingUserWin()

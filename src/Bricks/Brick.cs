@@ -238,6 +238,7 @@ namespace Welvalin.Bricks
         protected virtual void OnEnable()
         {
             Level.OnLevelPhaseChanged += LevelPhaseChanged;
+            Level.FlyingCameraController.OnCameraReady += Appearance;
             Reset();
             View.HideMarker();
 
@@ -252,6 +253,7 @@ namespace Welvalin.Bricks
         protected virtual void OnDisable()
         {
             Level.OnLevelPhaseChanged -= LevelPhaseChanged;
+            Level.FlyingCameraController.OnCameraReady -= Appearance;
         }
 
         private void LevelPhaseChanged(LevelPhase phase)

@@ -595,7 +595,7 @@ namespace Welvalin.Paddle
         {
             if (Rope.IsHitted)
             {
-                if (_delay > 0 && !_level.Paused)
+                if (_delay > 0 && !Level.Paused)
                 {
                     _delay -= Time.deltaTime;
                     if (_delay <= 0)

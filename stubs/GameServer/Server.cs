@@ -30,6 +30,10 @@ namespace Welvalin.GameServer
         private const string BasePath = "api-gw";
         private const string AndroidPackageName = "com.garrono.welvalin";
         private const string SaveName = "u_save";
+        // The store stand-in's Google Play signing key (UnityEngine.Purchasing.Security.GooglePlayTangle), which Google would hold.
+        private const string GooglePlayKey = "stand-in store: google play signing key";
+        private const int ValidPayment = 20;
+        private const int FraudPayment = 10;
 
         private readonly object _lock = new object();
         private readonly string _dataDir;
@@ -37,6 +41,7 @@ namespace Welvalin.GameServer
         private readonly Dictionary<string, string> _accounts;
         private readonly Dictionary<string, JsonObject> _packages = new Dictionary<string, JsonObject>();
         private readonly Dictionary<string, JsonObject> _saves = new Dictionary<string, JsonObject>();
+        private readonly HashSet<string> _payments;
         private HttpListener _listener;
 
         public Server(string dataDir, string packagesDir = null, string apiKey = null)
@@ -49,6 +54,7 @@ namespace Welvalin.GameServer
             StoreLink = (string)settings["StoreLink"];
             _users = ReadJson(Path.Combine(_dataDir, "users.json"))?.Deserialize<List<ServerUser>>() ?? new List<ServerUser>();
             _accounts = ReadJson(Path.Combine(_dataDir, "accounts.json"))?.Deserialize<Dictionary<string, string>>() ?? new Dictionary<string, string>();
+            _payments = ReadJson(Path.Combine(_dataDir, "payments.json"))?.Deserialize<HashSet<string>>() ?? new HashSet<string>();
             LoadFolder("packages", _packages);
             LoadFolder("saves", _saves);
             if (packagesDir == null)
@@ -290,11 +296,34 @@ namespace Welvalin.GameServer
                     var save = Put(_saves, "saves", user.SupportId, data.DeepClone());
                     return Answer(new JsonObject { ["name_admin"] = SaveName, ["drev"] = (string)save["drev"] }, "pack");
                 case (true, "upload", "u_payment"):
-                    return Answer(new JsonObject { ["status_fraud"] = 10 });
+                    return Answer(new JsonObject { ["status_fraud"] = Payment(Parse(body)?["data"]) });
                 default:
                     return Code(404);
             }
         }
+
+        // Valid: a Google Play purchase of this app, of the product named, signed with the store's key, its transaction not paid for before.
+        private int Payment(JsonNode data)
+        {
+            var receipt = Inner(data?["ext_receipt"]);
+            var text = receipt?["receipt"] is JsonValue value && value.TryGetValue<string>(out var json) ? json : receipt?["receipt"]?.ToJsonString();
+            var purchase = text == null ? null : Parse(text);
+            var transaction = (string)data?["ext_transact"];
+            using var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(GooglePlayKey));
+            var valid = purchase != null && transaction != null && (string)purchase["orderId"] == transaction
+                        && (string)purchase["packageName"] == AndroidPackageName && (string)purchase["productId"] == (string)data["name_bundle"]
+                        && (int?)purchase["purchaseState"] == 0
+                        && Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(text))) == (string)data["extra_info"]
+                        && _payments.Add(transaction);
+            if (valid)
+            {
+                WriteJson("payments.json", JsonSerializer.SerializeToNode(_payments));
+            }
+            return valid ? ValidPayment : FraudPayment;
+        }
+
+        // A JSON value the game may send double-encoded (a string holding JSON).
+        private static JsonNode Inner(JsonNode node) => node is JsonValue value && value.TryGetValue<string>(out var text) ? Parse(text) : node;
 
         private JsonObject MainParam()
         {

@@ -1,4 +1,4 @@
-// Stands in for the PaperPlaneTools rate box: showing the rate dialog is logged and counted; Rate() stands for the player pressing its rate button.
+// Stands in for the PaperPlaneTools rate box: showing the rate dialog is logged and counted; Rate() stands for the player pressing its rate button; its statistics are kept in PlayerPrefs.
 using System;
 using UnityEngine;
 
@@ -20,7 +20,11 @@ namespace PaperPlaneTools
 
     public class RateBoxStatistics
     {
-        public bool DialogIsRated;
+        public bool DialogIsRated
+        {
+            get => PlayerPrefs.GetInt("RateBox.DialogIsRated") == 1;
+            set => PlayerPrefs.SetInt("RateBox.DialogIsRated", value ? 1 : 0);
+        }
     }
 
     public class RateBox

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.EventSystems: pointer handlers, PointerEventData, EventTrigger, and ExecuteEvents.Tap, through which the host delivers a tap on a UI object.
+// Stands in for UnityEngine.EventSystems: pointer handlers, PointerEventData, EventTrigger, and ExecuteEvents.Tap / PointerDown / PointerUp, through which the host delivers a tap or a press on a UI object.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -90,6 +90,12 @@ namespace UnityEngine.EventSystems
             handled |= Execute<IPointerUpHandler>(target, h => h.OnPointerUp(data));
             return Execute<IPointerClickHandler>(target, h => h.OnPointerClick(data)) || handled;
         }
+
+        public static bool PointerDown(GameObject target) => target != null && target.activeInHierarchy && Execute<IPointerDownHandler>(target, h => h.OnPointerDown(Data(target)));
+
+        public static bool PointerUp(GameObject target) => target != null && Execute<IPointerUpHandler>(target, h => h.OnPointerUp(Data(target)));
+
+        private static PointerEventData Data(GameObject target) => new PointerEventData { pointerCurrentRaycast = new RaycastResult { gameObject = target } };
 
         private static bool Execute<T>(GameObject target, Action<T> call)
         {

@@ -87,7 +87,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool _started;
-        internal Action _update, _lateUpdate, _fixedUpdate;
+        internal Action _update, _lateUpdate, _fixedUpdate, _onGUI;
 
         public static void print(object message) => Debug.Log(message);
 

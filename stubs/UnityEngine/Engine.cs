@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the host-facing side (configuration, scene builders, prefabs, clip events, layers, the frame loop).
+// Stand-in for the Unity engine: the host-facing side (configuration, scene builders, prefabs, clip events, layers, the frame loop, keys, IMGUI buttons).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,6 +108,14 @@ namespace UnityEngine.StandIn
         public static void ApplicationFocus(bool focused) => Runtime.Broadcast("OnApplicationFocus", focused);
 
         public static void PressKey(KeyCode key) => Input.Queued.Add(key);
+
+        public static IReadOnlyList<string> GuiTexts => ImmediateGui.Last;
+
+        public static bool PressGuiButton(string text)
+        {
+            ImmediateGui.Pressed = ImmediateGui.Last.Contains("[" + text + "]") ? text : null;
+            return ImmediateGui.Pressed != null;
+        }
 
         public static void Reset() => Runtime.Reset();
     }

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: IMGUI types (plain, nothing is drawn) and AndroidJavaObject/Class (plain, logged).
+// Stand-in for the Unity engine: IMGUI (OnGUI each frame; nothing is drawn, the labels and buttons of the last pass are kept and the host presses a button by its text) and AndroidJavaObject/Class (plain, logged).
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -45,10 +46,43 @@ namespace UnityEngine
     {
         public static GUISkin skin { get; } = new GUISkin();
 
-        public static bool Button(Rect position, string text, GUIStyle style) => false;
+        public static bool Button(Rect position, string text, GUIStyle style) => ImmediateGui.Button(text);
 
         public static void Box(Rect position, string text)
         {
+        }
+    }
+
+    internal static class ImmediateGui
+    {
+        internal static List<string> Drawn = new List<string>();
+        internal static List<string> Last = new List<string>();
+        internal static string Pressed;
+
+        internal static bool Button(string text)
+        {
+            Drawn.Add("[" + text + "]");
+            if (Pressed != text)
+            {
+                return false;
+            }
+            Pressed = null;
+            return true;
+        }
+
+        internal static void Pass(Action onGui)
+        {
+            Drawn = new List<string>();
+            onGui();
+            Last = Drawn;
+            Pressed = null;
+        }
+
+        internal static void Reset()
+        {
+            Drawn = new List<string>();
+            Last = new List<string>();
+            Pressed = null;
         }
     }
 
@@ -58,11 +92,9 @@ namespace UnityEngine
 
         public static GUILayoutOption Height(float height) => new GUILayoutOption();
 
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => false;
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => ImmediateGui.Button(text);
 
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
-        {
-        }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) => ImmediateGui.Drawn.Add(text);
 
         public static void BeginHorizontal(params GUILayoutOption[] options)
         {

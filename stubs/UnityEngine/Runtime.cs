@@ -171,6 +171,7 @@ namespace UnityEngine.StandIn
             Coroutines.Clear();
             PhysicsWorld.Clear();
             Animator.ResetAll();
+            ImmediateGui.Reset();
             Layers.Clear();
             var names = DefaultLayers.Split(',');
             for (var i = 0; i < names.Length; i++)
@@ -358,6 +359,7 @@ namespace UnityEngine.StandIn
                 mb._update = Messages.Delegate(mb, "Update");
                 mb._lateUpdate = Messages.Delegate(mb, "LateUpdate");
                 mb._fixedUpdate = Messages.Delegate(mb, "FixedUpdate");
+                mb._onGUI = Messages.Delegate(mb, "OnGUI");
                 Behaviours.Add(mb);
             }
         }
@@ -956,6 +958,7 @@ namespace UnityEngine.StandIn
             Coroutines.Run(Coroutines.FramePhase);
             Animator.Tick();
             RunUpdates(mb => mb._lateUpdate);
+            ImmediateGui.Pass(() => RunUpdates(mb => mb._onGUI));
             ProcessDestroys();
             Coroutines.Run(Coroutines.EndOfFramePhase);
             ProcessDestroys();

@@ -92,7 +92,7 @@ namespace Welvalin.App.Advertising {
 
         public bool IsVideoAdvLimitExceeded() {
             if (GetCooldownTimeLeft() > 0) {
-                return false;
+                return true;
             }
 
             UpdateWatchStatisticList();

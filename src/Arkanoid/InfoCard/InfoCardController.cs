@@ -52,6 +52,7 @@ namespace Welvalin.Arkanoid.InfoCard
             _brickInfoController.Init(_level.GetBricks());
             _brickInfoController.Show();
             _levelObjectInfoController.Show();
+            _ballInfoController.Show();
         }
 
         private void OnDisable()

@@ -1,4 +1,5 @@
 using System;
+using Welvalin.Level.Scenes.Scripts.Enums;
 using Welvalin.Shared.Scripts.Enums;
 using Shared.Scripts.Panels;
 using UnityEngine;
@@ -11,6 +12,7 @@ namespace Welvalin.Arkanoid.UI
         [SerializeField] private RectTransform _comboTextContainer;
 
         private Level _level;
+        private IGamePhasePanelItem[] _gamePhasePanelItems;
 
         private Level Level => _level ?? (_level = FindObjectOfType<Level>());
 
@@ -24,6 +26,37 @@ namespace Welvalin.Arkanoid.UI
         public GameObject InstantiateComboTextAction(GameObject prefab)
         {
             return Instantiate(prefab, _comboTextContainer);
+        }
+
+        private void Awake()
+        {
+            _gamePhasePanelItems = GetComponentsInChildren<IGamePhasePanelItem>(true);
+        }
+
+        private void OnEnable()
+        {
+            Level.OnLevelPhaseChanged += LevelPhaseChanged;
+        }
+
+        private void OnDisable()
+        {
+            Level.OnLevelPhaseChanged -= LevelPhaseChanged;
+        }
+
+        private void LevelPhaseChanged(LevelPhase levelPhase)
+        {
+            var isGamePhase = levelPhase == LevelPhase.SelectBall || levelPhase == LevelPhase.Game || levelPhase == LevelPhase.BallDied;
+            foreach (var item in _gamePhasePanelItems)
+            {
+                if (isGamePhase)
+                {
+                    item.Open();
+                }
+                else
+                {
+                    item.Close();
+                }
+            }
         }
     }
 }

@@ -86,6 +86,7 @@ namespace Welvalin.Bricks.King
         public KingMoveBehaviour KingMoveBehaviour => _moveBehaviour;
         public KingJumpBehaviour KingJumpBehaviour => _kingJumpBehaviour;
         public FogSkill FogSkill { get => _fogSkill; set => _fogSkill = value; }
+        public BricksRecoverySkill BricksRecoverySkill => _bricksRecoverySkill;
 
         public void Laught()
         {

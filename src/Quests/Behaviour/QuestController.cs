@@ -97,6 +97,7 @@ namespace Welvalin.Quests.Behaviour
       QuestManager.SetActiveQuests(activeQuests);
       QuestManager.UpdateActiveQuests(MaxQuestCount);
       _isInited = true;
+      AddListeners();
     }
 
     public void UpdateQuestsAndChangeLastUpdate(int smallQuestsAddCount = 0)
@@ -120,7 +121,7 @@ namespace Welvalin.Quests.Behaviour
       MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new QuestTakeMessage(quest.SortId, quest.Type));
     }
 
-    private void Start()
+    private void AddListeners()
     {
       MonoSingleton<MessagingSystem>.Instance
         .AddListener(MessageType.TriggerActiveted, HandleTriggerActivetedMessage);

@@ -201,6 +201,7 @@ namespace Welvalin.Quests.Behaviour
             continue;
         }
 
+        for (var extra = 1; extra < rewardModifier; extra++) this.Quest.Rewards[i].TakeReward();
         value *= rewardModifier;
         
         var rectTransform = i == 0

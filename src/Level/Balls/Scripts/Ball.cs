@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using Welvalin.Balls.Enums;
+using Welvalin.BuffsDebuffs.Spells;
 using Welvalin.Enums;
 using Welvalin.Level.Scenes.Scripts.Base;
 using Welvalin.Shared.Library;
+using Welvalin.Shared.Scripts.Enums;
 using UnityEngine;
 
 namespace Welvalin.Level.Balls.Scripts
@@ -37,6 +39,7 @@ namespace Welvalin.Level.Balls.Scripts
         private bool _used;
         private bool _sleeping;
         private Arkanoid.Level _level;
+        private SlowTimeBuff _slowTimeBuff;
 
         public BallCategory Category => _category;
 
@@ -129,6 +132,8 @@ namespace Welvalin.Level.Balls.Scripts
 
         private Arkanoid.Level Level => _level ?? (_level = FindObjectOfType<Arkanoid.Level>());
 
+        private SlowTimeBuff SlowTimeBuff => _slowTimeBuff ??= (SlowTimeBuff) Level.GetSpellController(SpellCategory.SlowTime).Spell;
+
         public void Spawn(Vector3 position, Vector3 direction)
         {
             Position = position;
@@ -210,6 +215,10 @@ namespace Welvalin.Level.Balls.Scripts
 
             _rigidbody.isKinematic = false;
             _rigidbody.velocity = _direction * (_speed * _speedBuffMultiplier);
+            if (SlowTimeBuff.IsSpellEnabled && Level.PaddleZone.IsInsideZone(Position))
+            {
+                _rigidbody.velocity /= SlowTimeBuff.BallSpeedDivider;
+            }
         }
     }
 }

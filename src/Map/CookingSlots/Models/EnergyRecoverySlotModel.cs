@@ -20,7 +20,7 @@ namespace Welvalin.Map.CookingSlots.Models
 
         public int StartedAt
         {
-            get { return CookingSlotSave.StartedAt; }
+            get { return Player.EnergySave.StartedAt; }
         }
 
         public bool IsCooking()

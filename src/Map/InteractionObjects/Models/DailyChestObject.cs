@@ -24,8 +24,9 @@ namespace Welvalin.Map.InteractionObjects.Models
 
         public override void CollectReward()
         {
-            CurrentRewardId = GenerateRewardStep();
+            var rewardStep = GenerateRewardStep();
             base.CollectReward();
+            CurrentRewardId = rewardStep;
         }
 
         public override PriceItem[] GetRewardItems()

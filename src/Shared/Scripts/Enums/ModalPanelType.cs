@@ -3,6 +3,8 @@ namespace Welvalin.Shared.Scripts.Enums
     public enum ModalPanelType
     {
         BuyFireBuffModal,
+        BuySpellPanel,
+        BuyTurnPanel,
         ChestPopup,
         CompletedAcievementPanel,
         EndLevel,

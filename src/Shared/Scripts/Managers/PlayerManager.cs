@@ -383,6 +383,7 @@ namespace Welvalin.Shared.Scripts.Managers
                 _ballCounts[category] += count;
             
             OnBonusCountIncreased.Invoke(category, type, GetBallCount(category));
+            MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new EventSystem.Messages.BallProducedMessage(category));
         }
 
         public void IncreaseEnergyCount(EnergyIncreaseType type, int count = 1)
@@ -575,7 +576,7 @@ namespace Welvalin.Shared.Scripts.Managers
                     }
                     _repairConsumables[upgradeBuildingQuest.InteractionObjectConsumable] = 0;
                 }
-                else if (quest.QuestState == Quests.Enums.QuestState.Closed
+                else if (quest.QuestState == Quests.Enums.QuestState.Pending || quest.QuestState == Quests.Enums.QuestState.Closed
                          || quest.QuestState == Quests.Enums.QuestState.Sleeping)
                 {
                     continue;

@@ -8,7 +8,7 @@ namespace Welvalin.Shared.Scripts.Settings
     public class GameConfig
     {
         public readonly bool IsDevelopMode = false; // Must be "false" for public release!
-        public readonly bool IsDebugInfoEnabled = false; // Must be "false" for public release!
+        public bool IsDebugInfoEnabled => new JSONObject(((TextAsset)Resources.Load("Data/Settings/Debug", typeof(TextAsset))).text)["IsDebugInfoEnabled"].b; // Must be "false" for public release!
         public readonly string IosBundleId = "com.garrono.welvalin";
         public readonly string ItunesAppId = "YOUR_ITUNES_APP_ID";
         public readonly string AndroidPackageName = "com.garrono.welvalin";

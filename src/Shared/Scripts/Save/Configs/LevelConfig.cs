@@ -118,6 +118,7 @@ namespace Welvalin.Shared.Scripts.Save.Configs
                     kingBrick.RightPosition = brickData.RightPosition;
                     kingBrick.KingJumpBehaviour.Paths = brickData.Paths;
                     kingBrick.FogSkill.Areas = brickData.Areas;
+                    kingBrick.BricksRecoverySkill.Areas = brickData.Areas;
                 }
 
                 if (hideChildren && brickData.Tag != "KingBrick")

@@ -1,0 +1,576 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using GooglePlayGames;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using Welvalin.App.Achievments;
+using Welvalin.Balls.Enums;
+using Welvalin.Dialogs;
+using Welvalin.Enums;
+using Welvalin.EventSystem;
+using Welvalin.EventSystem.Messages;
+using Welvalin.EventSystem.Messages.InteractiveObjects;
+using Welvalin.EventSystem.Messages.LevelMessages;
+using Welvalin.Host;
+using Welvalin.Level.Balls.Scripts;
+using Welvalin.Map.InteractionObjects.Enums;
+using Welvalin.Quests;
+using Welvalin.Quests.Behaviour;
+using Welvalin.Quests.Enums;
+using Welvalin.Quests.MiddleTimeQuests;
+using Welvalin.Quests.Rewards;
+using Welvalin.Quests.SmallTimeQuests;
+using Welvalin.Shared.Scripts;
+using Welvalin.Shared.Scripts.Enums;
+using Welvalin.Triggers;
+using Welvalin.Tutorial;
+using Welvalin.UI;
+using Welvalin.UI.Facebook;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Welvalin.Tests
+{
+    // Issue 7: quests, rewards, triggers, dialogs, tutorial and achievements, from the host's start. Where a test needs no
+    // play, a house's win and the map's opening come as the level and the map send them (LevelCompleteMessage, OpenEpisodeMessage).
+    public class QuestsTests
+    {
+        private static List<Quest> Active => QuestController.Instance.GetActiveQuests();
+
+        private static void StartOffline(string save) => Play.Start(Play.NoServer, save, disableServerRequests: true);
+
+        private static void Restart(string save)
+        {
+            GameHost.RunCommand("pause");
+            StartOffline(save);
+        }
+
+        private static void Send(IMessage message)
+        {
+            MessagingSystem.Instance.EnqueueMessage(message);
+            GameHost.Run(1f);
+        }
+
+        private static void Win(params int[] houses)
+        {
+            foreach (var house in houses)
+            {
+                Send(new LevelCompleteMessage(house, 250));
+            }
+        }
+
+        private static void OpenMap() => Send(new OpenEpisodeMessage(1));
+
+        private static string Dialog() => GameHost.Show().Split('\n').FirstOrDefault(l => l.StartsWith("dialog "));
+
+        private static void ClickThroughDialogs()
+        {
+            for (var i = 0; i < 20 && Object.FindObjectOfType<DialogBehaviour>() != null; i++)
+            {
+                GameHost.RunCommand("click Dialog");
+            }
+        }
+
+        private static string[] PanelQuests() => Object.FindObjectOfType<QuestPopUpPanel>().QuestItems.Select(i => i.Quest.Name).ToArray();
+
+        private static Quest Quest(string name) => Active.FirstOrDefault(q => q.Name == name);
+
+        private static string Click(string name) => GameHost.RunCommand("click " + name);
+
+        private static string Item(string quest) => (Object.FindObjectOfType<QuestPopUpPanel>().QuestItems.FindIndex(i => i.Quest.Name == quest) + 1).ToString();
+
+        // A day passes: the save's last quest refresh lies two days back.
+        private static void DayPasses(string save)
+        {
+            GameHost.RunCommand("pause");
+            var file = Path.Combine(save, "Player.json");
+            var date = DateTime.Now.AddDays(-2).ToBinary().ToString();
+            File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"LastRefreshDate\"\\s*:\\s*-?\\d+", "\"LastRefreshDate\" : " + date));
+        }
+
+        private static bool Done(TutorialType type) => TutorialController.Instance.FindTutorialByType(type).IsComplete;
+
+        private static List<T> Listen<T>(MessageType type, Func<IMessage, T> what)
+        {
+            var seen = new List<T>();
+            MessagingSystem.Instance.AddListener(type, m =>
+            {
+                seen.Add(what(m));
+                return false;
+            });
+            return seen;
+        }
+
+        private static List<string> Achievements() => Listen(MessageType.AchievmentComplete, m => ((AchievmentCompleteMessage)m).Achievment.Id);
+
+        // A fresh game service account, then a start and the settings' achievements button, which signs in.
+        private static void StartSignedIn()
+        {
+            Social.Active = new Local();
+            PlayGamesPlatform.Instance.Achievements.Clear();
+            PlayGamesPlatform.Instance.Scores.Clear();
+            StartOffline(Play.NewDir());
+            ClickThroughDialogs();
+            Click("SettingsButton/button");
+            Click("achievments");
+            Click("SettingsModal/closeButton");
+        }
+
+        #region Jobs
+
+        [Fact]
+        public void QuestsStartOnTheirTriggersListInThePanelAndComeBackFromTheSave()
+        {
+            var save = Play.NewDir();
+            StartOffline(save);
+            ClickThroughDialogs();
+            Assert.Equal(new[] { "UnlockEpisode2" }, PanelQuests());
+            Assert.Equal(QuestState.Started, Quest("UnlockEpisode2").QuestState);
+            Assert.Equal(InteractionObjectConsumable.None, Game.MapManager.GetHouseById(3).Consumable);
+
+            Win(1, 2);
+
+            Assert.Equal(new[] { "UnlockEpisode2", "WatchVideos", "UpgradeElixirFarm" }, PanelQuests());
+            Assert.Equal(InteractionObjectStatus.Damaged, Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1).Status);
+            Assert.Equal((InteractionObjectConsumable)1, Game.MapManager.GetHouseById(3).Consumable);
+            Assert.Contains("quest 3 UpgradeElixirFarm (MiddleTime): Started, 1/2", GameHost.Show());
+
+            Restart(save);
+
+            var farm = (UpgradeBuildingQuest)Quest("UpgradeElixirFarm");
+            Assert.Equal(QuestState.Started, farm.QuestState);
+            Assert.Equal(new[] { true, false }, farm.LevelsList.Select(l => l.IsComplete));
+            Assert.Contains("UnlockEpisode2", PanelQuests());
+            GameHost.RunCommand("pause");
+            Assert.Equal(Active.Select(q => BitConverter.ToString(q.Id.ToByteArray())).OrderBy(id => id),
+                Play.Read(save, "Player.json")["ActiveQuests"].list.Select(id => id.str).OrderBy(id => id));
+            Assert.Null(Active.OfType<SmallTimeQuest>().FirstOrDefault());
+
+            DayPasses(save);
+            StartOffline(save);
+
+            var daily = Assert.Single(Active.OfType<SmallTimeQuest>());
+            Assert.Equal("Daily", daily.Name);
+            Assert.Equal(QuestState.Started, daily.QuestState);
+            Assert.Equal(1, daily.GetCurrentLevelId());
+            Assert.Contains("Daily", PanelQuests());
+        }
+
+        [Fact]
+        public void AFinishedQuestsRewardGoesIntoTheStockAndTheVideoDoublesIt()
+        {
+            var save = Play.NewDir();
+            StartOffline(save);
+            ClickThroughDialogs();
+            Win(1, 2);
+            DayPasses(save);
+            StartOffline(save);
+            ClickThroughDialogs();
+            Click("FacebookConnectModal/closeButton");
+            Win(1);
+            Assert.Equal(QuestState.Finished, Quest("Daily").QuestState);
+            var coins = Game.Player.Coin;
+            Assert.Equal("", Click(Item("Daily") + "/take"));
+            Assert.Equal(coins + 50, Game.Player.Coin);
+            Assert.Null(Quest("Daily"));
+            Assert.DoesNotContain("Daily", PanelQuests());
+
+            Click(Item("WatchVideos") + "/go");
+            Click(Item("WatchVideos") + "/go");
+            GameHost.Run(2f);
+            Assert.Equal(QuestState.Finished, Quest("WatchVideos").QuestState);
+            OpenMap();
+            var crystals = Game.Player.Crystal;
+            Assert.Equal("", Click(Item("WatchVideos") + "/ad/watchAndGetRewardButton"));
+            GameHost.Run(2f);
+            Assert.Equal(crystals + 4, Game.Player.Crystal);
+            Assert.Null(Quest("WatchVideos"));
+        }
+
+        [Fact]
+        public void GoToQuestMovesTheMapToItsTarget()
+        {
+            StartOffline(Play.NewDir());
+            ClickThroughDialogs();
+
+            Click("questsButton");
+            Click(Item("UnlockEpisode2") + "/go");
+            GameHost.Run(1f);
+
+            var house5 = Object.FindObjectsOfType<Map.Scripts.Controllers.LevelController>().Single(l => l.Id == 5).transform.position;
+            Assert.Equal(house5.x, Object.FindObjectOfType<ScrollableCamera>().transform.position.x, 3);
+            Assert.Equal(house5.x, QuestArrow.Instance.transform.position.x, 3);
+            Assert.Contains("quest arrow at " + house5.x + " " + house5.z, GameHost.Show());
+        }
+
+        [Fact]
+        public void DialogIsShownAdvancedByClicksRememberedAndTheMapToldWhenNoneIsLeft()
+        {
+            var save = Play.NewDir();
+            StartOffline(save);
+            Assert.Equal("dialog 1: king: Dialogs/d1_s4_k_1_0_3", Dialog());
+            Click("Dialog");
+            Assert.Equal("dialog 1: ball: Dialogs/d1_s1_b_1_0_3", Dialog());
+            Click("Dialog");
+            Assert.Null(Dialog());
+            Assert.True(DialogsController.Instance.FindDialogById(1).IsComplete);
+
+            var nothingLeft = Listen(MessageType.DialogNothingToShow, m => m);
+            OpenMap();
+            Assert.Single(nothingLeft);
+            Assert.Null(Dialog());
+
+            Win(1);
+            Restart(save);
+            Assert.True(Play.Read(save, "Player.json")["Dialogs"].list.First(d => d["Id"].i == 1)["DialogComplete"].b);
+            Assert.StartsWith("dialog 3:", Dialog());
+        }
+
+        [Fact]
+        public void LaunchBallStepRunsInHouse1AndItsEndAllowsSaving()
+        {
+            var save = Play.NewDir();
+            StartOffline(save);
+            ClickThroughDialogs();
+            GameHost.RunCommand("pause");
+            Assert.False(File.Exists(Path.Combine(save, "Player.json")));
+            var completed = Listen(MessageType.TutorialComplete, m => ((EventSystem.Messages.Tutorial.TutorialCompleteMessage)m).TutorialType);
+
+            LevelPlay.Enter(1);
+            Assert.True(DialogsController.Instance.FindDialogById(2).IsComplete);
+            Assert.Equal(new[] { TutorialType.LaunchBallAndUsePaddleTutorial }, completed);
+            Assert.False(TutorialController.Instance.IsSaveAllowed());
+            LevelPlay.Launch();
+            LevelPlay.DrawPaddle();
+            Assert.True(LevelPlay.Until(() => LevelPlay.Open<EndLevelPanel.EndLevelPanel>() != null));
+
+            Assert.True(TutorialController.Instance.IsSaveAllowed());
+            GameHost.RunCommand("pause");
+            Assert.True(Play.Read(save, "Player.json")["Tutorial"].list.First(t => t["Id"].i == 1)["DialogComplete"].b);
+        }
+
+        [Fact]
+        public void BombingSpellStepShowsTheSpellWithItsDialogsInHouse3()
+        {
+            StartOffline(Play.NewDir());
+            ClickThroughDialogs();
+            Win(1, 2);
+            var level = LevelPlay.Load(3);
+            Assert.DoesNotContain("BombingSpell/button", GameHost.Show());
+
+            foreach (var brick in level.GetBricks().Skip(3).ToArray())
+            {
+                brick.CauseDamage(brick.Health);
+            }
+            Assert.True(LevelPlay.Until(() => Dialog() != null, 5f, false));
+            Assert.StartsWith("dialog 8: ball:", Dialog());
+            ClickThroughDialogs();
+            GameHost.Run(1f);
+            Assert.NotNull(Object.FindObjectOfType<Tutorial.Interactable.FingerTapOnBombingSpellButton>());
+            Assert.Equal("", Click("BombingSpell/button"));
+            Assert.Null(Object.FindObjectOfType<Tutorial.Interactable.FingerTapOnBombingSpellButton>());
+
+            Assert.True(LevelPlay.Until(() => Dialog() != null, 10f, false));
+            Assert.Empty(level.GetBricks());
+            Assert.StartsWith("dialog 9: ball:", Dialog());
+            ClickThroughDialogs();
+            Assert.True(Done(TutorialType.BombingSpellTutorial));
+        }
+
+        [Fact]
+        public void MapTutorialStepsStartOnTheirTriggersInTheirOrderAndFinish()
+        {
+            var save = Play.NewDir();
+            StartOffline(save);
+            ClickThroughDialogs();
+            OpenMap();
+            Win(1);
+            Assert.Null(Dialog());
+            OpenMap();
+            Assert.StartsWith("dialog 3:", Dialog());
+            Click("Dialog");
+            Click("Dialog");
+            Assert.StartsWith("dialog 4:", Dialog());
+            Assert.False(Done(TutorialType.FarmAndQuestPanelTutorial));
+            ClickThroughDialogs();
+            var farm = Game.MapManager.FindInteractionObjectBaseControllerByAlias(InteractionObjectAlias.ElixirFarmEpisode1).IconAnchor.position;
+            Assert.Equal(farm.x, QuestArrow.Instance.transform.position.x, 3);
+            Assert.Contains("quest panel: open", GameHost.Show());
+            Assert.True(Done(TutorialType.FarmAndQuestPanelTutorial));
+
+            Win(2);
+            OpenMap();
+            Assert.Equal(PanelState.Opened, Object.FindObjectOfType<FacebookConnectModal>().PanelState);
+            Assert.Equal(QuestState.Started, Quest("ConnectFacebook").QuestState);
+            Assert.Equal("", Click("connectButton"));
+            GameHost.Run(1f);
+            Assert.Equal(QuestState.Finished, Quest("ConnectFacebook").QuestState);
+            Assert.True(Done(TutorialType.FacebookTutorial));
+
+            Win(3);
+            Assert.Equal(2, Game.Player.GetRepairConsumableCount((InteractionObjectConsumable)1));
+            OpenMap();
+            Assert.StartsWith("dialog 5:", Dialog());
+            ClickThroughDialogs();
+            Assert.True(Done(TutorialType.EnoughConsumableToBuildElixirFarmTutorial));
+
+            Restart(save);
+            var saved = Play.Read(save, "Player.json")["Tutorial"].list;
+            Assert.Equal(new long[] { 1, 2, 4, 5 }, saved.Where(t => t["DialogComplete"].b).Select(t => t["Id"].i));
+            Assert.Null(Dialog());
+        }
+
+        [Fact]
+        public void AchievementsCompleteAsTheyHappenAndGoToTheGameServiceWithTheScore()
+        {
+            var logs = new List<string>();
+            Application.logMessageReceived += (text, trace, type) => logs.Add(text);
+            StartSignedIn();
+            var completed = Achievements();
+            Assert.Contains("[Achievments]: Initialization...", logs);
+
+            Win(1, 2, 3, 4, 5);
+
+            Assert.Equal(new[] { "GPGS_ID_P3_R_PROGRESS_1" }, completed);
+            Assert.True(PlayGamesPlatform.Instance.Achievements["GPGS_ID_P3_R_PROGRESS_1"].completed);
+            Assert.Equal(250 * 5, PlayGamesPlatform.Instance.Scores.Last().Value);
+
+            Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1).SetWorking();
+            GameHost.Run(1f);
+            Assert.Equal("GPGS_ID_P3_R_RESTORE_1", completed.Last());
+            Assert.Equal("", Click("CompletedAcievementPanel/shareButton"));
+            Assert.Contains(logs, l => l.Contains("startActivity"));
+            Click("CompletedAcievementPanel/closeButton");
+
+            Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.MarketPlaceEpisode1));
+            Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.MarketPlaceEpisode1).SetWorking();
+            var market = Game.MapManager.MarketExchangePositionManager;
+            var position = market.GetAllMarketPlacePositions().First(p => !p.Revolving);
+            Game.Player.AddResources(position.From.Resource, position.From.Count);
+            market.StartExchange(position.Name);
+            market.FinishExchange();
+            GameHost.Run(1f);
+            Assert.Equal("GPGS_ID_P3_R_RES_5", completed.Last());
+            Click("SettingsButton/button");
+            Click("achievments");
+            Click("leaderboard");
+            Assert.Contains("[GooglePlayGames] achievements shown", logs);
+            Assert.Contains("[GooglePlayGames] leaderboard shown", logs);
+        }
+
+        // The long quest: house 5 won enables the episode 1 blocker, building it finishes the quest; episode 2 then counts.
+        [Fact]
+        public void BuildingTheEpisodeBlockerFinishesItsQuestAndEpisode2CompletesItsAchievement()
+        {
+            StartSignedIn();
+            var completed = Achievements();
+            Win(1, 2, 3, 4);
+            var blocker = Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.EpisodeBlockerEpisode1);
+            Assert.Equal(InteractionObjectStatus.Disabled, blocker.Status);
+
+            Win(5);
+            Assert.Equal(InteractionObjectStatus.Damaged, blocker.Status);
+            blocker.SetWorking();
+            GameHost.Run(1f);
+
+            Assert.Equal(QuestState.Finished, Quest("UnlockEpisode2").QuestState);
+            Send(new OpenEpisodeMessage(2));
+            Assert.Contains("GPGS_ID_P3_R_PROGRESS_12", completed);
+        }
+
+        #endregion
+
+        #region Rules
+
+        public static IEnumerable<object[]> Triggers => new[]
+        {
+            Row(2, "\"BallCategory\": 2", () => Game.Player.IncreaseBallCount(BallCategory.Fire, BonusIncreaseType.Buy)),
+            Row(3, "\"LevelId\": 2", () => Win(1)),
+            Row(4, "\"LevelId\": 1", () => Win(1)),
+            Row(5, "\"QuestId\": 3, \"QuestType\": 1", () => Win(1)),
+            Row(6, "\"QuestId\": 4, \"QuestType\": 2", () => Quest("UnlockEpisode2").QuestState = QuestState.Finished),
+            Row(7, "\"EpisodeId\": 1", OpenMap),
+            Row(8, "\"LevelId\": 1", () => Send(new EnterToLevelMessage(1))),
+            Row(9, "\"QuestId\": 3, \"QuestType\": 1, \"InteractionObjectConsumable\": 1", () => Win(1, 2, 3)),
+            Row(10, "\"ObjectAlias\": 11", () =>
+            {
+                Win(1);
+                Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1).SetWorking();
+            }),
+            Row(11, "\"SocialNetwork\": 0", () => App.Server.Managers.RequestsManager.Instance.LocalDataManager.ConnectFb("1", "token")),
+            Row(12, "\"ObjectAlias\": 11", () => Game.Player.AddRepairConsumable((InteractionObjectConsumable)1, 2)),
+            Row(13, "\"TutorialStep\": 1", () =>
+            {
+                Win(1);
+                OpenMap();
+            }),
+            Row(14, "\"DialogId\": 1", ClickThroughDialogs),
+            Row(15, "\"TutorialType\": 4", () =>
+            {
+                Win(1, 2, 3);
+                OpenMap();
+            })
+        };
+
+        private static object[] Row(int type, string keys, Action cause) => new object[] { (TriggerType)type, keys, cause };
+
+        // Each trigger type as the data files write it fires on what the game sends, and saves itself as fired.
+        [Theory]
+        [MemberData(nameof(Triggers))]
+        public void ATriggerFiresOnItsMessageAndIsSaved(TriggerType type, string keys, Action cause)
+        {
+            StartOffline(Play.NewDir());
+            var trigger = Trigger.TriggerFromJson(new JSONObject("{\"Category\": " + (int)type + ", \"IsTriggered\": false, " + keys + "}"));
+            trigger.BindListener();
+            Assert.False(trigger.IsTriggered);
+
+            cause();
+            GameHost.Run(1f);
+
+            Assert.True(trigger.IsTriggered);
+            Assert.True(trigger.ToJson()["IsTriggered"].b);
+        }
+
+        [Fact]
+        public void ATriggerFromTheSaveFollowsTheGameAResetableOneSavesUnfiredAndNoneAndFalseNeverChange()
+        {
+            StartOffline(Play.NewDir());
+            var resetable = Trigger.TriggerFromJson(new JSONObject("{\"Category\": 4, \"IsTriggered\": false, \"IsResetableTrigger\": true, \"LevelId\": 1}"));
+            resetable.BindListener();
+            Win(1);
+
+            Assert.True(resetable.IsTriggered);
+            Assert.False(resetable.ToJson()["IsTriggered"].b);
+            var restored = Trigger.TriggerFromJson(new JSONObject("{\"Category\": 4, \"IsTriggered\": false, \"LevelId\": 1}"));
+            restored.SetTriggerStateFromSave(false);
+            Assert.True(restored.IsTriggered);
+            var always = Trigger.TriggerFromJson(new JSONObject("{\"Category\": 0, \"IsTriggered\": false}"));
+            always.SetTriggerStateFromSave(false);
+            Assert.True(always.IsTriggered);
+            var never = Trigger.TriggerFromJson(new JSONObject("{\"Category\": 1, \"IsTriggered\": false}"));
+            never.SetTriggerStateFromSave(false);
+            Assert.False(never.IsTriggered);
+        }
+
+        // Seen in the panel (Watched) a quest still counts; taken it is Closed: a long one never comes back; small ones take turns by weight.
+        [Fact]
+        public void AWatchedQuestStillFinishesATakenLongQuestStaysClosedAndNextDayTheOtherSmallQuestTakesTheFreeHouse()
+        {
+            var save = Play.NewDir();
+            StartOffline(save);
+            ClickThroughDialogs();
+            Win(1, 2);
+            Click("questsButton");
+            GameHost.Run(1f);
+            Assert.Equal(QuestState.Watched, Quest("WatchVideos").QuestState);
+
+            Click(Item("WatchVideos") + "/go");
+            Click(Item("WatchVideos") + "/go");
+            GameHost.Run(2f);
+            Assert.Equal(QuestState.Finished, Quest("WatchVideos").QuestState);
+            var videos = QuestController.Instance.QuestManager.LongTimeQuests.Single(q => q.Name == "WatchVideos");
+            Click(Item("WatchVideos") + "/take");
+            Assert.Equal(QuestState.Closed, videos.QuestState);
+            Win(1);
+            OpenMap();
+            Assert.Null(Quest("WatchVideos"));
+
+            DayPasses(save);
+            StartOffline(save);
+            ClickThroughDialogs();
+            Win(1);
+            Click(Item("Daily") + "/take");
+            Assert.Null(Quest("Daily"));
+            DayPasses(save);
+            StartOffline(save);
+            Assert.Equal(QuestState.Started, Quest("Antibonus").QuestState);
+            Assert.Equal(1, ((SmallTimeQuest)Quest("Antibonus")).GetCurrentLevelId());
+            Assert.Null(Quest("Daily"));
+            Assert.Null(Quest("WatchVideos"));
+            Assert.Equal(BonusMode.FallingPaddle, LevelPlay.Enter(1).DefaultLevelBonus);
+        }
+
+        [Fact]
+        public void QuestsStillStartOnTheirTriggersAfterTheGameReloads()
+        {
+            StartOffline(Play.NewDir());
+            ClickThroughDialogs();
+            SplashScreen.SplashScreen.Instance.ReloadGame();
+            GameHost.Run(10f);
+
+            Win(1);
+
+            Assert.Equal(QuestState.Started, Quest("UpgradeElixirFarm").QuestState);
+        }
+
+        [Theory]
+        [InlineData("{\"Category\": 0, \"Value\": 50}", "coins", 50)]
+        [InlineData("{\"Category\": 1, \"Type\": 1, \"Value\": 20}", "elixir", 20)]
+        [InlineData("{\"Category\": 2, \"Type\": 2, \"Value\": 1}", "fire balls", 1)]
+        [InlineData("{\"Category\": 3, \"Type\": 1, \"Value\": 2}", "bombing spells", 2)]
+        public void ARewardAddsItsAmountToItsStock(string json, string stock, int amount)
+        {
+            StartOffline(Play.NewDir());
+            Func<int> count = stock switch
+            {
+                "coins" => () => Game.Player.Coin,
+                "elixir" => () => Game.Player.Elixir,
+                "fire balls" => () => Game.Player.Balls[BallCategory.Fire],
+                _ => () => Game.Player.Spells[SpellCategory.Bombing]
+            };
+            var before = count();
+
+            QuestRewardBase.RewardFromJson(new JSONObject(json)).TakeReward();
+
+            Assert.Equal(before + amount, count());
+        }
+
+        // Upgrade achievements: "any" wants one house of the episode at the level, "all" every house.
+        [Theory]
+        [InlineData(HouseUpgradeAchievment.CheckType.Any, new[] { 2, 0, 0, 0, 0 }, true)]
+        [InlineData(HouseUpgradeAchievment.CheckType.Any, new[] { 1, 1, 1, 1, 1 }, false)]
+        [InlineData(HouseUpgradeAchievment.CheckType.All, new[] { 2, 2, 2, 2, 1 }, false)]
+        [InlineData(HouseUpgradeAchievment.CheckType.All, new[] { 2, 2, 2, 2, 2 }, true)]
+        public void AnUpgradeAchievementCompletesAtItsThreshold(HouseUpgradeAchievment.CheckType check, int[] levels, bool done)
+        {
+            StartOffline(Play.NewDir());
+            var completed = Achievements();
+            new HouseUpgradeAchievment(new AchievmentId("r_upgr", new Dictionary<PublisherType, string>()), 2, 1, check).Initialize();
+
+            var houses = Game.MapManager.GetHouseModelsByEpisode(1);
+            for (var i = 0; i < houses.Length; i++)
+            {
+                while (houses[i].Level < levels[i])
+                {
+                    houses[i].UpgradeLevel();
+                }
+            }
+            GameHost.Run(1f);
+
+            Assert.Equal(done, completed.Any());
+        }
+
+        [Fact]
+        public void AnAchievementTheGameServiceHoldsIsRestoredAndNotCompletedAgain()
+        {
+            Social.Active = new Local();
+            PlayGamesPlatform.Instance.Achievements.Clear();
+            PlayGamesPlatform.Instance.localUser.Authenticate((ok, error) => { });
+            PlayGamesPlatform.Instance.ReportProgress("GPGS_ID_P3_R_PROGRESS_1", 100, ok => { });
+            StartOffline(Play.NewDir());
+            ClickThroughDialogs();
+            Click("SettingsButton/button");
+            Click("achievments");
+            var completed = Achievements();
+
+            Win(1, 2, 3, 4, 5);
+
+            Assert.Empty(completed);
+        }
+
+        #endregion
+    }
+}
