@@ -256,6 +256,7 @@ namespace Welvalin.Tests
             Assert.Equal(30, Game.Player.GetEnergyCount());
             Assert.InRange(1000 - Game.Player.Coin, price - 1, price + 1);
             Assert.False(Panel(ModalPanelType.NoEnergy).IsOpened);
+            Assert.True(Panel(ModalPanelType.StartLevelModal).IsOpened);
         }
 
         [Fact]

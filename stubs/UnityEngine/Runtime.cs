@@ -192,7 +192,7 @@ namespace UnityEngine.StandIn
             _fixedAccumulator = 0;
             DataFolder = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
             PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "UnityStandIn", "persistent");
-            FrameTime = 1f / 60f;
+            FrameTime = 0.0167f; // about 60 fps; like a device's frames, not an exact divisor of the game's delays
             Time.Reset();
             Input.Down.Clear();
             Input.Queued.Clear();
