@@ -28,7 +28,7 @@ namespace Welvalin.Host
         public static bool DisableServerRequests { get; private set; }
 
         // Starts the game in this process: the build's first scene "Start", then frames until start-up settles.
-        public static void Start(string dataDir = null, string saveDir = null, string apiEndPoint = null, bool disableServerRequests = false, float seconds = 10f, bool debugInfo = false)
+        public static void Start(string dataDir = null, string saveDir = null, string apiEndPoint = null, bool disableServerRequests = false, bool debugInfo = false)
         {
             if (MessagingSystem.Instance != null)
             {
@@ -60,7 +60,7 @@ namespace Welvalin.Host
             MapSceneBuilder.Register();
             LevelSceneBuilder.Register();
             Engine.LoadScene(StartSceneBuilder.Name);
-            Run(seconds);
+            Run(10f);
         }
 
         // Runs game time; while a server request is on its way the frame waits for it, as a device would.
@@ -102,15 +102,16 @@ namespace Welvalin.Host
                     return After(LeanTouch.SimulateDrag(F(1), F(2), F(3), F(4)), "drag");
                 case "click" when parts.Length >= 2:
                     var name = string.Join(" ", parts.Skip(1));
-                    return After(Press(name) || Engine.PressGuiButton(name) || QuestsWiring.Tap(name), "click " + name);
+                    var tapped = Find(name);
+                    return After(Press(name) || Engine.PressGuiButton(name) || tapped != null && ExecuteEvents.Tap(tapped), "click " + name);
                 case "key" when parts.Length == 2 && Enum.TryParse<KeyCode>(parts[1], true, out var key):
                     Engine.PressKey(key);
                     return After(true, "key");
                 case "hold" when parts.Length == 3:
-                    var target = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.gameObject.activeInHierarchy && (t.name == parts[1] || Path(t).EndsWith("/" + parts[1])));
-                    var held = target != null && ExecuteEvents.PointerDown(target.gameObject);
+                    var target = Find(parts[1]);
+                    var held = target != null && ExecuteEvents.PointerDown(target);
                     Run(F(2));
-                    ExecuteEvents.PointerUp(target?.gameObject);
+                    ExecuteEvents.PointerUp(target);
                     return After(held, "hold " + parts[1]);
                 case "pause":
                     Engine.ApplicationPause(true);
@@ -144,11 +145,17 @@ namespace Welvalin.Host
                 at = name.Length;
             }
             name = name.Substring(0, at);
-            var button = ActiveButtons().Where(b => b.name == name || Path(b.transform).EndsWith("/" + name)).Skip(nth - 1).FirstOrDefault();
+            var button = ActiveButtons().Where(b => Named(b.transform, name)).Skip(nth - 1).FirstOrDefault();
             return button != null && button.Press();
         }
 
-        private static Button[] ActiveButtons() => Object.FindObjectsOfType<Button>().Where(b => b.isActiveAndEnabled && b.interactable).ToArray();
+        // The active UI object of that name (or path end), a copy of a prefab too (e.g. the dialog bubble "Dialog").
+        private static GameObject Find(string name) =>
+            Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.gameObject.activeInHierarchy && (Named(t, name) || t.name == name + "(Clone)"))?.gameObject;
+
+        private static bool Named(Transform t, string name) => t.name == name || Path(t).EndsWith("/" + name);
+
+        public static Button[] ActiveButtons() => Object.FindObjectsOfType<Button>().Where(b => b.isActiveAndEnabled && b.interactable).ToArray();
 
         private static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 

@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
-using Welvalin.EndLevelPanel;
 using Welvalin.Map.CookingSlots.UI.Modals;
 using Welvalin.Map.InteractionObjects.UI;
 using Welvalin.Map.InteractionObjects.UI.Worlds;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.UI;
-using Welvalin.UI.Arkanoid.Pause;
 using Welvalin.UI.Facebook;
 using Welvalin.UI.ResourceInfoPopup;
 using Welvalin.UI.Settings;
@@ -31,7 +28,6 @@ namespace Welvalin.Host
             [typeof(BuyFireBuffModal)] = ModalPanelType.BuyFireBuffModal,
             [typeof(ChestPopup)] = ModalPanelType.ChestPopup,
             [typeof(CompletedAcievementPanel)] = ModalPanelType.CompletedAcievementPanel,
-            [typeof(EndLevelPanel.EndLevelPanel)] = ModalPanelType.EndLevel,
             [typeof(ExitModal)] = ModalPanelType.ExitModal,
             [typeof(FacebookConnectModal)] = ModalPanelType.FacebookConnect,
             [typeof(RepairInteractionObjectModal)] = ModalPanelType.InteractionObjects_RepaireModalPanel,
@@ -40,12 +36,10 @@ namespace Welvalin.Host
             [typeof(NewWorldPanel)] = ModalPanelType.NewWorldPanel,
             [typeof(NoEnergyToStartModal)] = ModalPanelType.NoEnergy,
             [typeof(NotEnoughResourcesModal)] = ModalPanelType.NotEnoughResources,
-            [typeof(PauseModal)] = ModalPanelType.Pause,
             [typeof(SettingsModal)] = ModalPanelType.Settings,
             [typeof(ShopPanel)] = ModalPanelType.ShopPanel,
             [typeof(StartLevelModal)] = ModalPanelType.StartLevelModal,
             [typeof(TooDifficultPopup)] = ModalPanelType.TooDifficultPopup,
-            [typeof(UseSpellPanel)] = ModalPanelType.UseSpell,
             [typeof(WorldsModal)] = ModalPanelType.Worlds
         };
 
@@ -71,14 +65,15 @@ namespace Welvalin.Host
             })).ToArray())
         };
 
-        public static PanelsManager Build(Canvas canvas)
+        // A scene's PanelsManager with these panels.
+        public static PanelsManager Build(Canvas canvas, Dictionary<Type, ModalPanelType> modals, Dictionary<Type, PopUpPanelType> popUps = null)
         {
-            var modals = Modals.Select(p => (ModalPanel)Panel(p.Key, canvas.transform, panel => Set(panel, "_modalPanelType", p.Value))).ToArray();
-            var popUps = PopUps.Select(p => (PopUpPanel)Panel(p.Key, canvas.transform, panel => Set(panel, "_popUpPanelType", p.Value))).ToArray();
+            var modalPanels = modals.Select(p => (ModalPanel)Panel(p.Key, canvas.transform, panel => Set(panel, "_modalPanelType", p.Value))).ToArray();
+            var popUpPanels = popUps?.Select(p => (PopUpPanel)Panel(p.Key, canvas.transform, panel => Set(panel, "_popUpPanelType", p.Value))).ToArray() ?? new PopUpPanel[0];
             return Add<PanelsManager>(canvas.gameObject, m =>
             {
-                Set(m, "_modalPanels", modals);
-                Set(m, "_popUpPanels", popUps);
+                Set(m, "_modalPanels", modalPanels);
+                Set(m, "_popUpPanels", popUpPanels);
                 Set(m, "_touchBlocker", Node("TouchBlocker", canvas.transform, null, false).transform);
                 m.UiCanvas = canvas;
             });
@@ -87,7 +82,7 @@ namespace Welvalin.Host
         public static PanelBase Panel(Type type, Transform parent, Action<PanelBase> set = null)
         {
             var go = Node(type.Name, parent, null, false);
-            go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(PanelController);
+            Clips(go, PanelController);
             var panel = (PanelBase)go.AddComponent(type);
             set?.Invoke(panel);
             if (Extra.TryGetValue(type, out var extra))
@@ -100,14 +95,8 @@ namespace Welvalin.Host
 
         private static DummyPopUpPanel.DummyPopupPanelContainer Container(Transform panel, DummyPopupPanelStyle style)
         {
-            var rect = new GameObject(style.ToString(), typeof(RectTransform)).transform;
-            rect.SetParent(panel, false);
-            return new DummyPopUpPanel.DummyPopupPanelContainer
-            {
-                Style = style,
-                RectTransform = (RectTransform)rect,
-                Text = Node("text", rect).AddComponent<TextMeshProUGUI>()
-            };
+            var rect = (RectTransform)Node(style.ToString(), panel).transform;
+            return new DummyPopUpPanel.DummyPopupPanelContainer { Style = style, RectTransform = rect, Text = Text("text", rect) };
         }
     }
 }

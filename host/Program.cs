@@ -16,7 +16,7 @@ namespace Welvalin.Host
             }
 
             UnityEngine.SystemInfo.deviceUniqueIdentifier = Arg("--device") ?? UnityEngine.SystemInfo.deviceUniqueIdentifier;
-            GameHost.Start(Arg("--data"), Arg("--save"), Arg("--server"), Array.IndexOf(args, "--no-server") >= 0, 10f, Array.IndexOf(args, "--debug") >= 0);
+            GameHost.Start(Arg("--data"), Arg("--save"), Arg("--server"), Array.IndexOf(args, "--no-server") >= 0, Array.IndexOf(args, "--debug") >= 0);
             string line;
             while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
             {

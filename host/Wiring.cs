@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
-using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Utils;
 using Object = UnityEngine.Object;
 
@@ -81,16 +84,57 @@ namespace Welvalin.Host
         public static T Template<T>(string name, Action<T> set = null) where T : Component =>
             Engine.Prefab(() => Make(name, null, set));
 
-        public static T Panel<T>(Transform parent, Action<T> set = null) where T : PanelBase
-        {
-            var go = Node(typeof(T).Name, parent, null, false);
-            go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(PanelController);
-            return Add(go, set);
-        }
-
         public static Canvas Canvas(string name) => new GameObject(name, typeof(RectTransform)).AddComponent<Canvas>();
 
         public static Button Button(string name, Transform parent, bool active = true) => Node(name, parent, null, active).AddComponent<Button>();
+
+        // A button whose onClick the editor wired to `click`.
+        public static Button Button(string name, Transform parent, UnityAction click)
+        {
+            var button = Button(name, parent);
+            UnityEventTools.AddPersistentListener(button.onClick, click);
+            return button;
+        }
+
+        // The object's Animator, playing the clip-event table of that controller.
+        public static Animator Clips(GameObject go, string controller)
+        {
+            var animator = go.GetComponent<Animator>() ?? go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController(controller);
+            return animator;
+        }
+
+        public static TextMeshProUGUI Text(string name, Transform parent, bool active = true) => Node(name, parent, null, active).AddComponent<TextMeshProUGUI>();
+
+        public static BoxCollider Box(GameObject go, Vector3 size, bool trigger = false)
+        {
+            var box = go.AddComponent<BoxCollider>();
+            box.size = size;
+            box.isTrigger = trigger;
+            return box;
+        }
+
+        // An editor list whose element type the host cannot name: one element per key, made from that type.
+        public static void Table<TKey>(object target, string field, IEnumerable<TKey> keys, Func<Type, TKey, object> make)
+        {
+            var info = FindField(target.GetType(), field);
+            var type = info.FieldType.GetElementType();
+            var items = keys.Select(k => make(type, k)).ToArray();
+            var table = Array.CreateInstance(type, items.Length);
+            Array.Copy(items, table, items.Length);
+            info.SetValue(target, table);
+        }
+
+        // A serialized object of that type with these fields.
+        public static object Data(Type type, params (string Field, object Value)[] fields)
+        {
+            var data = Activator.CreateInstance(type, true);
+            foreach (var (field, value) in fields)
+            {
+                Set(data, field, value);
+            }
+            return data;
+        }
 
         public static void Set(object target, string field, object value) => FindField(target.GetType(), field).SetValue(target, value);
 

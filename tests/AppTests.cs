@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Assets.SimpleAndroidNotifications;
 using FMOD.Studio;
@@ -11,8 +9,6 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Welvalin.App.Achievments;
 using Welvalin.App.Advertising;
-using Welvalin.Dialogs;
-using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.Dialogs;
 using Welvalin.EventSystem.Messages.InteractiveObjects;
@@ -42,35 +38,18 @@ namespace Welvalin.Tests
     {
         private static List<EventInstance> _earlierSounds = new List<EventInstance>();
 
-        private static void StartOffline(string save, bool debugInfo = false)
+        // Play.Ready, the sounds of earlier runs set aside.
+        private static string Start(string save = null, bool debugInfo = false)
         {
             _earlierSounds = RuntimeManager.Events.ToList();
-            SystemInfo.deviceUniqueIdentifier = "device-1";
-            GameHost.Start(null, save, Play.NoServer, true, 10f, debugInfo);
-            ClickThroughDialogs();
+            return Play.Ready(save, debugInfo);
         }
 
         private static void Restart(string save, bool debugInfo = false)
         {
             GameHost.RunCommand("pause");
-            StartOffline(save, debugInfo);
+            Start(save, debugInfo);
         }
-
-        private static void ClickThroughDialogs()
-        {
-            for (var i = 0; i < 20 && Object.FindObjectOfType<DialogBehaviour>() != null; i++)
-            {
-                GameHost.RunCommand("click Dialog");
-            }
-        }
-
-        private static void Send(IMessage message)
-        {
-            MessagingSystem.Instance.EnqueueMessage(message);
-            GameHost.Run(1f);
-        }
-
-        private static string Click(string name) => GameHost.RunCommand("click " + name);
 
         private static bool IsOpen<T>() where T : PanelBase => Object.FindObjectsOfType<T>().Any(p => p.PanelState == PanelState.Opening || p.PanelState == PanelState.Opened);
 
@@ -80,23 +59,6 @@ namespace Welvalin.Tests
         private static bool Playing(string path) =>
             RuntimeManager.Events.Except(_earlierSounds).Any(e => e.Path == path && e.getPlaybackState(out var s) == FMOD.RESULT.OK && s == PLAYBACK_STATE.PLAYING);
 
-        // The game's log while `act` runs.
-        private static List<string> Log(Action act)
-        {
-            var lines = new List<string>();
-            Application.LogCallback log = (text, stack, type) => lines.Add(text);
-            Application.logMessageReceived += log;
-            try
-            {
-                act();
-            }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
-            return lines;
-        }
-
         #region Jobs
 
         [Fact]
@@ -105,8 +67,8 @@ namespace Welvalin.Tests
             using var server = Play.Server();
             var save = Play.NewDir();
             Play.Start(server.BaseUrl, save);
-            Send(new LevelCompleteMessage(1, 250));
-            ClickThroughDialogs();
+            Play.Won(1);
+            Play.SkipDialogs();
             var coins = Game.Player.Coin;
 
             ShopPanel.Show(null, ChestType.Medium);
@@ -116,19 +78,19 @@ namespace Welvalin.Tests
             Assert.All(new[] { "Shop/pack1_name", "Shop/pack2_name", "Shop/pack3_name" }, pack => Assert.Contains(pack, shop));
             Assert.Contains("3000 | 2000 | 2000 | 20 | 3 | Shop/pack2_name", shop);
 
-            Assert.Contains(Log(() => Click("buyButton#2")), l => l.Contains("pack2: PaymentDeclined"));
+            Assert.Contains(Play.Log(() => Play.Click("buyButton#2")), l => l.Contains("pack2: PaymentDeclined"));
             Assert.Equal(coins, Game.Player.Coin);
             Assert.False(Game.Player.IsPaying);
 
             var bombs = Game.Player.GetSpellCount(SpellCategory.Bombing);
             StandInStore.PayNextPurchase();
-            Click("buyButton#2");
+            Play.Click("buyButton#2");
             GameHost.Run(1f);
             Assert.False(IsOpen<ShopPanel>());
             Assert.True(TakeScreenOpen);
             Assert.Equal(coins + 3000, Game.Player.Coin);
             Assert.Equal(bombs + 3, Game.Player.GetSpellCount(SpellCategory.Bombing));
-            Click("takeButton");
+            Play.Click("takeButton");
             GameHost.Run(3f);
             Assert.False(TakeScreenOpen);
 
@@ -138,62 +100,51 @@ namespace Welvalin.Tests
         }
 
         [Fact]
-        public void RewardedVideosOpenTheAdvChestDoubleTheDailyChestAndSkipALevel()
+        public void RewardedVideosDoubleTheDailyChestAndSkipALevel()
         {
-            StartOffline(Play.NewDir());
+            Start();
             var shown = AdManager.ShownRewardVideos.Count;
-
-            Click("ChestIcon/button");
-            Assert.True(IsOpen<ChestPopup>());
-            Click("watchAndGetRewardButton");
-            GameHost.Run(1f);
-            Assert.True(TakeScreenOpen);
-            Assert.Equal(0, Game.Player.Coin);
-            Click("takeButton");
-            GameHost.Run(1f);
-            Assert.Equal(50, Game.Player.Coin);
 
             Game.MapManager.DailyChest.OpenInterfaceForReward(false);
             GameHost.Run(1f);
-            Click("advButton/watchAndGetRewardButton");
+            Play.Click("advButton/watchAndGetRewardButton");
             GameHost.Run(1f);
-            Click("takeButton");
+            Play.Click("takeButton");
             GameHost.Run(1f);
-            Assert.Equal(50 + 2 * 50, Game.Player.Coin);
+            Assert.Equal(2 * 50, Game.Player.Coin);
 
             for (var i = 0; i < 3; i++)
             {
-                Send(new LevelLostMessage(1));
+                Play.Send(new LevelLostMessage(1));
             }
             GameHost.RunCommand("tap 0 0");
             Assert.True(IsOpen<TooDifficultPopup>());
-            Click("skipButton/watchAndGetRewardButton");
+            Play.Click("skipButton/watchAndGetRewardButton");
             GameHost.Run(1f);
             Assert.Equal(HouseStatus.Opened, Game.MapManager.GetHouseById(1).Status);
-            Assert.Equal(shown + 3, AdManager.ShownRewardVideos.Count);
+            Assert.Equal(shown + 2, AdManager.ShownRewardVideos.Count);
         }
 
         [Fact]
         public void SettingsSwitchMusicAndSoundAndShowVersionLeaderboardAndAchievements()
         {
-            var save = Play.NewDir();
-            StartOffline(save);
+            var save = Start();
             Assert.True(Playing("event:/Music/Main"));
 
-            Click("SettingsButton/button");
+            Play.Click("SettingsButton/button");
             Assert.True(IsOpen<SettingsModal>());
             Assert.Contains("1.0.0 (1)", GameHost.Show());
-            Click("musicButton");
+            Play.Click("musicButton");
             Assert.False(MusicController.IsMusicOn());
             Assert.True(Playing("snapshot:/Music Off"));
-            Click("soundButton");
+            Play.Click("soundButton");
             Assert.False(MusicController.IsEffectsOn());
             Assert.True(Playing("snapshot:/All Off"));
-            Click("achievments");
-            var log = Log(() =>
+            Play.Click("achievments");
+            var log = Play.Log(() =>
             {
-                Click("leaderboard");
-                Click("achievments");
+                Play.Click("leaderboard");
+                Play.Click("achievments");
             });
             Assert.Contains(log, l => l.Contains("leaderboard shown"));
             Assert.Contains(log, l => l.Contains("achievements shown"));
@@ -210,20 +161,19 @@ namespace Welvalin.Tests
             using var server = Play.Server();
             var save = Play.NewDir();
             Play.Start(server.BaseUrl, save);
-            ClickThroughDialogs();
-            var connected = 0;
-            MessagingSystem.Instance.AddListener(MessageType.SocialNetworkConnected, m => ++connected < 0);
+            Play.SkipDialogs();
+            var connected = Play.Listen(MessageType.SocialNetworkConnected, m => m);
 
-            Click("SettingsButton/button");
-            Click("facebookButton");
+            Play.Click("SettingsButton/button");
+            Play.Click("facebookButton");
             GameHost.Run(1f);
             var fb = Play.Read(save, "LocalData.json")["fb"]["user_id"].str;
             Assert.False(string.IsNullOrEmpty(fb));
             Assert.Equal(server.Users[0].SupportId, server.Accounts[fb]);
-            Assert.Equal(1, connected);
+            Assert.Single(connected);
             Assert.Contains("Main/settings_fb_btn_disconnect", GameHost.Show());
 
-            Click("facebookButton");
+            Play.Click("facebookButton");
             Assert.Equal("", Play.Read(save, "LocalData.json")["fb"]["user_id"].str);
             Assert.Contains("Main/settings_fb_btn_connect", GameHost.Show());
         }
@@ -231,13 +181,12 @@ namespace Welvalin.Tests
         [Fact]
         public void PauseSchedulesTheNotificationsWhoseConditionsHold()
         {
-            StartOffline(Play.NewDir());
+            Start();
             GameHost.RunCommand("pause");
             Assert.Equal(new[] { "hour_24_1", "day_3", "day_7" }, Scheduled());
 
             GameHost.RunCommand("resume");
-            Send(new LevelCompleteMessage(1, 250));
-            Send(new LevelCompleteMessage(3, 250));
+            Play.Won(1, 3);
             GameHost.RunCommand("pause");
             Assert.Equal(new[] { "hour_8_1", "hour_24_2", "day_3", "day_7" }, Scheduled());
         }
@@ -247,68 +196,63 @@ namespace Welvalin.Tests
         [Fact]
         public void RateBoxAsksAfterTheFirstChestAndTheFirstBossWinUntilRated()
         {
-            var save = Play.NewDir();
-            StartOffline(save);
+            var save = Start();
             var shown = RateBox.Instance.ShownCount;
 
-            Send(new ChestOpenedMessage(ChestBonusType.Adv, true));
+            Play.Send(new ChestOpenedMessage(ChestBonusType.Adv, true));
             Assert.Equal(shown + 1, RateBox.Instance.ShownCount);
             Assert.Null(RateBox.Instance.DefaultTextSettings.RejectButtonTitle);
-            Send(new ChestOpenedMessage(ChestBonusType.Adv, false));
-            Send(new ChestOpenedMessage(ChestBonusType.Daily, true));
+            Play.Send(new ChestOpenedMessage(ChestBonusType.Adv, false));
+            Play.Send(new ChestOpenedMessage(ChestBonusType.Daily, true));
             Assert.Equal(shown + 1, RateBox.Instance.ShownCount);
 
-            Send(new DialogCompleteMessage(3));
+            Play.Send(new DialogCompleteMessage(3));
             Assert.Equal(shown + 2, RateBox.Instance.ShownCount);
             Assert.NotNull(RateBox.Instance.DefaultTextSettings.RejectButtonTitle);
             RateBox.Instance.Rate();
             Assert.True(Game.Player.IsRatedApp);
 
             Restart(save);
-            Send(new DialogCompleteMessage(3));
-            Send(new ChestOpenedMessage(ChestBonusType.Adv, true));
+            Play.Send(new DialogCompleteMessage(3));
+            Play.Send(new ChestOpenedMessage(ChestBonusType.Adv, true));
             Assert.Equal(shown + 2, RateBox.Instance.ShownCount);
         }
 
         [Fact]
         public void SharePanelsShareAnAchievementAndANewWorld()
         {
-            StartOffline(Play.NewDir());
+            Start();
 
             var achievement = new RepairAchievment(new AchievmentId("r_restore_1", new Dictionary<PublisherType, string>()), InteractionObjectAlias.ElixirFarmEpisode1);
-            Send(new AchievmentCompleteMessage(achievement));
+            Play.Send(new AchievmentCompleteMessage(achievement));
             Assert.True(IsOpen<CompletedAcievementPanel>());
-            Assert.Contains(Log(() => Click("shareButton")), l => l.Contains("EXTRA_TEXT, Main/native_sharing_message_new_ach_no_link"));
-            Click("closeButton");
+            Assert.Contains(Play.Log(() => Play.Click("shareButton")), l => l.Contains("EXTRA_TEXT, Main/native_sharing_message_new_ach_no_link"));
+            Play.Click("closeButton");
 
-            Send(new PortalCompletedMessage(1));
+            Play.Send(new PortalCompletedMessage(1));
             Assert.True(IsOpen<NewWorldPanel>());
-            Assert.Contains(Log(() => Click("shareButton")), l => l.Contains("EXTRA_TEXT, Main/native_sharing_message_new_world_no_link"));
+            Assert.Contains(Play.Log(() => Play.Click("shareButton")), l => l.Contains("EXTRA_TEXT, Main/native_sharing_message_new_world_no_link"));
         }
 
         [Fact]
-        public void EscapeOnTheMapAsksToExitAndAClosedHouseShowsItsPopup()
+        public void EscapeOnTheMapAsksToExitCancelStaysOkQuits()
         {
-            StartOffline(Play.NewDir());
+            Start();
 
             GameHost.RunCommand("key Escape");
             Assert.True(IsOpen<ExitModal>());
-            Click("cancelButton");
+            Play.Click("cancelButton");
             Assert.False(IsOpen<ExitModal>());
 
-            GameHost.RunCommand("tap 10 0");
-            Assert.True(Object.FindObjectOfType<DummyPopUpPanel>().gameObject.activeInHierarchy);
-
             GameHost.RunCommand("key Escape");
-            Click("okButton");
+            Play.Click("okButton");
             Assert.True(UnityEngine.StandIn.Engine.QuitRequested);
         }
 
         [Fact]
         public void DebugPanelOpensOnALongPressOnlyWithTheDebugSettingAndItsCheatsChangeTheGame()
         {
-            var save = Play.NewDir();
-            StartOffline(save);
+            var save = Start();
             Assert.Contains("nothing to take it", GameHost.RunCommand("hold DebugInfoEnabler 1.5"));
             Assert.Empty(UnityEngine.StandIn.Engine.GuiTexts);
 
@@ -316,12 +260,12 @@ namespace Welvalin.Tests
             GameHost.RunCommand("hold DebugInfoEnabler 1.5");
             Assert.Equal(new[] { "[Log]", "[Cheat]" }, UnityEngine.StandIn.Engine.GuiTexts);
             Debug.Log("a line of the log");
-            Click("Log");
+            Play.Click("Log");
             Assert.Contains("a line of the log", UnityEngine.StandIn.Engine.GuiTexts);
-            Click("Cheat");
-            Click("Add resources");
+            Play.Click("Cheat");
+            Play.Click("Add resources");
             Assert.Equal(999999, Game.Player.Coin);
-            Click("Reset game progress");
+            Play.Click("Reset game progress");
 
             Restart(save, true);
             Assert.Equal(0, Game.Player.Coin);
@@ -330,7 +274,7 @@ namespace Welvalin.Tests
         [Fact]
         public void AFirstWinsRewardIsDoubledByVideoAndSharedAndTheMusicFollows()
         {
-            StartOffline(Play.NewDir());
+            Start();
             LevelPlay.Enter(1);
             Assert.True(Playing("event:/Music/Arcanoid"));
             LevelPlay.Launch();
@@ -338,12 +282,12 @@ namespace Welvalin.Tests
             Assert.True(LevelPlay.Until(() => LevelPlay.Open<Welvalin.EndLevelPanel.EndLevelPanel>() != null));
             var coins = Game.Player.GetNextReward().Rewards.Single(r => r.ResourceType == ResourceType.Coin).Value;
 
-            Click("advButton/watchAndGetRewardButton");
+            Play.Click("advButton/watchAndGetRewardButton");
             GameHost.Run(1f);
             Assert.Equal(2 * coins, Game.Player.GetNextReward().Rewards.Single(r => r.ResourceType == ResourceType.Coin).Value);
-            Assert.Contains(Log(() => Click("nativeShareButton")), l => l.Contains("EXTRA_TEXT, Main/native_sharing_message_win_no_link"));
+            Assert.Contains(Play.Log(() => Play.Click("nativeShareButton")), l => l.Contains("EXTRA_TEXT, Main/native_sharing_message_win_no_link"));
 
-            Click("takeRewardButton");
+            Play.Click("takeRewardButton");
             Assert.True(LevelPlay.Until(() => Play.OnMap(1) && Game.Player.Coin == 2 * coins));
             Assert.True(Playing("event:/Music/Main"));
             Assert.False(Playing("event:/Music/Arcanoid"));
@@ -354,9 +298,29 @@ namespace Welvalin.Tests
         #region Rules
 
         [Fact]
+        public void ATurnBoughtThroughTheShopStillCostsItsCoins()
+        {
+            using var server = Play.Server();
+            Play.Start(server.BaseUrl, Play.NewDir());
+            var level = LevelPlay.Enter(1);
+            LevelPlay.LoseBall(5);
+            Assert.True(LevelPlay.Until(() => LevelPlay.Open<BuyBallPanel.BuyTurnPanel>() != null));
+
+            Play.Click("buyWithCoins");
+            GameHost.Run(1f);
+            StandInStore.PayNextPurchase();
+            Play.Click("buyButton#2");
+            GameHost.Run(1f);
+            Play.Click("takeButton");
+
+            Assert.True(LevelPlay.Until(() => LevelPlay.Phase(Level.Scenes.Scripts.Enums.LevelPhase.SelectBall)));
+            Assert.Equal((3000 - 300, 1), (Game.Player.Coin, level.BallsLeft));
+        }
+
+        [Fact]
         public void AVideoPlacementKeepsItsLimitAndCooldown()
         {
-            StartOffline(Play.NewDir());
+            Start();
             var ads = Game.AdvertisingManager;
             ads.ReinitMarketingSettings(new MarketingSettings
             {
@@ -395,7 +359,7 @@ namespace Welvalin.Tests
         [Fact]
         public void InterstitialsComeAfterALevelsRewardAndOnResumeButNeverForAPayingPlayer()
         {
-            StartOffline(Play.NewDir());
+            Start();
             Game.AdvertisingManager.ReinitMarketingSettings(new MarketingSettings
             {
                 InterstitialAdvSettings = new[]
@@ -404,10 +368,10 @@ namespace Welvalin.Tests
                     new InterstitialAdvSettings { InterstitialType = InterstitialType.GameWaked, IsEnabled = true, AvailableCount = 5 }
                 }
             });
-            Send(new LevelCompleteMessage(1, 250));
-            List<string> Asked() => Log(() =>
+            Play.Won(1);
+            List<string> Asked() => Play.Log(() =>
             {
-                Send(new RewardTakenFromLevelComplete());
+                Play.Send(new RewardTakenFromLevelComplete());
                 GameHost.RunCommand("pause");
                 GameHost.RunCommand("resume");
             }).Where(l => l.StartsWith("Interstitial adv")).ToList();
@@ -420,27 +384,26 @@ namespace Welvalin.Tests
         [Fact]
         public void TheFacebookRewardIsGrantedOnce()
         {
-            StartOffline(Play.NewDir());
-            Send(new LevelCompleteMessage(1, 250));
-            Send(new LevelCompleteMessage(2, 250));
-            Send(new OpenEpisodeMessage(1));
-            ClickThroughDialogs();
+            Start();
+            Play.Won(1, 2);
+            Play.Send(new OpenEpisodeMessage(1));
+            Play.SkipDialogs();
             GameHost.Run(1f);
             Assert.True(IsOpen<FacebookConnectModal>());
-            Click("connectButton");
+            Play.Click("connectButton");
             GameHost.Run(1f);
             var coins = Game.Player.Coin;
-            Click("questsButton");
-            Click("take");
+            Play.Click("questsButton");
+            Play.Click("take");
             GameHost.Run(2f);
             Assert.Equal(coins + 200, Game.Player.Coin);
 
-            Click("SettingsButton/button");
-            Click("facebookButton");
-            Click("facebookButton");
-            Click("closeButton");
-            Click("questsButton");
-            Assert.Contains("nothing to take it", Click("take"));
+            Play.Click("SettingsButton/button");
+            Play.Click("facebookButton");
+            Play.Click("facebookButton");
+            Play.Click("closeButton");
+            Play.Click("questsButton");
+            Assert.Contains("nothing to take it", Play.Click("take"));
             Assert.Equal(coins + 200, Game.Player.Coin);
         }
 

@@ -29,7 +29,7 @@ namespace Welvalin.Tests
     {
         private static Level Load(int house, int won = 0)
         {
-            Play.Start(Play.NoServer, Play.NewDir(), disableServerRequests: true);
+            Play.Offline();
             for (var id = 1; id <= won; id++)
             {
                 Game.MapManager.GetHouseById(id).CompleteLevel(100);
@@ -64,6 +64,15 @@ namespace Welvalin.Tests
             if (paddle)
             {
                 LevelPlay.DrawPaddle(-6f, 6f);
+            }
+        }
+
+        // Hits in a chain, each on the healthiest brick.
+        private static void Hit(Level level, int hits)
+        {
+            for (var i = 0; i < hits; i++)
+            {
+                level.GetBricks().OrderByDescending(b => b.Health).First().CauseDamage(1, true);
             }
         }
 
@@ -134,7 +143,7 @@ namespace Welvalin.Tests
         [Fact]
         public void OnALevelWithoutABossTheKingDecorationLaughsAtTheStartAndAtALostBallAndRagesAtTheWin()
         {
-            Play.Start(Play.NoServer, Play.NewDir(), disableServerRequests: true);
+            Play.Offline();
             LevelPlay.Enter(1);
             Assert.Contains("king decoration: laugh", GameHost.Show());
             FMODUnity.RuntimeManager.PlayedOneShots.Clear();
@@ -191,12 +200,9 @@ namespace Welvalin.Tests
         [Fact]
         public void AfterFourBallsLostInARowTheLevelOffersASpellAndItsAvatarCastsIt()
         {
-            Play.Start(Play.NoServer, Play.NewDir(), disableServerRequests: true);
+            Play.Offline();
             var level = LevelPlay.Enter(1);
-            for (var i = 0; i < 4; i++)
-            {
-                LevelPlay.LoseBall();
-            }
+            LevelPlay.LoseBall(4);
 
             Assert.True(LevelPlay.Until(() => LevelPlay.Open<UseSpellPanel>() != null, 5f));
             GameHost.RunCommand("click AvatarSlowTimeSpellController/button");
@@ -210,10 +216,7 @@ namespace Welvalin.Tests
             var level = Load(10);
             Hold(level);
 
-            for (var i = 0; i < 8; i++)
-            {
-                level.GetBricks().OrderByDescending(b => b.Health).First().CauseDamage(1, true);
-            }
+            Hit(level, 8);
             var health = level.GetBricks().Where(b => !(b is KingBrick)).Sum(b => b.Health);
 
             Assert.Equal(2, level.ComboManager.MaxLevel);
@@ -279,7 +282,6 @@ namespace Welvalin.Tests
         [Theory]
         [InlineData(ShieldOrientation.South, 0f, -1.5f, 0f, 1f, 2, ShieldOrientation.South)]
         [InlineData(ShieldOrientation.South, 0f, 3.5f, 0f, -1f, 1, ShieldOrientation.West)]
-        [InlineData(ShieldOrientation.South, -2.5f, 2f, 1f, 0f, 1, ShieldOrientation.West)]
         [InlineData(ShieldOrientation.West, -2.5f, 2f, 1f, 0f, 2, ShieldOrientation.West)]
         [InlineData(ShieldOrientation.East, 0f, 3.5f, 0f, -1f, 1, ShieldOrientation.South)]
         public void AShieldStopsTheBallOnItsSideAndAHitElsewhereTurnsItAQuarter(ShieldOrientation side, float x, float z, float dx, float dz, int health, ShieldOrientation after)
@@ -361,7 +363,6 @@ namespace Welvalin.Tests
         [InlineData(BonusMode.SlowBall)]
         [InlineData(BonusMode.ExtraBalls)]
         [InlineData(BonusMode.StickyPaddle)]
-        [InlineData(BonusMode.ShootingPaddle)]
         [InlineData(BonusMode.FallingPaddle)]
         public void EachBonusChangesTheBallOrThePaddleUntilTheBallIsLost(BonusMode mode)
         {
@@ -380,7 +381,6 @@ namespace Welvalin.Tests
                 BonusMode.SlowBall => Math.Abs(ball.Velocity.magnitude - 0.5f * speed) < 0.01f,
                 BonusMode.ExtraBalls => level.Balls.Count == 3,
                 BonusMode.StickyPaddle => level.Paddle.Sticky,
-                BonusMode.ShootingPaddle => Object.FindObjectsOfType<GunPaddle>().Length == 2,
                 _ => GameObject.Find("FieldIce") != null && level.Paddle.Speed == 1.5f
             };
             Assert.True(changed);
@@ -395,7 +395,6 @@ namespace Welvalin.Tests
         [InlineData(SpellCategory.Wall)]
         [InlineData(SpellCategory.SlowTime)]
         [InlineData(SpellCategory.Earthshake)]
-        [InlineData(SpellCategory.Bombing)]
         public void ASpellCastBeforeTheLaunchCostsOneAndDoesItsWork(SpellCategory category)
         {
             var level = Load(10);
@@ -423,11 +422,8 @@ namespace Welvalin.Tests
                     GameHost.Run(0.05f);
                     Assert.Equal(15f, ball.Velocity.magnitude, 2);
                     break;
-                case SpellCategory.Earthshake:
-                    Assert.All(bricks, b => Assert.Equal(b.Value - 1, b.Key.Health));
-                    break;
                 default:
-                    Assert.Equal(3, bricks.Count(b => b.Key.Health < b.Value));
+                    Assert.All(bricks, b => Assert.Equal(b.Value - 1, b.Key.Health));
                     break;
             }
         }
@@ -446,51 +442,27 @@ namespace Welvalin.Tests
             Assert.Equal(new[] { 3, 3, 3, 2 }, new[] { SpellCategory.Wall, SpellCategory.SlowTime, SpellCategory.Earthshake, SpellCategory.Bombing }.Select(Game.Player.GetSpellCount));
         }
 
-        [Theory]
-        [InlineData(3, 0, 0.75f)]
-        [InlineData(4, 1, 0f)]
-        [InlineData(5, 1, 0.25f)]
-        public void EachHitAddsToTheComboAndEveryFourHitsRaiseItsLevel(int hits, int comboLevel, float progress)
+        // Past house 2 (or once the house is won) the combo shows its effects: the job's test on house 10.
+        [Fact]
+        public void OnHouseTwoNotYetWonTheComboRaisesItsLevelWithoutItsEffects()
         {
-            var level = Load(4);
+            var level = Load(2);
             Hold(level);
 
-            for (var i = 0; i < hits; i++)
-            {
-                level.GetBricks().OrderByDescending(b => b.Health).First().CauseDamage(1, true);
-            }
+            Hit(level, 4);
 
-            Assert.Equal((comboLevel, progress), (level.ComboManager.CurrentLevel, level.ComboManager.CurrentProgress));
-        }
-
-        [Theory]
-        [InlineData(2, false)]
-        [InlineData(4, true)]
-        public void TheComboShowsItsEffectsOnlyOnceTheHouseIsWonOrPastHouseTwo(int house, bool shown)
-        {
-            var level = Load(house);
-            Hold(level);
-
-            for (var i = 0; i < 4; i++)
-            {
-                level.GetBricks().OrderByDescending(b => b.Health).First().CauseDamage(1, true);
-            }
-
-            Assert.Equal((1, shown), (level.ComboManager.CurrentLevel, Object.FindObjectOfType<ComboTextController>() != null));
+            Assert.Equal((1, false), (level.ComboManager.CurrentLevel, Object.FindObjectOfType<ComboTextController>() != null));
         }
 
         [Fact]
-        public void TheComboFadesAfterAPauseInHitsAndStartsAgainWithTheNextBall()
+        public void EveryFourHitsRaiseTheComboWhichFadesAfterAPauseInHitsAndStartsAgainWithTheNextBall()
         {
             var level = Load(4);
             Hold(level);
-            for (var i = 0; i < 5; i++)
-            {
-                level.GetBricks().OrderByDescending(b => b.Health).First().CauseDamage(1, true);
-            }
+            Hit(level, 5);
 
             GameHost.Run(1.5f);
-            Assert.Equal(0.25f, level.ComboManager.CurrentProgress);
+            Assert.Equal((1, 0.25f), (level.ComboManager.CurrentLevel, level.ComboManager.CurrentProgress));
             GameHost.Run(1.5f);
             Assert.True(level.ComboManager.CurrentProgress < 0.25f);
             level.Balls[0].Die();

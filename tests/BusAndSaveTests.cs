@@ -47,7 +47,7 @@ namespace Welvalin.Tests
         [Fact]
         public void PlayerSaveSurvivesTheJsonRoundTrip()
         {
-            Play.Start(Play.NoServer, Play.NewDir(), disableServerRequests: true);
+            Play.Offline();
             Game.Player.AddResources(ResourceType.Coin, 123);
             Game.Player.IncreaseSpell(SpellCategory.Wall, 2);
 

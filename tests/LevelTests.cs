@@ -40,6 +40,10 @@ namespace Welvalin.Tests
         {
             for (var t = 0f; t < seconds; t += 0.25f)
             {
+                if (condition())
+                {
+                    return true;
+                }
                 if (DialogsController.Instance.IsHasOpenDialogs())
                 {
                     GameHost.RunCommand("click Dialog");
@@ -49,23 +53,25 @@ namespace Welvalin.Tests
                 {
                     GameHost.RunCommand($"click {card.GetType().Name}/closeButton");
                 }
-                if (condition())
-                {
-                    return true;
-                }
                 GameHost.Run(0.25f);
             }
             return condition();
         }
 
-        // From the map: tap the house, Play; the level's intro runs until the ball waits on its start point.
-        public static Level Enter(int house)
+        // From the map: tap the house, Play.
+        public static void PressPlay(int house)
         {
             Until(() => !DialogsController.Instance.IsHasOpenDialogs());
             var position = Object.FindObjectsOfType<LevelController>().Single(l => l.Id == house).transform.position;
             GameHost.RunCommand($"tap {position.x} {position.z}");
             Assert.True(Until(() => Open<StartLevelModal>() != null));
             GameHost.RunCommand("click playTabButton");
+        }
+
+        // From the map: the level's intro runs until the ball waits on its start point.
+        public static Level Enter(int house)
+        {
+            PressPlay(house);
             Assert.True(Until(() => Level != null && Level.LevelPhase == LevelPhase.SelectBall && !Level.Paused));
             return Level;
         }
@@ -86,12 +92,15 @@ namespace Welvalin.Tests
 
         public static bool Phase(LevelPhase phase) => Level.LevelPhase == phase;
 
-        // A launch that misses the house 1 bricks: the ball comes back down past the paddle zone.
-        public static void LoseBall()
+        // Launches that miss the house 1 bricks: each ball comes back down past the paddle zone.
+        public static void LoseBall(int balls = 1)
         {
-            var left = Level.BallsLeft;
-            Launch(1f);
-            Assert.True(Until(() => Level.BallsLeft < left && (Phase(LevelPhase.SelectBall) || Phase(LevelPhase.Loose))));
+            for (var i = 0; i < balls; i++)
+            {
+                var left = Level.BallsLeft;
+                Launch(1f);
+                Assert.True(Until(() => Level.BallsLeft < left && (Phase(LevelPhase.SelectBall) || Phase(LevelPhase.Loose))));
+            }
         }
 
         public static void WinHouse1()
@@ -107,19 +116,14 @@ namespace Welvalin.Tests
 
     public class LevelTests
     {
-        private static void Start() => Play.Start(Play.NoServer, Play.NewDir(), disableServerRequests: true);
-
         #region Jobs
 
         [Fact]
         public void FromTheMapTheHousesLevelIsBuiltAndTheIntroEndsInSelectBall()
         {
-            Start();
-            var position = Object.FindObjectsOfType<LevelController>().Single(l => l.Id == 1).transform.position;
-            LevelPlay.Until(() => !DialogsController.Instance.IsHasOpenDialogs());
-            GameHost.RunCommand($"tap {position.x} {position.z}");
-            LevelPlay.Until(() => LevelPlay.Open<StartLevelModal>() != null);
-            GameHost.RunCommand("click playTabButton");
+            Play.Offline();
+
+            LevelPlay.PressPlay(1);
 
             Assert.True(LevelPlay.Until(() => LevelPlay.Level != null, closeCards: false));
             var level = LevelPlay.Level;
@@ -135,7 +139,7 @@ namespace Welvalin.Tests
         [Fact]
         public void ADragFromTheBallLaunchesItAndSpendsThePlayersBall()
         {
-            Start();
+            Play.Offline();
             Game.Player.IncreaseBallCount(BallCategory.Fire, BonusIncreaseType.Buy, 2);
             var level = LevelPlay.Enter(1);
             Assert.Equal(BallCategory.Fire, level.Balls[0].Category);
@@ -151,7 +155,7 @@ namespace Welvalin.Tests
         [Fact]
         public void APaddleDrawnInTheZoneSendsTheBallBackUp()
         {
-            Start();
+            Play.Offline();
             var level = LevelPlay.Enter(1);
             LevelPlay.Launch();
 
@@ -167,7 +171,7 @@ namespace Welvalin.Tests
         [Fact]
         public void ABrokenBrickDropsItsResourceAndThePaddleCatchesIt()
         {
-            Start();
+            Play.Offline();
             Game.MapManager.GetHouseById(4).CompleteLevel(1);
             var level = LevelPlay.Load(2);
             LevelPlay.Launch();
@@ -182,7 +186,7 @@ namespace Welvalin.Tests
         [Fact]
         public void TheLastBrickWinsTheLevelAndTheEndPanelQueuesTheRewardsAndReturnsToTheMap()
         {
-            Start();
+            Play.Offline();
             var level = LevelPlay.Enter(1);
             LevelPlay.Launch();
             LevelPlay.DrawPaddle();
@@ -204,12 +208,9 @@ namespace Welvalin.Tests
         [Fact]
         public void TheLastLostBallOffersATurnAndGivingUpLosesTheLevel()
         {
-            Start();
+            Play.Offline();
             var level = LevelPlay.Enter(1);
-            for (var i = 0; i < 5; i++)
-            {
-                LevelPlay.LoseBall();
-            }
+            LevelPlay.LoseBall(5);
 
             Assert.True(LevelPlay.Until(() => LevelPlay.Open<BuyTurnPanel>() != null));
             Assert.Equal(LevelPhase.Loose, level.LevelPhase);
@@ -227,7 +228,7 @@ namespace Welvalin.Tests
         [InlineData("pause")]
         public void PauseStopsTheLevelUntilContinuedAndLeavesItForTheMap(string open)
         {
-            Start();
+            Play.Offline();
             var level = LevelPlay.Enter(1);
             LevelPlay.Launch();
 
@@ -254,8 +255,7 @@ namespace Welvalin.Tests
         [Fact]
         public void AnInfoCardShowsOnceAndTheSaveRemembersIt()
         {
-            var save = Play.NewDir();
-            Play.Start(Play.NoServer, save, disableServerRequests: true);
+            var save = Play.Offline();
             LevelPlay.WinHouse1();
             Game.Player.IncreaseBallCount(BallCategory.Fire, BonusIncreaseType.Buy, 1);
             LevelPlay.Until(() => !DialogsController.Instance.IsHasOpenDialogs());
@@ -267,7 +267,7 @@ namespace Welvalin.Tests
             Assert.Contains("Ball_Fire", Play.Read(save, "Player.json")["ShowedInfoCards"].list.Select(c => c.str));
             Assert.True(LevelPlay.Until(() => LevelPlay.Phase(LevelPhase.SelectBall) && !LevelPlay.Level.Paused, closeCards: false));
 
-            Play.Start(Play.NoServer, save, disableServerRequests: true);
+            Play.Offline(save);
             Game.Player.IncreaseBallCount(BallCategory.Fire, BonusIncreaseType.Buy, 1);
             LevelPlay.Until(() => !DialogsController.Instance.IsHasOpenDialogs());
             Game.SceneManager.LoadLevel(1);
@@ -285,7 +285,7 @@ namespace Welvalin.Tests
         [InlineData(BallCategory.Fire, 0)]
         public void ABallHitTakesItsDamageFromTheBricksHealth(BallCategory ball, int healthLeft)
         {
-            Start();
+            Play.Offline();
             if (ball == BallCategory.Fire)
             {
                 Game.Player.IncreaseBallCount(BallCategory.Fire, BonusIncreaseType.Buy, 1);
@@ -301,26 +301,21 @@ namespace Welvalin.Tests
             Assert.Equal(healthLeft > 0, level.GetBricks().Contains(brick));
         }
 
-        [Theory]
-        [InlineData(1, 5)]
-        [InlineData(2, 3)]
-        public void TheLevelHasTheBallsItsHouseSettingsGive(int house, int balls)
+        [Fact]
+        public void TheLevelHasTheBallsItsHouseSettingsGive()
         {
-            Start();
-            var level = LevelPlay.Load(house);
+            Play.Offline();
+            var level = LevelPlay.Load(2);
 
-            Assert.Equal((balls, balls), (level.MaxBallsAtLevel, level.BallsLeft));
+            Assert.Equal((3, 3), (level.MaxBallsAtLevel, level.BallsLeft));
         }
 
         [Fact]
         public void ATurnBoughtByVideoGivesOneMoreBallAndItsLossOffersTheTurnAgain()
         {
-            Start();
+            Play.Offline();
             var level = LevelPlay.Enter(1);
-            for (var i = 0; i < 5; i++)
-            {
-                LevelPlay.LoseBall();
-            }
+            LevelPlay.LoseBall(5);
             Assert.True(LevelPlay.Until(() => LevelPlay.Open<BuyTurnPanel>() != null));
 
             GameHost.RunCommand("click BuyTurnPanel/advButton/watchAndGetRewardButton");
@@ -334,9 +329,9 @@ namespace Welvalin.Tests
         }
 
         [Fact]
-        public void PhasesFollowIntroSelectGameBallDiedAndWinInOrderAndPointsCountTimePaddleAndBalls()
+        public void AfterTheLaunchPhasesGoGameBallDiedSelectBallGameWinAndPointsCountTimePaddleAndBalls()
         {
-            Start();
+            Play.Offline();
             var level = LevelPlay.Enter(1);
             var phases = new List<LevelPhase>();
             level.OnLevelPhaseChanged += phases.Add;

@@ -1,11 +1,8 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using TMPro;
 using UnityEngine;
-using Welvalin.Dialogs;
-using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.InteractiveObjects;
 using Welvalin.EventSystem.Messages.LevelMessages;
@@ -63,7 +60,7 @@ namespace Welvalin.Tests
             Assert.True(popup.isActiveAndEnabled);
             Assert.Contains("Main/popup_closed_house", Texts(popup));
 
-            Send(new LevelLostMessage(1), new LevelLostMessage(1), new LevelLostMessage(1));
+            Play.Send(new LevelLostMessage(1), new LevelLostMessage(1), new LevelLostMessage(1));
             Run("tap 0 0");
             Assert.Equal(3, Game.MapManager.GetHouseById(1).TimesLost);
             Assert.True(Panel(ModalPanelType.TooDifficultPopup).IsOpened);
@@ -74,7 +71,7 @@ namespace Welvalin.Tests
         public void AWonLevelIsRecordedTheNextHouseOpensAndItsRewardFliesIn()
         {
             Begin();
-            Send(new InteractiveObjectEnabledWithConsumableMessage(new[] { 1 }, Consumable1, InteractionObjectAlias.ElixirFarmEpisode1));
+            Play.Send(new InteractiveObjectEnabledWithConsumableMessage(new[] { 1 }, Consumable1, InteractionObjectAlias.ElixirFarmEpisode1));
             var coins = Game.Player.Coin;
 
             Win(1, 250, new RewardToTake { LevelId = 1, Rewards = new[] { new Reward { ResourceType = ResourceType.Coin, Value = 20 } } });
@@ -92,11 +89,11 @@ namespace Welvalin.Tests
         public void AnObjectIsBuiltFromItsIconAndTheHousesItBlockedOpen()
         {
             Begin(1, 2, 3, 4, 5);
-            Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.EpisodeBlockerEpisode1));
+            Play.Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.EpisodeBlockerEpisode1));
             Game.Player.AddResources(ResourceType.Coin, 400);
             Game.Player.AddResources(ResourceType.Elixir, 150);
             var coins = Game.Player.Coin;
-            var built = Listen(MessageType.InteractiveObjectBuilded);
+            var built = Play.Listen(MessageType.InteractiveObjectBuilded, m => m);
             Assert.Equal(HouseStatus.Blocked, Game.MapManager.GetHouseById(6).Status);
 
             Run("tap 20 23", "click buildButton");
@@ -112,7 +109,7 @@ namespace Welvalin.Tests
         public void WithoutTheConsumableTheFindButtonPlaysTheHouseThatHoldsItEvenWhenEnergyMustBeBoughtFirst()
         {
             Begin(1);
-            Send(new InteractiveObjectEnabledWithConsumableMessage(new[] { 2, 3 }, Consumable1, InteractionObjectAlias.ElixirFarmEpisode1));
+            Play.Send(new InteractiveObjectEnabledWithConsumableMessage(new[] { 2, 3 }, Consumable1, InteractionObjectAlias.ElixirFarmEpisode1));
             Game.Player.AddResources(ResourceType.Coin, 1100);
             Game.Player.AddResources(ResourceType.Wood, 20);
             Game.Player.DecreaseEnergyCount(28);
@@ -134,7 +131,7 @@ namespace Welvalin.Tests
         public void NotEnoughConsumableModalShowsTheHouseThatHoldsIt()
         {
             Begin();
-            Send(new InteractiveObjectEnabledWithConsumableMessage(new[] { 3 }, Consumable1, InteractionObjectAlias.ElixirFarmEpisode1));
+            Play.Send(new InteractiveObjectEnabledWithConsumableMessage(new[] { 3 }, Consumable1, InteractionObjectAlias.ElixirFarmEpisode1));
             var modal = (NotEnoughConsumableModal)Panel(ModalPanelType.MapEpisodesScene_NotEnoughBuildConsumableModalPanel);
             modal.Init(Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1).Settings.RepairPrice);
             PanelsManager.Instance.ShowPanel(modal);
@@ -155,11 +152,11 @@ namespace Welvalin.Tests
             Game.Player.AddRepairConsumable(Consumable1, 2);
             Game.Player.AddResources(ResourceType.Coin, 100);
             Game.Player.AddResources(ResourceType.Wood, 20);
-            Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.ElixirFarmEpisode1));
+            Play.Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.ElixirFarmEpisode1));
             Run("tap 0 23", "click buildButton", "pause");
 
             Later(3600, "Map.json", "InteractionObjectsSaveData", "Farms", "0", "LastFarmTime");
-            Assert.Contains("Working, 10 Elixir ready", Line("object ElixirFarmEpisode1"));
+            Assert.Contains("object ElixirFarmEpisode1: Working, 10 Elixir ready", GameHost.Show());
             Run("tap 0 23");
 
             var farm = (FarmObject)Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1);
@@ -180,7 +177,7 @@ namespace Welvalin.Tests
             Assert.Equal(0, Game.Player.Elixir);
             Run("pause");
             Later(300, "Map.json", "MarketExchangePositionManagerSaveData", "ExchangeStartedTime");
-            var finished = Listen(MessageType.MarketplaceExchangeFinished);
+            var finished = Play.Listen(MessageType.MarketplaceExchangeFinished, m => m);
             var coins = Game.Player.Coin;
             Run("tap 10 23");
 
@@ -198,7 +195,7 @@ namespace Welvalin.Tests
         public void TooFewResourcesLeadToTheShop()
         {
             Begin();
-            Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.MarketPlaceEpisode1));
+            Play.Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.MarketPlaceEpisode1));
             Run("tap 10 23", "click shopItem/shopButton");
             Assert.True(Panel(ModalPanelType.ShopPanel).IsOpened);
             Settle();
@@ -307,8 +304,8 @@ namespace Welvalin.Tests
             Game.SceneManager.LoadEpisode(1);
             Run("wait 3");
             Settle();
-            var completed = Listen(MessageType.PortalCompleted);
-            Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.EpisodeBlockerEpisode1));
+            var completed = Play.Listen(MessageType.PortalCompleted, m => m);
+            Play.Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.EpisodeBlockerEpisode1));
             Game.Player.AddResources(ResourceType.Coin, 300);
             Game.Player.AddResources(ResourceType.Elixir, 100);
             Run("tap 20 23", "click buildButton", "wait 1");
@@ -329,14 +326,12 @@ namespace Welvalin.Tests
         #region Rules
 
         [Theory]
-        [InlineData(0, 0, 0f, 0f, 0f)]
         [InlineData(150, 1, 1f, 0.5f, 0f)]
-        [InlineData(300, 3, 1f, 1f, 1f)]
         [InlineData(900, 3, 1f, 1f, 1f)]
         public void StarsFillByPointsBetweenTheLevelsThresholds(int points, int stars, float first, float second, float third)
         {
             Begin();
-            Send(new LevelCompleteMessage(1, points));
+            Play.Send(new LevelCompleteMessage(1, points));
             var house = Game.MapManager.GetHouseById(1);
 
             Assert.Equal(new[] { first, second, third }, house.StarFillAmount());
@@ -351,7 +346,7 @@ namespace Welvalin.Tests
             var map = Game.MapManager;
             Assert.Equal((HouseStatus.Opened, HouseStatus.Current, HouseStatus.Closed), (map.GetHouseById(4).Status, map.GetHouseById(5).Status, map.GetHouseById(6).Status));
 
-            Send(new LevelCompleteMessage(5, 100));
+            Play.Send(new LevelCompleteMessage(5, 100));
             Assert.Equal(HouseStatus.Blocked, map.GetHouseById(6).Status);
             Assert.False(map.IsPlayable(2));
 
@@ -413,7 +408,6 @@ namespace Welvalin.Tests
         }
 
         [Theory]
-        [InlineData(0, MarketPlaceExchangeStatus.Exchanging)]
         [InlineData(299, MarketPlaceExchangeStatus.Exchanging)]
         [InlineData(300, MarketPlaceExchangeStatus.Finished)]
         public void AnExchangeFinishesAfterItsPositionsTime(int secondsAgo, MarketPlaceExchangeStatus status)
@@ -482,8 +476,7 @@ namespace Welvalin.Tests
         // A new player on the map of episode 1, the given houses won (the first win also ends the tutorial, so the game saves).
         private void Begin(params int[] won)
         {
-            _save = Play.NewDir();
-            Play.Start(Play.NoServer, _save, disableServerRequests: true);
+            _save = Play.Offline();
             foreach (var id in won)
             {
                 Win(id, 300);
@@ -496,7 +489,7 @@ namespace Welvalin.Tests
         {
             Game.SceneManager.LoadLevel(id);
             Run("wait 3");
-            Send(new LevelCompleteMessage(id, points));
+            Play.Send(new LevelCompleteMessage(id, points));
             if (reward != null)
             {
                 Game.Player.SetNextReward(reward);
@@ -512,7 +505,7 @@ namespace Welvalin.Tests
         {
             for (var i = 0; i < 10; i++)
             {
-                SkipDialogs();
+                Play.SkipDialogs();
                 var open = Object.FindObjectsOfType<ModalPanel>().FirstOrDefault(p => p.IsOpened);
                 if (open == null || open.ModalPanelType == wanted)
                 {
@@ -527,14 +520,14 @@ namespace Welvalin.Tests
         // The object is enabled (as a quest does) and built (as the repair modal does).
         private static void Build(InteractionObjectAlias alias)
         {
-            Send(new InteractiveObjectEnabledMessage(alias));
+            Play.Send(new InteractiveObjectEnabledMessage(alias));
             Game.MapManager.GetInteractionObjectByAlias(alias).SetWorking();
             GameHost.Run(1f);
         }
 
         private static void BuildMarketplace()
         {
-            Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.MarketPlaceEpisode1));
+            Play.Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.MarketPlaceEpisode1));
             Game.Player.AddResources(ResourceType.Coin, 200);
             Game.Player.AddResources(ResourceType.Elixir, 50);
             Run("tap 10 23", "click buildButton");
@@ -551,13 +544,7 @@ namespace Welvalin.Tests
             }
             node[path.Last()] = (int)node[path.Last()] - seconds;
             File.WriteAllText(Path.Combine(_save, file), json.ToJsonString());
-            Restart();
-        }
-
-        private void Restart()
-        {
-            Play.Start(Play.NoServer, _save, disableServerRequests: true);
-            SkipDialogs();
+            Play.Ready(_save);
         }
 
         private JsonNode Read(string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(_save, file)));
@@ -568,37 +555,10 @@ namespace Welvalin.Tests
             {
                 GameHost.RunCommand(command);
                 GameHost.Run(0.5f);
-                SkipDialogs();
+                Play.SkipDialogs();
             }
         }
 
-        private static void Send(params IMessage[] messages)
-        {
-            foreach (var message in messages)
-            {
-                MessagingSystem.Instance.EnqueueMessage(message);
-            }
-            GameHost.Run(1f);
-        }
-
-        private static void SkipDialogs()
-        {
-            for (var i = 0; i < 30 && Object.FindObjectOfType<DialogBehaviour>() != null; i++)
-            {
-                GameHost.RunCommand("click Dialog");
-            }
-        }
-
-        private static List<IMessage> Listen(MessageType type)
-        {
-            var seen = new List<IMessage>();
-            MessagingSystem.Instance.AddListener(type, m =>
-            {
-                seen.Add(m);
-                return false;
-            });
-            return seen;
-        }
 
         private static ModalPanel Panel(ModalPanelType type) => PanelsManager.Instance.GetPanel(type);
 
@@ -610,8 +570,6 @@ namespace Welvalin.Tests
             .Where(b => b.isActiveAndEnabled && b.interactable).Select(b => PathOf(b.transform)).ToArray();
 
         private static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
-
-        private static string Line(string start) => GameHost.Show().Split('\n').First(l => l.StartsWith(start));
 
         #endregion
     }

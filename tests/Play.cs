@@ -6,6 +6,10 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Welvalin.Dialogs;
+using Welvalin.EventSystem;
+using Welvalin.EventSystem.Messages;
+using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.GameServer;
 using Welvalin.Host;
 using Welvalin.Map.Scripts.Controllers;
@@ -34,10 +38,89 @@ namespace Welvalin.Tests
             return server;
         }
 
-        public static void Start(string apiEndPoint, string save, string device = "device-1", bool disableServerRequests = false)
+        public static void Start(string apiEndPoint, string save, string device = "device-1", bool disableServerRequests = false, bool debugInfo = false)
         {
             SystemInfo.deviceUniqueIdentifier = device;
-            GameHost.Start(null, save, apiEndPoint, disableServerRequests);
+            GameHost.Start(null, save, apiEndPoint, disableServerRequests, debugInfo);
+        }
+
+        // A start without the server (the game's DisableServerRequests switch); returns the save folder.
+        public static string Offline(string save = null, bool debugInfo = false)
+        {
+            save ??= NewDir();
+            Start(NoServer, save, disableServerRequests: true, debugInfo: debugInfo);
+            return save;
+        }
+
+        // A start without the server with its opening dialogs read.
+        public static string Ready(string save = null, bool debugInfo = false)
+        {
+            save = Offline(save, debugInfo);
+            SkipDialogs();
+            return save;
+        }
+
+        // The app goes to the background (it saves) and starts again.
+        public static void Restart(string save, bool debugInfo = false)
+        {
+            GameHost.RunCommand("pause");
+            Offline(save, debugInfo);
+        }
+
+        public static string Click(string name) => GameHost.RunCommand("click " + name);
+
+        public static void SkipDialogs()
+        {
+            for (var i = 0; i < 30 && UnityEngine.Object.FindObjectOfType<DialogBehaviour>() != null; i++)
+            {
+                GameHost.RunCommand("click Dialog");
+            }
+        }
+
+        public static void Send(params IMessage[] messages)
+        {
+            foreach (var message in messages)
+            {
+                MessagingSystem.Instance.EnqueueMessage(message);
+            }
+            GameHost.Run(1f);
+        }
+
+        // The houses won as their levels report it, one after the other, without play.
+        public static void Won(params int[] houses)
+        {
+            foreach (var house in houses)
+            {
+                Send(new LevelCompleteMessage(house, 250));
+            }
+        }
+
+        public static List<T> Listen<T>(MessageType type, Func<IMessage, T> what)
+        {
+            var seen = new List<T>();
+            MessagingSystem.Instance.AddListener(type, m =>
+            {
+                seen.Add(what(m));
+                return false;
+            });
+            return seen;
+        }
+
+        // The game's log while `act` runs.
+        public static List<string> Log(Action act)
+        {
+            var lines = new List<string>();
+            Application.LogCallback log = (text, stack, type) => lines.Add(text);
+            Application.logMessageReceived += log;
+            try
+            {
+                act();
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            return lines;
         }
 
         // House 1 won through its level (LevelPlay), then the app is paused: save and upload.

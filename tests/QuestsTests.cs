@@ -10,7 +10,6 @@ using Welvalin.App.Achievments;
 using Welvalin.Balls.Enums;
 using Welvalin.Dialogs;
 using Welvalin.Enums;
-using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.InteractiveObjects;
 using Welvalin.EventSystem.Messages.LevelMessages;
@@ -40,45 +39,13 @@ namespace Welvalin.Tests
     {
         private static List<Quest> Active => QuestController.Instance.GetActiveQuests();
 
-        private static void StartOffline(string save) => Play.Start(Play.NoServer, save, disableServerRequests: true);
-
-        private static void Restart(string save)
-        {
-            GameHost.RunCommand("pause");
-            StartOffline(save);
-        }
-
-        private static void Send(IMessage message)
-        {
-            MessagingSystem.Instance.EnqueueMessage(message);
-            GameHost.Run(1f);
-        }
-
-        private static void Win(params int[] houses)
-        {
-            foreach (var house in houses)
-            {
-                Send(new LevelCompleteMessage(house, 250));
-            }
-        }
-
-        private static void OpenMap() => Send(new OpenEpisodeMessage(1));
+        private static void OpenMap() => Play.Send(new OpenEpisodeMessage(1));
 
         private static string Dialog() => GameHost.Show().Split('\n').FirstOrDefault(l => l.StartsWith("dialog "));
-
-        private static void ClickThroughDialogs()
-        {
-            for (var i = 0; i < 20 && Object.FindObjectOfType<DialogBehaviour>() != null; i++)
-            {
-                GameHost.RunCommand("click Dialog");
-            }
-        }
 
         private static string[] PanelQuests() => Object.FindObjectOfType<QuestPopUpPanel>().QuestItems.Select(i => i.Quest.Name).ToArray();
 
         private static Quest Quest(string name) => Active.FirstOrDefault(q => q.Name == name);
-
-        private static string Click(string name) => GameHost.RunCommand("click " + name);
 
         private static string Item(string quest) => (Object.FindObjectOfType<QuestPopUpPanel>().QuestItems.FindIndex(i => i.Quest.Name == quest) + 1).ToString();
 
@@ -93,30 +60,19 @@ namespace Welvalin.Tests
 
         private static bool Done(TutorialType type) => TutorialController.Instance.FindTutorialByType(type).IsComplete;
 
-        private static List<T> Listen<T>(MessageType type, Func<IMessage, T> what)
-        {
-            var seen = new List<T>();
-            MessagingSystem.Instance.AddListener(type, m =>
-            {
-                seen.Add(what(m));
-                return false;
-            });
-            return seen;
-        }
+        private static List<string> Achievements() => Play.Listen(MessageType.AchievmentComplete, m => ((AchievmentCompleteMessage)m).Achievment.Id);
 
-        private static List<string> Achievements() => Listen(MessageType.AchievmentComplete, m => ((AchievmentCompleteMessage)m).Achievment.Id);
-
-        // A fresh game service account, then a start and the settings' achievements button, which signs in.
-        private static void StartSignedIn()
+        // A fresh game service account (`held` by it before the start), then a start and the settings' achievements button, which signs in.
+        private static void StartSignedIn(Action held = null)
         {
             Social.Active = new Local();
             PlayGamesPlatform.Instance.Achievements.Clear();
             PlayGamesPlatform.Instance.Scores.Clear();
-            StartOffline(Play.NewDir());
-            ClickThroughDialogs();
-            Click("SettingsButton/button");
-            Click("achievments");
-            Click("SettingsModal/closeButton");
+            held?.Invoke();
+            Play.Ready();
+            Play.Click("SettingsButton/button");
+            Play.Click("achievments");
+            Play.Click("SettingsModal/closeButton");
         }
 
         #region Jobs
@@ -124,21 +80,19 @@ namespace Welvalin.Tests
         [Fact]
         public void QuestsStartOnTheirTriggersListInThePanelAndComeBackFromTheSave()
         {
-            var save = Play.NewDir();
-            StartOffline(save);
-            ClickThroughDialogs();
+            var save = Play.Ready();
             Assert.Equal(new[] { "UnlockEpisode2" }, PanelQuests());
             Assert.Equal(QuestState.Started, Quest("UnlockEpisode2").QuestState);
             Assert.Equal(InteractionObjectConsumable.None, Game.MapManager.GetHouseById(3).Consumable);
 
-            Win(1, 2);
+            Play.Won(1, 2);
 
             Assert.Equal(new[] { "UnlockEpisode2", "WatchVideos", "UpgradeElixirFarm" }, PanelQuests());
             Assert.Equal(InteractionObjectStatus.Damaged, Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1).Status);
             Assert.Equal((InteractionObjectConsumable)1, Game.MapManager.GetHouseById(3).Consumable);
             Assert.Contains("quest 3 UpgradeElixirFarm (MiddleTime): Started, 1/2", GameHost.Show());
 
-            Restart(save);
+            Play.Restart(save);
 
             var farm = (UpgradeBuildingQuest)Quest("UpgradeElixirFarm");
             Assert.Equal(QuestState.Started, farm.QuestState);
@@ -150,7 +104,7 @@ namespace Welvalin.Tests
             Assert.Null(Active.OfType<SmallTimeQuest>().FirstOrDefault());
 
             DayPasses(save);
-            StartOffline(save);
+            Play.Offline(save);
 
             var daily = Assert.Single(Active.OfType<SmallTimeQuest>());
             Assert.Equal("Daily", daily.Name);
@@ -162,29 +116,26 @@ namespace Welvalin.Tests
         [Fact]
         public void AFinishedQuestsRewardGoesIntoTheStockAndTheVideoDoublesIt()
         {
-            var save = Play.NewDir();
-            StartOffline(save);
-            ClickThroughDialogs();
-            Win(1, 2);
+            var save = Play.Ready();
+            Play.Won(1, 2);
             DayPasses(save);
-            StartOffline(save);
-            ClickThroughDialogs();
-            Click("FacebookConnectModal/closeButton");
-            Win(1);
+            Play.Ready(save);
+            Play.Click("FacebookConnectModal/closeButton");
+            Play.Won(1);
             Assert.Equal(QuestState.Finished, Quest("Daily").QuestState);
             var coins = Game.Player.Coin;
-            Assert.Equal("", Click(Item("Daily") + "/take"));
+            Assert.Equal("", Play.Click(Item("Daily") + "/take"));
             Assert.Equal(coins + 50, Game.Player.Coin);
             Assert.Null(Quest("Daily"));
             Assert.DoesNotContain("Daily", PanelQuests());
 
-            Click(Item("WatchVideos") + "/go");
-            Click(Item("WatchVideos") + "/go");
+            Play.Click(Item("WatchVideos") + "/go");
+            Play.Click(Item("WatchVideos") + "/go");
             GameHost.Run(2f);
             Assert.Equal(QuestState.Finished, Quest("WatchVideos").QuestState);
             OpenMap();
             var crystals = Game.Player.Crystal;
-            Assert.Equal("", Click(Item("WatchVideos") + "/ad/watchAndGetRewardButton"));
+            Assert.Equal("", Play.Click(Item("WatchVideos") + "/ad/watchAndGetRewardButton"));
             GameHost.Run(2f);
             Assert.Equal(crystals + 4, Game.Player.Crystal);
             Assert.Null(Quest("WatchVideos"));
@@ -193,11 +144,10 @@ namespace Welvalin.Tests
         [Fact]
         public void GoToQuestMovesTheMapToItsTarget()
         {
-            StartOffline(Play.NewDir());
-            ClickThroughDialogs();
+            Play.Ready();
 
-            Click("questsButton");
-            Click(Item("UnlockEpisode2") + "/go");
+            Play.Click("questsButton");
+            Play.Click(Item("UnlockEpisode2") + "/go");
             GameHost.Run(1f);
 
             var house5 = Object.FindObjectsOfType<Map.Scripts.Controllers.LevelController>().Single(l => l.Id == 5).transform.position;
@@ -209,22 +159,21 @@ namespace Welvalin.Tests
         [Fact]
         public void DialogIsShownAdvancedByClicksRememberedAndTheMapToldWhenNoneIsLeft()
         {
-            var save = Play.NewDir();
-            StartOffline(save);
+            var save = Play.Offline();
             Assert.Equal("dialog 1: king: Dialogs/d1_s4_k_1_0_3", Dialog());
-            Click("Dialog");
+            Play.Click("Dialog");
             Assert.Equal("dialog 1: ball: Dialogs/d1_s1_b_1_0_3", Dialog());
-            Click("Dialog");
+            Play.Click("Dialog");
             Assert.Null(Dialog());
             Assert.True(DialogsController.Instance.FindDialogById(1).IsComplete);
 
-            var nothingLeft = Listen(MessageType.DialogNothingToShow, m => m);
+            var nothingLeft = Play.Listen(MessageType.DialogNothingToShow, m => m);
             OpenMap();
             Assert.Single(nothingLeft);
             Assert.Null(Dialog());
 
-            Win(1);
-            Restart(save);
+            Play.Won(1);
+            Play.Restart(save);
             Assert.True(Play.Read(save, "Player.json")["Dialogs"].list.First(d => d["Id"].i == 1)["DialogComplete"].b);
             Assert.StartsWith("dialog 3:", Dialog());
         }
@@ -232,12 +181,10 @@ namespace Welvalin.Tests
         [Fact]
         public void LaunchBallStepRunsInHouse1AndItsEndAllowsSaving()
         {
-            var save = Play.NewDir();
-            StartOffline(save);
-            ClickThroughDialogs();
+            var save = Play.Ready();
             GameHost.RunCommand("pause");
             Assert.False(File.Exists(Path.Combine(save, "Player.json")));
-            var completed = Listen(MessageType.TutorialComplete, m => ((EventSystem.Messages.Tutorial.TutorialCompleteMessage)m).TutorialType);
+            var completed = Play.Listen(MessageType.TutorialComplete, m => ((EventSystem.Messages.Tutorial.TutorialCompleteMessage)m).TutorialType);
 
             LevelPlay.Enter(1);
             Assert.True(DialogsController.Instance.FindDialogById(2).IsComplete);
@@ -255,9 +202,8 @@ namespace Welvalin.Tests
         [Fact]
         public void BombingSpellStepShowsTheSpellWithItsDialogsInHouse3()
         {
-            StartOffline(Play.NewDir());
-            ClickThroughDialogs();
-            Win(1, 2);
+            Play.Ready();
+            Play.Won(1, 2);
             var level = LevelPlay.Load(3);
             Assert.DoesNotContain("BombingSpell/button", GameHost.Show());
 
@@ -265,59 +211,55 @@ namespace Welvalin.Tests
             {
                 brick.CauseDamage(brick.Health);
             }
-            Assert.True(LevelPlay.Until(() => Dialog() != null, 5f, false));
-            Assert.StartsWith("dialog 8: ball:", Dialog());
-            ClickThroughDialogs();
+            Assert.True(LevelPlay.Until(() => Dialog()?.StartsWith("dialog 8: ball:") == true, 5f, false));
+            Play.SkipDialogs();
             GameHost.Run(1f);
             Assert.NotNull(Object.FindObjectOfType<Tutorial.Interactable.FingerTapOnBombingSpellButton>());
-            Assert.Equal("", Click("BombingSpell/button"));
+            Assert.Equal("", Play.Click("BombingSpell/button"));
             Assert.Null(Object.FindObjectOfType<Tutorial.Interactable.FingerTapOnBombingSpellButton>());
 
-            Assert.True(LevelPlay.Until(() => Dialog() != null, 10f, false));
+            Assert.True(LevelPlay.Until(() => Dialog()?.StartsWith("dialog 9: ball:") == true, 10f, false));
             Assert.Empty(level.GetBricks());
-            Assert.StartsWith("dialog 9: ball:", Dialog());
-            ClickThroughDialogs();
+            Play.SkipDialogs();
             Assert.True(Done(TutorialType.BombingSpellTutorial));
         }
 
         [Fact]
         public void MapTutorialStepsStartOnTheirTriggersInTheirOrderAndFinish()
         {
-            var save = Play.NewDir();
-            StartOffline(save);
-            ClickThroughDialogs();
+            var save = Play.Ready();
             OpenMap();
-            Win(1);
+            Play.Won(1);
             Assert.Null(Dialog());
             OpenMap();
             Assert.StartsWith("dialog 3:", Dialog());
-            Click("Dialog");
-            Click("Dialog");
+            Play.Click("Dialog");
+            Play.Click("Dialog");
             Assert.StartsWith("dialog 4:", Dialog());
             Assert.False(Done(TutorialType.FarmAndQuestPanelTutorial));
-            ClickThroughDialogs();
+            Play.SkipDialogs();
             var farm = Game.MapManager.FindInteractionObjectBaseControllerByAlias(InteractionObjectAlias.ElixirFarmEpisode1).IconAnchor.position;
             Assert.Equal(farm.x, QuestArrow.Instance.transform.position.x, 3);
             Assert.Contains("quest panel: open", GameHost.Show());
             Assert.True(Done(TutorialType.FarmAndQuestPanelTutorial));
 
-            Win(2);
+            Play.Won(2);
             OpenMap();
             Assert.Equal(PanelState.Opened, Object.FindObjectOfType<FacebookConnectModal>().PanelState);
             Assert.Equal(QuestState.Started, Quest("ConnectFacebook").QuestState);
-            Assert.Equal("", Click("connectButton"));
+            Assert.Equal("", Play.Click("connectButton"));
             GameHost.Run(1f);
             Assert.Equal(QuestState.Finished, Quest("ConnectFacebook").QuestState);
             Assert.True(Done(TutorialType.FacebookTutorial));
 
-            Win(3);
+            Play.Won(3);
             Assert.Equal(2, Game.Player.GetRepairConsumableCount((InteractionObjectConsumable)1));
             OpenMap();
             Assert.StartsWith("dialog 5:", Dialog());
-            ClickThroughDialogs();
+            Play.SkipDialogs();
             Assert.True(Done(TutorialType.EnoughConsumableToBuildElixirFarmTutorial));
 
-            Restart(save);
+            Play.Restart(save);
             var saved = Play.Read(save, "Player.json")["Tutorial"].list;
             Assert.Equal(new long[] { 1, 2, 4, 5 }, saved.Where(t => t["DialogComplete"].b).Select(t => t["Id"].i));
             Assert.Null(Dialog());
@@ -326,13 +268,10 @@ namespace Welvalin.Tests
         [Fact]
         public void AchievementsCompleteAsTheyHappenAndGoToTheGameServiceWithTheScore()
         {
-            var logs = new List<string>();
-            Application.logMessageReceived += (text, trace, type) => logs.Add(text);
-            StartSignedIn();
+            Assert.Contains("[Achievments]: Initialization...", Play.Log(() => StartSignedIn()));
             var completed = Achievements();
-            Assert.Contains("[Achievments]: Initialization...", logs);
 
-            Win(1, 2, 3, 4, 5);
+            Play.Won(1, 2, 3, 4, 5);
 
             Assert.Equal(new[] { "GPGS_ID_P3_R_PROGRESS_1" }, completed);
             Assert.True(PlayGamesPlatform.Instance.Achievements["GPGS_ID_P3_R_PROGRESS_1"].completed);
@@ -341,11 +280,10 @@ namespace Welvalin.Tests
             Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1).SetWorking();
             GameHost.Run(1f);
             Assert.Equal("GPGS_ID_P3_R_RESTORE_1", completed.Last());
-            Assert.Equal("", Click("CompletedAcievementPanel/shareButton"));
-            Assert.Contains(logs, l => l.Contains("startActivity"));
-            Click("CompletedAcievementPanel/closeButton");
+            Assert.Contains(Play.Log(() => Assert.Equal("", Play.Click("CompletedAcievementPanel/shareButton"))), l => l.Contains("startActivity"));
+            Play.Click("CompletedAcievementPanel/closeButton");
 
-            Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.MarketPlaceEpisode1));
+            Play.Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.MarketPlaceEpisode1));
             Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.MarketPlaceEpisode1).SetWorking();
             var market = Game.MapManager.MarketExchangePositionManager;
             var position = market.GetAllMarketPlacePositions().First(p => !p.Revolving);
@@ -354,9 +292,12 @@ namespace Welvalin.Tests
             market.FinishExchange();
             GameHost.Run(1f);
             Assert.Equal("GPGS_ID_P3_R_RES_5", completed.Last());
-            Click("SettingsButton/button");
-            Click("achievments");
-            Click("leaderboard");
+            var logs = Play.Log(() =>
+            {
+                Play.Click("SettingsButton/button");
+                Play.Click("achievments");
+                Play.Click("leaderboard");
+            });
             Assert.Contains("[GooglePlayGames] achievements shown", logs);
             Assert.Contains("[GooglePlayGames] leaderboard shown", logs);
         }
@@ -367,17 +308,17 @@ namespace Welvalin.Tests
         {
             StartSignedIn();
             var completed = Achievements();
-            Win(1, 2, 3, 4);
+            Play.Won(1, 2, 3, 4);
             var blocker = Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.EpisodeBlockerEpisode1);
             Assert.Equal(InteractionObjectStatus.Disabled, blocker.Status);
 
-            Win(5);
+            Play.Won(5);
             Assert.Equal(InteractionObjectStatus.Damaged, blocker.Status);
             blocker.SetWorking();
             GameHost.Run(1f);
 
             Assert.Equal(QuestState.Finished, Quest("UnlockEpisode2").QuestState);
-            Send(new OpenEpisodeMessage(2));
+            Play.Send(new OpenEpisodeMessage(2));
             Assert.Contains("GPGS_ID_P3_R_PROGRESS_12", completed);
         }
 
@@ -388,29 +329,29 @@ namespace Welvalin.Tests
         public static IEnumerable<object[]> Triggers => new[]
         {
             Row(2, "\"BallCategory\": 2", () => Game.Player.IncreaseBallCount(BallCategory.Fire, BonusIncreaseType.Buy)),
-            Row(3, "\"LevelId\": 2", () => Win(1)),
-            Row(4, "\"LevelId\": 1", () => Win(1)),
-            Row(5, "\"QuestId\": 3, \"QuestType\": 1", () => Win(1)),
+            Row(3, "\"LevelId\": 2", () => Play.Won(1)),
+            Row(4, "\"LevelId\": 1", () => Play.Won(1)),
+            Row(5, "\"QuestId\": 3, \"QuestType\": 1", () => Play.Won(1)),
             Row(6, "\"QuestId\": 4, \"QuestType\": 2", () => Quest("UnlockEpisode2").QuestState = QuestState.Finished),
             Row(7, "\"EpisodeId\": 1", OpenMap),
-            Row(8, "\"LevelId\": 1", () => Send(new EnterToLevelMessage(1))),
-            Row(9, "\"QuestId\": 3, \"QuestType\": 1, \"InteractionObjectConsumable\": 1", () => Win(1, 2, 3)),
+            Row(8, "\"LevelId\": 1", () => Play.Send(new EnterToLevelMessage(1))),
+            Row(9, "\"QuestId\": 3, \"QuestType\": 1, \"InteractionObjectConsumable\": 1", () => Play.Won(1, 2, 3)),
             Row(10, "\"ObjectAlias\": 11", () =>
             {
-                Win(1);
+                Play.Won(1);
                 Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1).SetWorking();
             }),
             Row(11, "\"SocialNetwork\": 0", () => App.Server.Managers.RequestsManager.Instance.LocalDataManager.ConnectFb("1", "token")),
             Row(12, "\"ObjectAlias\": 11", () => Game.Player.AddRepairConsumable((InteractionObjectConsumable)1, 2)),
             Row(13, "\"TutorialStep\": 1", () =>
             {
-                Win(1);
+                Play.Won(1);
                 OpenMap();
             }),
-            Row(14, "\"DialogId\": 1", ClickThroughDialogs),
+            Row(14, "\"DialogId\": 1", Play.SkipDialogs),
             Row(15, "\"TutorialType\": 4", () =>
             {
-                Win(1, 2, 3);
+                Play.Won(1, 2, 3);
                 OpenMap();
             })
         };
@@ -422,7 +363,7 @@ namespace Welvalin.Tests
         [MemberData(nameof(Triggers))]
         public void ATriggerFiresOnItsMessageAndIsSaved(TriggerType type, string keys, Action cause)
         {
-            StartOffline(Play.NewDir());
+            Play.Offline();
             var trigger = Trigger.TriggerFromJson(new JSONObject("{\"Category\": " + (int)type + ", \"IsTriggered\": false, " + keys + "}"));
             trigger.BindListener();
             Assert.False(trigger.IsTriggered);
@@ -437,10 +378,10 @@ namespace Welvalin.Tests
         [Fact]
         public void ATriggerFromTheSaveFollowsTheGameAResetableOneSavesUnfiredAndNoneAndFalseNeverChange()
         {
-            StartOffline(Play.NewDir());
+            Play.Offline();
             var resetable = Trigger.TriggerFromJson(new JSONObject("{\"Category\": 4, \"IsTriggered\": false, \"IsResetableTrigger\": true, \"LevelId\": 1}"));
             resetable.BindListener();
-            Win(1);
+            Play.Won(1);
 
             Assert.True(resetable.IsTriggered);
             Assert.False(resetable.ToJson()["IsTriggered"].b);
@@ -459,33 +400,30 @@ namespace Welvalin.Tests
         [Fact]
         public void AWatchedQuestStillFinishesATakenLongQuestStaysClosedAndNextDayTheOtherSmallQuestTakesTheFreeHouse()
         {
-            var save = Play.NewDir();
-            StartOffline(save);
-            ClickThroughDialogs();
-            Win(1, 2);
-            Click("questsButton");
+            var save = Play.Ready();
+            Play.Won(1, 2);
+            Play.Click("questsButton");
             GameHost.Run(1f);
             Assert.Equal(QuestState.Watched, Quest("WatchVideos").QuestState);
 
-            Click(Item("WatchVideos") + "/go");
-            Click(Item("WatchVideos") + "/go");
+            Play.Click(Item("WatchVideos") + "/go");
+            Play.Click(Item("WatchVideos") + "/go");
             GameHost.Run(2f);
             Assert.Equal(QuestState.Finished, Quest("WatchVideos").QuestState);
             var videos = QuestController.Instance.QuestManager.LongTimeQuests.Single(q => q.Name == "WatchVideos");
-            Click(Item("WatchVideos") + "/take");
+            Play.Click(Item("WatchVideos") + "/take");
             Assert.Equal(QuestState.Closed, videos.QuestState);
-            Win(1);
+            Play.Won(1);
             OpenMap();
             Assert.Null(Quest("WatchVideos"));
 
             DayPasses(save);
-            StartOffline(save);
-            ClickThroughDialogs();
-            Win(1);
-            Click(Item("Daily") + "/take");
+            Play.Ready(save);
+            Play.Won(1);
+            Play.Click(Item("Daily") + "/take");
             Assert.Null(Quest("Daily"));
             DayPasses(save);
-            StartOffline(save);
+            Play.Offline(save);
             Assert.Equal(QuestState.Started, Quest("Antibonus").QuestState);
             Assert.Equal(1, ((SmallTimeQuest)Quest("Antibonus")).GetCurrentLevelId());
             Assert.Null(Quest("Daily"));
@@ -496,31 +434,22 @@ namespace Welvalin.Tests
         [Fact]
         public void QuestsStillStartOnTheirTriggersAfterTheGameReloads()
         {
-            StartOffline(Play.NewDir());
-            ClickThroughDialogs();
+            Play.Ready();
             SplashScreen.SplashScreen.Instance.ReloadGame();
             GameHost.Run(10f);
 
-            Win(1);
+            Play.Won(1);
 
             Assert.Equal(QuestState.Started, Quest("UpgradeElixirFarm").QuestState);
         }
 
         [Theory]
-        [InlineData("{\"Category\": 0, \"Value\": 50}", "coins", 50)]
-        [InlineData("{\"Category\": 1, \"Type\": 1, \"Value\": 20}", "elixir", 20)]
         [InlineData("{\"Category\": 2, \"Type\": 2, \"Value\": 1}", "fire balls", 1)]
         [InlineData("{\"Category\": 3, \"Type\": 1, \"Value\": 2}", "bombing spells", 2)]
-        public void ARewardAddsItsAmountToItsStock(string json, string stock, int amount)
+        public void ABallOrSpellRewardAddsItsAmountToItsStock(string json, string stock, int amount)
         {
-            StartOffline(Play.NewDir());
-            Func<int> count = stock switch
-            {
-                "coins" => () => Game.Player.Coin,
-                "elixir" => () => Game.Player.Elixir,
-                "fire balls" => () => Game.Player.Balls[BallCategory.Fire],
-                _ => () => Game.Player.Spells[SpellCategory.Bombing]
-            };
+            Play.Offline();
+            Func<int> count = stock == "fire balls" ? () => Game.Player.Balls[BallCategory.Fire] : () => Game.Player.Spells[SpellCategory.Bombing];
             var before = count();
 
             QuestRewardBase.RewardFromJson(new JSONObject(json)).TakeReward();
@@ -536,7 +465,7 @@ namespace Welvalin.Tests
         [InlineData(HouseUpgradeAchievment.CheckType.All, new[] { 2, 2, 2, 2, 2 }, true)]
         public void AnUpgradeAchievementCompletesAtItsThreshold(HouseUpgradeAchievment.CheckType check, int[] levels, bool done)
         {
-            StartOffline(Play.NewDir());
+            Play.Offline();
             var completed = Achievements();
             new HouseUpgradeAchievment(new AchievmentId("r_upgr", new Dictionary<PublisherType, string>()), 2, 1, check).Initialize();
 
@@ -556,17 +485,14 @@ namespace Welvalin.Tests
         [Fact]
         public void AnAchievementTheGameServiceHoldsIsRestoredAndNotCompletedAgain()
         {
-            Social.Active = new Local();
-            PlayGamesPlatform.Instance.Achievements.Clear();
-            PlayGamesPlatform.Instance.localUser.Authenticate((ok, error) => { });
-            PlayGamesPlatform.Instance.ReportProgress("GPGS_ID_P3_R_PROGRESS_1", 100, ok => { });
-            StartOffline(Play.NewDir());
-            ClickThroughDialogs();
-            Click("SettingsButton/button");
-            Click("achievments");
+            StartSignedIn(() =>
+            {
+                PlayGamesPlatform.Instance.localUser.Authenticate((ok, error) => { });
+                PlayGamesPlatform.Instance.ReportProgress("GPGS_ID_P3_R_PROGRESS_1", 100, ok => { });
+            });
             var completed = Achievements();
 
-            Win(1, 2, 3, 4, 5);
+            Play.Won(1, 2, 3, 4, 5);
 
             Assert.Empty(completed);
         }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -77,10 +76,8 @@ namespace Welvalin.Tests
             server.BuildVersion = "1.0.1";
             server.StoreLink = "https://store.example/welvalin";
             Play.Start(server.BaseUrl, Play.NewDir());
-            var log = new List<string>();
-            Application.logMessageReceived += (message, trace, type) => log.Add(message);
 
-            GameHost.RunCommand("click NewVersionModal/panel/button");
+            var log = Play.Log(() => Play.Click("NewVersionModal/panel/button"));
 
             Assert.Equal("Start", SceneManager.GetActiveScene().name);
             Assert.Null(Game.Player);

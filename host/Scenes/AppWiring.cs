@@ -1,10 +1,8 @@
-using System;
 using System.Linq;
 using System.Text;
 using DG.Tweening;
 using FMOD.Studio;
 using FMODUnity;
-using TMPro;
 using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -14,8 +12,6 @@ using Welvalin.App.Notifications.Local;
 using Welvalin.App.Notifications.Local.Enums;
 using Welvalin.FlyingResources;
 using Welvalin.Map.CookingSlots.UI;
-using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Managers;
 using Welvalin.UI;
 using Welvalin.UI.Facebook;
 using Welvalin.UI.GetShopItemPanel;
@@ -27,10 +23,10 @@ using static Welvalin.Host.Wiring;
 namespace Welvalin.Host.Scenes
 {
     // The app's scene parts: the shop's pack prefab, the reward slots, the chest-opening screen, the settings screen's
-    // audio and Facebook controls, the notifications' editor list, the spell and chest sprites, the debug panel.
+    // audio and Facebook controls, the notifications' editor list, the debug panel.
     public static class AppWiring
     {
-        private static readonly ChestType[] Chests = { ChestType.Daily, ChestType.Small, ChestType.Medium, ChestType.Big };
+        public static readonly ChestType[] Chests = { ChestType.Daily, ChestType.Small, ChestType.Medium, ChestType.Big };
 
         public static void Register()
         {
@@ -78,7 +74,7 @@ namespace Welvalin.Host.Scenes
                 }).ToArray());
                 Set(p, "_takeButton", Button("takeButton", root.transform, false));
                 Set(p, "_advButton", Make<AdvButtonSimple>("advButton", root.transform));
-                Set(p, "_caption", Node("caption", root.transform).AddComponent<TextMeshProUGUI>());
+                Set(p, "_caption", Text("caption", root.transform));
                 Set(p, "_resourcesRewardTemplates", Rewards(root.transform));
             });
             Make<DebugInfoEnabler>("DebugInfoEnabler", canvas);
@@ -102,13 +98,6 @@ namespace Welvalin.Host.Scenes
             Notification(7 * 24 * 3600, "day_7")
         });
 
-        // One blank sprite per spell and per chest (small and big), as the SpriteManager's editor lists hold.
-        public static void Sprites(SpriteManager manager)
-        {
-            Table(manager, "_spellSprites", Enum.GetValues(typeof(SpellCategory)).Cast<object>(), (row, spell) => Set(row, "SpellCategory", spell), "Sprite");
-            Table(manager, "_chestSprites", Chests.Cast<object>(), (row, chest) => Set(row, "Type", chest), "SmallSprite", "BigSprite");
-        }
-
         // What the screen shows beyond the panels: the sounds that play, the debug panel's buttons and labels.
         public static string Show()
         {
@@ -131,11 +120,9 @@ namespace Welvalin.Host.Scenes
             var large = Node("largeView", i.transform, null, false);
             Set(i, "_smallView", small);
             Set(i, "_largeView", large);
-            UnityEventTools.AddPersistentListener(Button("expandButton", small.transform).onClick, i.OnExpand);
-            UnityEventTools.AddPersistentListener(Button("collapseButton", large.transform).onClick, i.OnColaps);
-            var buy = Button("buyButton", i.transform);
-            UnityEventTools.AddPersistentListener(buy.onClick, i.OnBuyButtonClick);
-            Set(i, "_buyButton", buy);
+            Button("expandButton", small.transform, i.OnExpand);
+            Button("collapseButton", large.transform, i.OnColaps);
+            Set(i, "_buyButton", Button("buyButton", i.transform, i.OnBuyButtonClick));
             Set(i, "_spellContentItems", Enumerable.Range(1, 6).Select(n => Make<ShopItemContent>("content" + n, large.transform)).ToArray());
         }));
 
@@ -164,25 +151,6 @@ namespace Welvalin.Host.Scenes
                 return condition;
             }).ToArray());
             return item;
-        }
-
-        private static void Table(SpriteManager manager, string field, System.Collections.Generic.IEnumerable<object> keys, Action<object, object> key, params string[] sprites)
-        {
-            var info = typeof(SpriteManager).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            var type = info.FieldType.GetElementType();
-            var rows = keys.Select(k =>
-            {
-                var row = Activator.CreateInstance(type, true);
-                key(row, k);
-                foreach (var sprite in sprites)
-                {
-                    Set(row, sprite, new Sprite());
-                }
-                return row;
-            }).ToArray();
-            var table = Array.CreateInstance(type, rows.Length);
-            Array.Copy(rows, table, rows.Length);
-            info.SetValue(manager, table);
         }
     }
 }

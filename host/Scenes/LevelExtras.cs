@@ -15,12 +15,10 @@ using Welvalin.Bricks.LevelObjects;
 using Welvalin.BuffsDebuffs.Spells;
 using Welvalin.Enums;
 using Welvalin.Shared.Scripts;
-using Welvalin.Shared.Scripts.Enums;
 using Welvalin.UI.Arkanoid.Combo;
 using Welvalin.UI.Arkanoid.Combo.Actions;
 using Welvalin.UI.Arkanoid.Combo.Enums;
 using static Welvalin.Host.Wiring;
-using BrickViewBase = Welvalin.Bricks.BrickView.BrickView;
 using GameLevel = Welvalin.Arkanoid.Level;
 
 namespace Welvalin.Host.Scenes
@@ -109,9 +107,7 @@ namespace Welvalin.Host.Scenes
         {
             Add<MovableBrick>(go, m => Set(m, "_brick", go.GetComponent<SimpletonBrick>()));
             go.AddComponent<Rigidbody>().isKinematic = true;
-            var trigger = go.AddComponent<BoxCollider>();
-            trigger.size = BrickSize * 0.9f;
-            trigger.isTrigger = true;
+            Box(go, BrickSize * 0.9f, true);
         }
 
         private static void ArmorAura(GameObject go)
@@ -131,9 +127,8 @@ namespace Welvalin.Host.Scenes
             go.transform.Find("Collider").GetComponent<BoxCollider>().size = new Vector3(BrickSize.x, BrickSize.y, BrickSize.x);
             var shield = Node("Shield", go.transform);
             shield.tag = "ShieldBrickShield";
-            var plate = shield.AddComponent<BoxCollider>();
+            var plate = Box(shield, new Vector3(BrickSize.x + 0.2f, BrickSize.y, 0.3f));
             plate.center = new Vector3(0f, 0f, -(BrickSize.x / 2f + 0.2f));
-            plate.size = new Vector3(BrickSize.x + 0.2f, BrickSize.y, 0.3f);
             Add<Welvalin.Bricks.Behaviours.ShieldBrickCollisionController>(shield, c =>
             {
                 Set(c, "_isShield", true);
@@ -147,9 +142,7 @@ namespace Welvalin.Host.Scenes
         // A breeder's child: its box (for its casts) is not a collider of its own.
         private static void BreederUnit(GameObject go)
         {
-            var box = go.AddComponent<BoxCollider>();
-            box.size = BrickSize;
-            box.enabled = false;
+            Box(go, BrickSize).enabled = false;
             go.GetComponent<Welvalin.Shared.Scripts.Save.Configs.BrickConfig>().Health = 1;
         }
 
@@ -183,17 +176,22 @@ namespace Welvalin.Host.Scenes
             Set(king, "_fogSkill", Add<FogSkill>(go, s => Set(s, "_defaultTime", 5f)));
         }
 
+        // A body that meets what runs into it but does not move.
+        private static void Fixed(GameObject go, float mass = 1e6f)
+        {
+            var body = go.AddComponent<Rigidbody>();
+            body.useGravity = false;
+            body.mass = mass;
+            body.constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ;
+        }
+
         // The super hit's wave: from the king down the field to the paddle zone (no animation moves it here, so it spans the way at once).
         private static SuperHit SuperHitPrefab() => Engine.Prefab(() =>
         {
             var go = new GameObject("SuperHit");
-            go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(SuperHitController);
+            Clips(go, SuperHitController);
             go.AddComponent<Rigidbody>().isKinematic = true;
-            var wave = Node("Wave", go.transform);
-            var box = wave.AddComponent<BoxCollider>();
-            box.center = new Vector3(0f, 0f, -Field.size.z / 2f);
-            box.size = new Vector3(8f, 2f, Field.size.z);
-            box.isTrigger = true;
+            Box(Node("Wave", go.transform), new Vector3(8f, 2f, Field.size.z), true).center = new Vector3(0f, 0f, -Field.size.z / 2f);
             return Add<SuperHit>(go);
         });
 
@@ -205,9 +203,7 @@ namespace Welvalin.Host.Scenes
             {
                 var sphere = c.gameObject.AddComponent<SphereCollider>();
                 sphere.radius = 0.6f;
-                var body = c.gameObject.AddComponent<Rigidbody>();
-                body.useGravity = false;
-                body.constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ;
+                Fixed(c.gameObject, 1f);
                 Set(c, "_collider", sphere);
             }));
         }
@@ -217,13 +213,8 @@ namespace Welvalin.Host.Scenes
         {
             var wagon = go.GetComponent<WagonObject>();
             var front = Node("Front", go.transform);
-            var plate = front.AddComponent<BoxCollider>();
-            plate.center = new Vector3(0f, 0f, -(BrickSize.z / 2f + 0.2f));
-            plate.size = new Vector3(BrickSize.x - 0.2f, BrickSize.y, 0.3f);
-            var body = front.AddComponent<Rigidbody>();
-            body.useGravity = false;
-            body.mass = 1e6f;
-            body.constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ;
+            Box(front, new Vector3(BrickSize.x - 0.2f, BrickSize.y, 0.3f)).center = new Vector3(0f, 0f, -(BrickSize.z / 2f + 0.2f));
+            Fixed(front);
             Set(wagon, "_boxCollider", go.GetComponent<BoxCollider>());
             Set(wagon, "_wagonFront", Add<WagonFront>(front, f => Set(f, "_wagonObject", wagon)));
         }
@@ -232,12 +223,12 @@ namespace Welvalin.Host.Scenes
         private static GameObject MakeWallSection(string tag)
         {
             var go = new GameObject(tag) { tag = tag };
-            go.AddComponent<BoxCollider>().size = BrickSize;
+            Box(go, BrickSize);
             Add<WallSection>(go);
             var part = Node("1", go.transform);
             part.tag = "ProtectiveWall";
             part.AddComponent<MeshRenderer>();
-            part.AddComponent<BoxCollider>().size = BrickSize;
+            Box(part, BrickSize);
             Add<WallView>(part);
             return go;
         }
@@ -248,10 +239,7 @@ namespace Welvalin.Host.Scenes
             var go = new GameObject("Bombing");
             var bomb = Node("Bomb", go.transform, new Vector3(0f, 15f, 0f));
             bomb.AddComponent<SphereCollider>().radius = 0.5f;
-            var body = bomb.AddComponent<Rigidbody>();
-            body.useGravity = false;
-            body.mass = 1e6f;
-            body.constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ;
+            Fixed(bomb);
             var explosion = Node("explosion", bomb.transform).AddComponent<ParticleSystem>();
             Set(explosion, "_duration", 1f);
             Add<Bomb>(bomb, b =>
@@ -286,9 +274,7 @@ namespace Welvalin.Host.Scenes
             var sections = FogColumns.SelectMany(x => FogRows.Select(z =>
             {
                 var go = Node($"Fog {x} {z}", controller.transform, new Vector3(x, 0f, z));
-                var box = go.AddComponent<BoxCollider>();
-                box.size = new Vector3(FogCell, 2f, FogCell);
-                box.isTrigger = true;
+                Box(go, new Vector3(FogCell, 2f, FogCell), true);
                 ParticleSystemRenderer Particles(string name)
                 {
                     var renderer = Node(name, go.transform).AddComponent<ParticleSystemRenderer>();
@@ -353,7 +339,6 @@ namespace Welvalin.Host.Scenes
 
         private static string DescribeExtras(GameLevel level)
         {
-            string P(Vector3 v) => F(v.x) + " " + F(v.z);
             var text = new StringBuilder();
             var king = level.GetBricks().OfType<KingBrick>().FirstOrDefault();
             if (king != null)

@@ -35,7 +35,6 @@ using Welvalin.Map.CookingSlots.UI.Modals;
 using Welvalin.Paddle;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Save.Configs;
 using Welvalin.UI;
 using Welvalin.UI.Arkanoid.Balls;
@@ -53,7 +52,6 @@ using DestroyBrick = Welvalin.Bricks.DestroyBrick.DestroyBrick;
 using ShieldBrickDestroy = Welvalin.Bricks.DestroyBrick.ShieldBrickDestroy;
 using EndPanel = Welvalin.EndLevelPanel.EndLevelPanel;
 using LevelPaddle = Welvalin.Paddle.Paddle;
-using PanelsManager = Shared.Scripts.Panels.PanelsManager;
 
 namespace Welvalin.Host.Scenes
 {
@@ -87,9 +85,6 @@ namespace Welvalin.Host.Scenes
             ["CannonBrick"] = typeof(CannonObject),
             ["WagonBrick"] = typeof(WagonObject)
         };
-
-        // Wall section prefabs (Resources "Level/Bricks/Prefabs/Walls/<tag>") besides the "ProtectiveWall" container.
-        public static readonly List<string> WallSections = new List<string> { WallSectionTag };
 
         public static readonly Dictionary<BonusMode, Type> Bonuses = new Dictionary<BonusMode, Type>
         {
@@ -129,8 +124,6 @@ namespace Welvalin.Host.Scenes
             [typeof(ChestPopup)] = ModalPanelType.ChestPopup
         };
 
-        private static readonly SpellCategory[] Spells = { SpellCategory.Wall, SpellCategory.SlowTime, SpellCategory.Bombing, SpellCategory.Earthshake };
-
         public static void Register()
         {
             KeepNull.Add("Brick._brickArmor");
@@ -142,10 +135,10 @@ namespace Welvalin.Host.Scenes
                 Add<ProtectiveWall>(go);
                 return go;
             }));
-            foreach (var section in WallSections)
-            {
-                Engine.RegisterPrefab(WallsPath + section, Engine.Prefab(() => MakeWallSection(section)));
-            }
+            Engine.RegisterPrefab(WallsPath + WallSectionTag, Engine.Prefab(() => MakeWallSection(WallSectionTag)));
+            Panels.Extra[typeof(EndPanel)] = p => EndLevel((EndPanel)p);
+            Panels.Extra[typeof(SpellShopPanel)] = p => Set(p, "_buySpellButtons", Enumerable.Range(1, 3).Select(n =>
+                Make<Welvalin.BuySpellPanel.BuySpellButton>("pack" + n, p.transform, b => Set(b, "_button", Button("buyButton", b.transform)))).ToArray());
             RegisterExtras();
             Engine.RegisterClip("ComboLevel", "Rotate", "ComboToScores_Rotate", ClipLength);
             Scene(Name, Build);
@@ -159,27 +152,24 @@ namespace Welvalin.Host.Scenes
             Wall("Top", field, new Vector3(0f, 0f, Field.max.z + 0.5f), new Vector3(Field.size.x + 2f, 2f, 1f));
             Wall("Left", field, new Vector3(Field.min.x - 0.5f, 0f, 0f), new Vector3(1f, 2f, Field.size.z));
             Wall("Right", field, new Vector3(Field.max.x + 0.5f, 0f, 0f), new Vector3(1f, 2f, Field.size.z));
-            var bottom = Wall("Bottom", field, new Vector3(0f, 0f, Field.min.z - 0.5f), new Vector3(Field.size.x + 2f, 2f, 1f));
-            bottom.tag = "Untagged";
-            bottom.GetComponent<BoxCollider>().isTrigger = true;
+            var bottom = Node("Bottom", field, new Vector3(0f, 0f, Field.min.z - 0.5f));
+            Box(bottom, new Vector3(Field.size.x + 2f, 2f, 1f), true);
             Add<BottomWall>(bottom);
             var floor = Node("Floor", arkanoid, new Vector3(0f, -2f, 0f));
             floor.layer = RaycastLayer;
-            floor.AddComponent<BoxCollider>().size = new Vector3(60f, 1f, 60f);
+            Box(floor, new Vector3(60f, 1f, 60f));
             var zoneGo = Node("PaddleZone", arkanoid, Zone.center);
-            var zoneBox = zoneGo.AddComponent<BoxCollider>();
-            zoneBox.size = Zone.size;
-            zoneBox.isTrigger = true;
+            Box(zoneGo, Zone.size, true);
             var zone = Add<PaddleZone>(zoneGo);
 
             var canvas = Canvas("Canvas");
-            var panels = BuildPanels(canvas);
+            var panels = Panels.Build(canvas, Modals);
             var ui = canvas.transform;
             Make<ResourceController>("ResourceController", ui);
             AppWiring.Level(ui);
-            var spells = SpellObjects(arkanoid);
+            SpellObjects(arkanoid);
             Make<LightingSpell>("LightingSpell", arkanoid);
-            var controllers = SpellControllers(ui, spells, panels);
+            var controllers = SpellControllers(ui);
             Make<PrefabFactory>("PrefabFactory", arkanoid, Prefabs);
             Make<ShakeController>("ShakeController", null, s => Set(s, "_target", camera.parent));
             var paddle = BuildPaddle(arkanoid);
@@ -211,12 +201,7 @@ namespace Welvalin.Host.Scenes
                 Set(f, "_cavePoint", Node("CavePoint", f.transform, camera.position + new Vector3(0f, 0f, 30f)).transform);
                 Set(f, "_fieldPoint", Node("FieldPoint", f.transform, camera.position).transform);
             });
-            Make<KingDecoration>("KingDecoration", arkanoid, k =>
-            {
-                var animator = k.gameObject.AddComponent<Animator>();
-                animator.runtimeAnimatorController = new RuntimeAnimatorController(DecorationController);
-                Set(k, "_animator", animator);
-            });
+            Make<KingDecoration>("KingDecoration", arkanoid, k => Set(k, "_animator", Clips(k.gameObject, DecorationController)));
             Make<ComboManager>("ComboManager", null, c => Set(c, "_comboSettings", Combo()));
             Make<ComboBarController>("ComboBar", ui);
             Fog(arkanoid);
@@ -248,36 +233,11 @@ namespace Welvalin.Host.Scenes
             return camera.transform;
         }
 
-        private static GameObject Wall(string name, Transform field, Vector3 center, Vector3 size)
+        private static void Wall(string name, Transform field, Vector3 center, Vector3 size)
         {
             var go = Node(name, field, center);
             go.tag = "Wall";
-            go.AddComponent<BoxCollider>().size = size;
-            return go;
-        }
-
-        private static PanelsManager BuildPanels(Canvas canvas)
-        {
-            var modals = Modals.Select(p => (ModalPanel)Panels.Panel(p.Key, canvas.transform, panel =>
-            {
-                Set(panel, "_modalPanelType", p.Value);
-                if (panel is EndPanel end)
-                {
-                    EndLevel(end);
-                }
-                else if (panel is SpellShopPanel shop)
-                {
-                    Set(shop, "_buySpellButtons", Enumerable.Range(1, 3).Select(n => Make<Welvalin.BuySpellPanel.BuySpellButton>("pack" + n, shop.transform,
-                        b => Set(b, "_button", Button("buyButton", b.transform)))).ToArray());
-                }
-            })).ToArray();
-            return Add<PanelsManager>(canvas.gameObject, m =>
-            {
-                Set(m, "_modalPanels", modals);
-                Set(m, "_popUpPanels", new PopUpPanel[0]);
-                Set(m, "_touchBlocker", Node("TouchBlocker", canvas.transform, null, false).transform);
-                m.UiCanvas = canvas;
-            });
+            Box(go, size);
         }
 
         // The end panel's win and lose forms: what only one form shows sits in its part.
@@ -290,23 +250,15 @@ namespace Welvalin.Host.Scenes
             Set(panel, "_exitButton", Button("exitButton", panel.transform));
             Set(panel, "_shareLooseVideoButton", Button("shareLooseVideoButton", lose.transform));
             Set(panel, "_kingContainer", Node("kingContainer", lose.transform).transform);
-            var combo = Node("comboLevelAnimator", panel.transform).AddComponent<Animator>();
-            combo.runtimeAnimatorController = new RuntimeAnimatorController("ComboLevel");
-            Set(panel, "_comboLevelAnimator", combo);
-            var itemType = typeof(RewardTemplate).Assembly.GetType("Welvalin.EndLevelPanel.ResourceItem");
+            Set(panel, "_comboLevelAnimator", Clips(Node("comboLevelAnimator", panel.transform), "ComboLevel"));
             Set(panel, "_rewardTemplateController", Make<RewardTemplateController>("rewards", win.transform, c => Set(c, "_rewardTemplates",
-                Enumerable.Range(1, 4).Select(count => Make<RewardTemplate>("rewards" + count, c.transform, t =>
+                Enumerable.Range(1, 4).Select(count => Make<RewardTemplate>("rewards" + count, c.transform, t => Table(t, "_resourceItems", Enumerable.Range(0, count), (type, i) =>
                 {
-                    var items = Array.CreateInstance(itemType, count);
-                    for (var i = 0; i < count; i++)
-                    {
-                        var item = Node("resource" + i, t.transform).AddComponent(itemType);
-                        Set(item, "_speed", 100f);
-                        Fill(item);
-                        items.SetValue(item, i);
-                    }
-                    Set(t, "_resourceItems", items);
-                })).ToArray())));
+                    var item = Node("resource" + i, t.transform).AddComponent(type);
+                    Set(item, "_speed", 100f);
+                    Fill(item);
+                    return item;
+                }))).ToArray())));
             Fill(panel, win.transform);
         }
 
@@ -331,11 +283,8 @@ namespace Welvalin.Host.Scenes
             Set(factory, "_bulletPaddle", Template<BulletPaddle>("BulletPaddle", b =>
             {
                 b.gameObject.tag = "BulletPaddle";
-                var body = b.gameObject.AddComponent<Rigidbody>();
-                body.useGravity = false;
-                body.mass = 1e6f;
-                body.constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ;
-                b.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 1f, 0.6f);
+                Fixed(b.gameObject);
+                Box(b.gameObject, new Vector3(0.3f, 1f, 0.6f));
             }));
             var resources = Node("Resources", factory.transform).transform;
             Set(factory, "_preInstantiatedResourcePrefabs", Enumerable.Range(0, 3).Select(i => MakeResource(resources)).ToArray());
@@ -348,12 +297,9 @@ namespace Welvalin.Host.Scenes
             Skin(go.transform);
             var colliderGo = Node("Collider", go.transform);
             colliderGo.tag = "Brick";
-            var collider = colliderGo.AddComponent<BoxCollider>();
-            collider.size = BrickSize;
+            var collider = Box(colliderGo, BrickSize);
             var animator = (BrickAnimator)go.AddComponent(Animators.TryGetValue(tag, out var animatorType) ? animatorType : typeof(BrickAnimator));
-            var clips = go.AddComponent<Animator>();
-            clips.runtimeAnimatorController = new RuntimeAnimatorController(tag == "KingBrick" ? KingController : BrickController);
-            Set(animator, "_animator", clips);
+            Set(animator, "_animator", Clips(go, tag == "KingBrick" ? KingController : BrickController));
             var brick = (Brick)go.AddComponent(type);
             var marker = Node("Marker", go.transform, null, false);
             Node("Model", marker.transform).AddComponent<MeshRenderer>();
@@ -380,7 +326,7 @@ namespace Welvalin.Host.Scenes
             Set(brick, "_collider", collider);
             Set(brick, "_view", view);
             Set(brick, "_brickAnimator", animator);
-            Set(brick, "_destroyBrick", destroy.GetComponent<DestroyBrick>());
+            Set(brick, "_destroyBrick", destroyBrick);
             Set(colliderGo.AddComponent(tag == "ShieldBrick" ? typeof(ShieldBrickCollisionController) : typeof(BrickCollisionController)), "_brick", brick);
             if (Extra.TryGetValue(tag, out var extra))
             {
@@ -394,7 +340,7 @@ namespace Welvalin.Host.Scenes
         private static GameObject MakeLevelObject(string tag, Type type) => Engine.Prefab(() =>
         {
             var go = new GameObject(tag) { tag = tag };
-            go.AddComponent<BoxCollider>().size = BrickSize;
+            Box(go, BrickSize);
             var config = go.AddComponent<LevelObjectConfig>();
             Set(go.AddComponent(type), "_levelObjectConfig", config);
             if (Extra.TryGetValue(tag, out var extra))
@@ -432,11 +378,8 @@ namespace Welvalin.Host.Scenes
             var go = new GameObject(type.Name);
             var body = Node("body", go.transform);
             body.AddComponent<MeshRenderer>();
-            body.AddComponent<BoxCollider>().size = new Vector3(1f, 8f, 1f);
-            body.GetComponent<BoxCollider>().isTrigger = true;
-            var rigidbody = body.AddComponent<Rigidbody>();
-            rigidbody.isKinematic = true;
-            rigidbody.useGravity = false;
+            Box(body, new Vector3(1f, 8f, 1f), true);
+            body.AddComponent<Rigidbody>().isKinematic = true;
             Node("shadow", go.transform);
             var bonus = Add<Bonus>(body, b =>
             {
@@ -466,12 +409,8 @@ namespace Welvalin.Host.Scenes
         private static Resource MakeResource(Transform parent)
         {
             var go = Node("Resource", parent, null, false);
-            var rigidbody = go.AddComponent<Rigidbody>();
-            rigidbody.isKinematic = true;
-            rigidbody.useGravity = false;
-            var collider = go.AddComponent<BoxCollider>();
-            collider.size = new Vector3(1f, 8f, 1f);
-            collider.isTrigger = true;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            var collider = Box(go, new Vector3(1f, 8f, 1f), true);
             return Add<Resource>(go, r =>
             {
                 Set(r, "_speed", 4f);
@@ -481,32 +420,17 @@ namespace Welvalin.Host.Scenes
             });
         }
 
-        private static void Decorations(DecorationManager manager)
-        {
-            var field = typeof(DecorationManager).GetField("_prefabs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            var entryType = field.FieldType.GetElementType();
-            var types = Enum.GetValues(typeof(DecorationType)).Cast<DecorationType>().ToArray();
-            var entries = Array.CreateInstance(entryType, types.Length);
-            for (var i = 0; i < types.Length; i++)
+        private static void Decorations(DecorationManager manager) => Table(manager, "_prefabs", Enum.GetValues(typeof(DecorationType)).Cast<DecorationType>(), (entryType, type) =>
+            Data(entryType, ("DecorationType", type), ("GameObject", Engine.Prefab(() =>
             {
-                var type = types[i];
-                var entry = Activator.CreateInstance(entryType, true);
-                Set(entry, "DecorationType", type);
-                Set(entry, "GameObject", Engine.Prefab(() =>
-                {
-                    var go = new GameObject("Decoration" + type);
-                    var fence = Node("Fence", go.transform, new Vector3(0f, 0f, Zone.max.z - 5.5f));
-                    var box = fence.AddComponent<BoxCollider>();
-                    box.size = new Vector3(Field.size.x, 2f, 0.5f);
-                    box.enabled = false;
-                    var fenceCollider = Add<DecorationFenceCollider>(fence, f => Set(f, "_boxCollider", box));
-                    Add<Decoration>(go, d => Set(d, "_fenceCollider", fenceCollider));
-                    return go;
-                }));
-                entries.SetValue(entry, i);
-            }
-            field.SetValue(manager, entries);
-        }
+                var go = new GameObject("Decoration" + type);
+                var fence = Node("Fence", go.transform, new Vector3(0f, 0f, Zone.max.z - 5.5f));
+                var box = Box(fence, new Vector3(Field.size.x, 2f, 0.5f));
+                box.enabled = false;
+                var fenceCollider = Add<DecorationFenceCollider>(fence, f => Set(f, "_boxCollider", box));
+                Add<Decoration>(go, d => Set(d, "_fenceCollider", fenceCollider));
+                return go;
+            }))));
 
         #endregion
 
@@ -545,44 +469,39 @@ namespace Welvalin.Host.Scenes
             });
         }
 
-        private static BaseSpell[] SpellObjects(Transform parent) => new BaseSpell[]
+        private static void SpellObjects(Transform parent)
         {
-            Make<WallSpell>("WallSpell", parent, w => Set(w, "_lifes", 3)),
+            Make<WallSpell>("WallSpell", parent, w => Set(w, "_lifes", 3));
             Make<SlowTimeBuff>("SlowTimeBuff", parent, s =>
             {
                 Set(s, "_ballSpeedDivider", 2f);
                 Set(s, "_bonusSpeedDivider", 2f);
                 Set(s, "_resourceSpeedDivider", 2f);
                 Set(s, "_plazmaField", Node("plazmaField", s.transform, null, false).AddComponent<ParticleSystem>());
-            }),
-            Make<BombingBuff>("BombingBuff", parent, b => Set(b, "_bombingPrefab", BombingPrefab())),
+            });
+            Make<BombingBuff>("BombingBuff", parent, b => Set(b, "_bombingPrefab", BombingPrefab()));
             Make<EarthshakeSpell>("EarthshakeSpell", parent, e =>
             {
                 Set(e, "_brickDamage", 1);
                 Set(e, "_duration", 2f);
-            })
-        };
-
-        private static AbstractSpellController[] SpellControllers(Transform ui, BaseSpell[] spells, PanelsManager panels)
-        {
-            var types = new Dictionary<SpellCategory, Type>
-            {
-                [SpellCategory.Wall] = typeof(WallSpellController),
-                [SpellCategory.SlowTime] = typeof(SlowTimeSpellController),
-                [SpellCategory.Bombing] = typeof(BombingSpellController),
-                [SpellCategory.Earthshake] = typeof(EarthshakeSpellController)
-            };
-            var spellsPanel = panels.GetPanel(ModalPanelType.BuySpellPanel).transform.parent;
-            return Spells.Select(category =>
-            {
-                var go = Node(category + "Spell", spellsPanel);
-                var view = Add<SpellView>(go);
-                var controller = (AbstractSpellController)go.AddComponent(types[category]);
-                Set(controller, "_button", Button("button", go.transform));
-                Fill(controller);
-                return controller;
-            }).ToArray();
+            });
         }
+
+        private static AbstractSpellController[] SpellControllers(Transform ui) => new[]
+        {
+            (SpellCategory.Wall, typeof(WallSpellController)),
+            (SpellCategory.SlowTime, typeof(SlowTimeSpellController)),
+            (SpellCategory.Bombing, typeof(BombingSpellController)),
+            (SpellCategory.Earthshake, typeof(EarthshakeSpellController))
+        }.Select(spell =>
+        {
+            var go = Node(spell.Item1 + "Spell", ui);
+            Add<SpellView>(go);
+            var controller = (AbstractSpellController)go.AddComponent(spell.Item2);
+            Set(controller, "_button", Button("button", go.transform));
+            Fill(controller);
+            return controller;
+        }).ToArray();
 
         private static void BuildBalls(Transform ui)
         {
@@ -659,7 +578,6 @@ namespace Welvalin.Host.Scenes
             {
                 return "";
             }
-            string P(Vector3 v) => F(v.x) + " " + F(v.z);
             var text = new StringBuilder();
             text.AppendLine($"level {level.HouseModel.Settings.Id}: phase {level.LevelPhase}{(level.Paused ? " (paused)" : "")}, balls left {level.BallsLeft}/{level.MaxBallsAtLevel}, points {level.TotalPoints}");
             text.AppendLine($"  ball start {P(BallStart)} (launch: drag from it away from the aim); paddle zone x {F(Zone.min.x)}..{F(Zone.max.x)}, z {F(Zone.min.z)}..{F(Zone.max.z)}; field x {F(Field.min.x)}..{F(Field.max.x)}, z {F(Field.min.z)}..{F(Field.max.z)}");
@@ -678,5 +596,7 @@ namespace Welvalin.Host.Scenes
         }
 
         private static string F(float v) => Math.Round(v, 1).ToString(CultureInfo.InvariantCulture);
+
+        private static string P(Vector3 v) => F(v.x) + " " + F(v.z);
     }
 }

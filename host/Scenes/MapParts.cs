@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using TMPro;
-using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.StandIn;
@@ -22,7 +20,6 @@ using Welvalin.Map.InteractionObjects.UI;
 using Welvalin.Map.Scripts.Controllers;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Managers;
 using Welvalin.UI.Shop;
 using static Welvalin.Host.Wiring;
 
@@ -60,7 +57,7 @@ namespace Welvalin.Host.Scenes
                 Set(p, "_upgradeTabPriceContainer", Node("price", upgradeTab.transform).transform);
                 Set(p, "_upgradeTabPriceItemTemplate", PriceItem());
                 Set(p, "_confirmUpdateButton", Button("confirmUpdateButton", upgradeTab.transform));
-                Set(p, "_upgradeTabDescriptionText", Text("descriptionText", upgradeTab.transform, true));
+                Set(p, "_upgradeTabDescriptionText", Text("descriptionText", upgradeTab.transform));
                 Set(p, "_upgradeTabNotAvailableText", Text("notAvailableText", upgradeTab.transform, false));
             };
             Panels.Extra[typeof(NotEnoughResourcesModal)] = p => Set(p, "_items", Resources.Select(r =>
@@ -70,8 +67,8 @@ namespace Welvalin.Host.Scenes
                 var container = Node("buyEnergyWithCoins", p.transform).transform;
                 Set(p, "_buyEnergyWithCoinsContainer", container);
                 Set(p, "_buyEnergyWithCoins", Button("buyButton", container));
-                Set(p, "_priceWithCoin", Text("price", container, true));
-                Set(p, "_energyCountWithCoin", Text("energyCount", container, true));
+                Set(p, "_priceWithCoin", Text("price", container));
+                Set(p, "_energyCountWithCoin", Text("energyCount", container));
                 Set(p, "_shopItem", ShopItem(p.transform, ((NoEnergyToStartModal)p).GoToShop));
             };
             Panels.Extra[typeof(BuyFireBuffModal)] = p =>
@@ -81,7 +78,7 @@ namespace Welvalin.Host.Scenes
                     .Select((d, i) => Node("pack" + (i + 1), p.transform).transform).ToArray();
                 Set(p, "_buyBallsWithCoinsContainer", packs);
                 Set(p, "_buyBallsWithCoins", packs.Select(c => Button("buyButton", c)).ToArray());
-                Set(p, "_priceWithCoin", packs.Select(c => Text("price", c, true)).ToArray());
+                Set(p, "_priceWithCoin", packs.Select(c => Text("price", c)).ToArray());
                 Set(p, "_shopItem", packs.Select(c => ShopItem(c, ((BuyFireBuffModal)p).GoToShop)).ToArray());
             };
         }
@@ -89,8 +86,7 @@ namespace Welvalin.Host.Scenes
         // The GUI's energy slot (its speed-up button wired in the editor) and the adv chest's icon.
         public static void Hud(Transform canvas)
         {
-            Make<EnergyRecoverySlotView>("EnergySlot", canvas, v =>
-                UnityEventTools.AddPersistentListener(Button("speedUpButton", v.transform).onClick, v.SpeedUpCallback));
+            Make<EnergyRecoverySlotView>("EnergySlot", canvas, v => Button("speedUpButton", v.transform, v.SpeedUpCallback));
             Make<ChestIcon>("ChestIcon", canvas);
         }
 
@@ -102,7 +98,7 @@ namespace Welvalin.Host.Scenes
             Set(icon, "_exchangeFinishedButton", Button("collectButton", finished.transform));
             var exchanging = Node("exchangingInProgress", icon.transform, null, false);
             Set(icon, "_exchangingInProgress", exchanging);
-            Set(icon, "_exchangeInProgressTimer", Text("timer", exchanging.transform, true));
+            Set(icon, "_exchangeInProgressTimer", Text("timer", exchanging.transform));
             var idle = Node("idle", icon.transform, null, false);
             idle.AddComponent<CanvasGroup>();
             Set(icon, "_idle", idle);
@@ -126,32 +122,15 @@ namespace Welvalin.Host.Scenes
             Add<EpisodeController>(pin, c =>
             {
                 Set(c, "_id", episode + 1);
-                UnityEventTools.AddPersistentListener(Button("button", pin.transform).onClick, c.Load);
+                Button("button", pin.transform, c.Load);
             });
-        }
-
-        // One blank sprite per resource, as the SpriteManager's editor list holds.
-        public static void Sprites(SpriteManager manager)
-        {
-            var field = typeof(SpriteManager).GetField("_resourceTypeSprites", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            var type = field.FieldType.GetElementType();
-            var list = Array.CreateInstance(type, Enum.GetValues(typeof(ResourceType)).Length);
-            var i = 0;
-            foreach (ResourceType resource in Enum.GetValues(typeof(ResourceType)))
-            {
-                var item = Activator.CreateInstance(type);
-                Set(item, "ResourceType", resource);
-                Set(item, "Sprite", new Sprite());
-                list.SetValue(item, i++);
-            }
-            field.SetValue(manager, list);
         }
 
         #region show
 
         // A tap on an icon over the map (the world-space canvas) presses its button: the UI takes the touch before LeanTouch.
-        public static Button IconAt(float x, float z) => UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b =>
-            b.isActiveAndEnabled && b.interactable && b.GetComponentInParent<Canvas>()?.gameObject.tag == "EpisodeWorldSpaceCanvas" &&
+        public static Button IconAt(float x, float z) => GameHost.ActiveButtons().FirstOrDefault(b =>
+            b.GetComponentInParent<Canvas>()?.gameObject.tag == "EpisodeWorldSpaceCanvas" &&
             Mathf.Abs(b.transform.position.x - x) < 1f && Mathf.Abs(b.transform.position.z - z) < 1f);
 
         public static string Icon(InteractionObjectBaseController controller)
@@ -209,13 +188,10 @@ namespace Welvalin.Host.Scenes
         #endregion
 
         // A modal's pack offer: its buy button, and beside it the button to the shop (the modal's GoToShop).
-        private static ShopItem ShopItem(Transform parent, UnityAction goToShop) => Add<ShopItem>(new GameObject("shopItem", typeof(RectTransform), typeof(LayoutElement)), i =>
+        private static ShopItem ShopItem(Transform parent, UnityAction goToShop) => Make<ShopItem>("shopItem", parent, i =>
         {
-            i.transform.SetParent(parent, false);
-            var buy = Button("buyButton", i.transform);
-            UnityEventTools.AddPersistentListener(buy.onClick, i.OnBuyButtonClick);
-            Set(i, "_buyButton", buy);
-            UnityEventTools.AddPersistentListener(Button("shopButton", i.transform).onClick, goToShop);
+            Set(i, "_buyButton", Button("buyButton", i.transform, i.OnBuyButtonClick));
+            Button("shopButton", i.transform, goToShop);
         });
 
         private static GameObject PriceItem() => Template<InteractionObjectPriceItem>("PriceItem").gameObject;
@@ -226,8 +202,5 @@ namespace Welvalin.Host.Scenes
             button.gameObject.AddComponent<Image>();
             return button;
         }
-
-        private static TextMeshProUGUI Text(string name, Transform parent, bool active) =>
-            Node(name, parent, null, active).AddComponent<TextMeshProUGUI>();
     }
 }

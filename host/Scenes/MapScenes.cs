@@ -3,12 +3,10 @@ using System.Linq;
 using Lean.Touch;
 using UnityEngine;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Welvalin.FlyingResources;
 using Welvalin.Map.CookingSlots.Singletones;
 using Welvalin.Map.Houses.Enums;
 using Welvalin.Map.InteractionObjects.Controllers;
-using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.Json;
 using Welvalin.Map.InteractionObjects.UI;
 using Welvalin.Map.InteractionObjects.UI.Worlds;
@@ -49,7 +47,7 @@ namespace Welvalin.Host.Scenes
             uiCamera.tag = "UICamera";
             uiCamera.AddComponent<Camera>();
             var canvas = Canvas("Canvas");
-            Panels.Build(canvas);
+            Panels.Build(canvas, Panels.Modals, Panels.PopUps);
             Make<ResourceController>("ResourceController", canvas.transform);
             Make<WorldsButton>("WorldsButton", canvas.transform);
             MapParts.Hud(canvas.transform);
@@ -106,7 +104,7 @@ namespace Welvalin.Host.Scenes
         {
             var go = Node("House" + id, null, position);
             go.layer = MapLevelLayer;
-            go.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
+            Box(go, new Vector3(4f, 4f, 4f));
             Add<LevelView>(go);
             Add<LevelController>(go, c => Set(c, "_id", id));
         }
@@ -120,7 +118,7 @@ namespace Welvalin.Host.Scenes
         private static void InteractionObject(InteractionObjectBaseData data, Vector3 position, Transform canvas)
         {
             var go = Node(data.Alias.ToString(), null, position);
-            go.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
+            Box(go, new Vector3(4f, 4f, 4f));
             var controller = (InteractionObjectBaseController)go.AddComponent(Controllers[(int)data.BuildingType]);
             Set(controller, "_alias", data.Alias);
             Set(controller, "_iconAnchor", Node("IconAnchor", go.transform, position + MapParts.IconOffset).transform);

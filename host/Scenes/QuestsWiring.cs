@@ -1,20 +1,12 @@
-using System;
 using System.Linq;
 using System.Text;
 using TMPro;
-using UnityEditor.Events;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
-using Welvalin.Balls.Enums;
 using Welvalin.Dialogs;
-using Welvalin.Enums;
 using Welvalin.Map.CookingSlots.UI;
-using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Quests.Behaviour;
-using Welvalin.Quests.LongTimeQuests;
-using Welvalin.Quests.SmallTimeQuests;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Tutorial;
@@ -26,7 +18,7 @@ using Object = UnityEngine.Object;
 namespace Welvalin.Host.Scenes
 {
     // What the editor wired for quests, dialogs and tutorial: the quest panel and its item prefab, the dialog bubbles
-    // with their characters' clip events, the tutorial's finger prefab, the quest and reward sprites.
+    // with their characters' clip events, the tutorial's finger prefab.
     public static class QuestsWiring
     {
         public const string QuestPanelController = "QuestPanel";
@@ -46,18 +38,12 @@ namespace Welvalin.Host.Scenes
         // The panel's button opens it; each item's "go" and "take" buttons and its video button ("ad").
         public static QuestPopUpPanel QuestPanel(Transform canvas) => Add<QuestPopUpPanel>(Node("QuestPopUpPanel", canvas), q =>
         {
-            q.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(QuestPanelController);
-            var button = Button("questsButton", q.transform);
-            UnityEventTools.AddPersistentListener(button.onClick, q.OpenPanelClickHandler);
-            Set(q, "_questsButton", button);
+            Clips(q.gameObject, QuestPanelController);
+            Set(q, "_questsButton", Button("questsButton", q.transform, q.OpenPanelClickHandler));
             Set(q, "_questItemPrefab", Engine.Prefab(() => Add<QuestItem>(new GameObject("QuestItem", typeof(RectTransform), typeof(LayoutElement)), i =>
             {
-                var go = Button("go", i.transform);
-                UnityEventTools.AddPersistentListener(go.onClick, i.GoToTaskButtonClick);
-                Set(i, "_toQuestButton", go.gameObject);
-                var take = Button("take", i.transform);
-                UnityEventTools.AddPersistentListener(take.onClick, i.OnTakeButtonClick);
-                Set(i, "_completeQuestsButtons", take.gameObject);
+                Set(i, "_toQuestButton", Button("go", i.transform, i.GoToTaskButtonClick).gameObject);
+                Set(i, "_completeQuestsButtons", Button("take", i.transform, i.OnTakeButtonClick).gameObject);
                 Set(i, "_advButton", Make<AdvButtonSimple>("ad", i.transform));
             })));
             Set(q, "_questItemsContainer", Node("questItemsContainer", q.transform).AddComponent<VerticalLayoutGroup>().transform);
@@ -72,11 +58,10 @@ namespace Welvalin.Host.Scenes
 
         private static Character Character(string name, Transform parent) => Make<Character>(name, parent, c =>
         {
-            var animator = c.gameObject.AddComponent<Animator>();
-            animator.runtimeAnimatorController = new RuntimeAnimatorController(CharacterController);
+            var animator = Clips(c.gameObject, CharacterController);
             animator.updateMode = AnimatorUpdateMode.UnscaledTime;
             Set(c, "_animator", animator);
-            Set(c, "_text", Node("text", c.transform).AddComponent<TextMeshProUGUI>());
+            Set(c, "_text", Text("text", c.transform));
         });
 
         // The finger that points at the bombing spell's button (the step completes when the button is pressed).
@@ -84,13 +69,6 @@ namespace Welvalin.Host.Scenes
         {
             Engine.Prefab(() => Add<FingerTapOnBombingSpellButton>(new GameObject("FingerTap", typeof(RectTransform)), f => Set(f, "_id", FingerTapAnimationId)))
         });
-
-        // A tap on the active UI object of that name (a copy of a prefab too), e.g. the dialog bubble "Dialog".
-        public static bool Tap(string name)
-        {
-            var target = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.gameObject.activeInHierarchy && (t.name == name || t.name == name + "(Clone)"));
-            return target != null && ExecuteEvents.Tap(target.gameObject);
-        }
 
         // The active quests with their state and progress, and the dialog on screen.
         public static string Status()
@@ -117,29 +95,6 @@ namespace Welvalin.Host.Scenes
                 text.AppendLine($"dialog {Get<Dialog>(dialog, "_dialog").Id}: " + string.Join(" | ", texts));
             }
             return text.ToString();
-        }
-
-        // One blank sprite per quest icon name and per reward icon name, as the SpriteManager's editor lists hold.
-        public static void Sprites(SpriteManager manager)
-        {
-            Table(manager, "_questSprites", "SpriteName", Names(typeof(SmallTimeQuestCategory), typeof(BonusMode), typeof(LongTimeQuestCategory), typeof(InteractionObjectConsumable)));
-            Table(manager, "_namedSprites", "Name", new[] { "Coins" }.Concat(Names(typeof(ResourceType), typeof(BallCategory), typeof(SpellCategory))).ToArray());
-        }
-
-        private static string[] Names(params Type[] enums) => enums.SelectMany(Enum.GetNames).ToArray();
-
-        private static void Table(SpriteManager manager, string field, string key, string[] names)
-        {
-            var type = typeof(SpriteManager).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType.GetElementType();
-            var list = Array.CreateInstance(type, names.Length);
-            for (var i = 0; i < names.Length; i++)
-            {
-                var item = Activator.CreateInstance(type);
-                Set(item, key, names[i]);
-                Set(item, "Sprite", new Sprite());
-                list.SetValue(item, i);
-            }
-            Set(manager, field, list);
         }
     }
 }

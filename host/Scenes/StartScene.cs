@@ -1,7 +1,8 @@
-using FMODUnity;
+using System;
+using System.Linq;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Welvalin.App;
+using Welvalin.Balls.Enums;
 using Welvalin.App.Achievments;
 using Welvalin.App.Cheats;
 using Welvalin.App.LeaderBoard;
@@ -9,12 +10,17 @@ using Welvalin.App.NativeSharing;
 using Welvalin.App.Notifications.Local;
 using Welvalin.App.Server.Managers;
 using Welvalin.Dialogs;
+using Welvalin.Enums;
 using Welvalin.EventSystem;
+using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Music;
 using Welvalin.Quests.Behaviour;
+using Welvalin.Quests.LongTimeQuests;
+using Welvalin.Quests.SmallTimeQuests;
 using Welvalin.Services;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts;
+using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.SplashScreen;
 using Welvalin.Tutorial;
@@ -37,9 +43,7 @@ namespace Welvalin.Host.Scenes
             Persistent<RequestsManager>(r => Set(r, "_disableServerRequests", GameHost.DisableServerRequests));
             Persistent<SplashScreen.SplashScreen>(s =>
             {
-                var animator = s.GetComponent<Animator>();
-                animator.runtimeAnimatorController = new RuntimeAnimatorController(SplashController);
-                Set(s, "_animator", animator);
+                Set(s, "_animator", Clips(s.gameObject, SplashController));
                 Set(s, "_splashScreenSprites", new[]
                 {
                     new SplashScreenSprite { PublisherType = Game.Config.PublisherType, LocalizedSprites = new LocalizedSplashScreenSprite[0], DefaultSprite = new Sprite() }
@@ -58,12 +62,7 @@ namespace Welvalin.Host.Scenes
             Persistent<NativeSharingManager>();
             Persistent<LocalNotificationsManager>(AppWiring.Notifications);
             Persistent<CheatManager>();
-            Persistent<SpriteManager>(m =>
-            {
-                MapParts.Sprites(m);
-                AppWiring.Sprites(m);
-                QuestsWiring.Sprites(m);
-            });
+            Persistent<SpriteManager>(Sprites);
             Persistent<FacebookService>();
             Make<TouchInputSwitcher>("TouchInputSwitcher");
 
@@ -73,6 +72,19 @@ namespace Welvalin.Host.Scenes
 
             AppWiring.Start();
             Make<Welvalin.StartScene.StartScene>("StartScene");
+        }
+
+        // One blank sprite per key of the SpriteManager's editor lists: resources, quest icons, reward icons, spells, chests (small and big).
+        private static void Sprites(SpriteManager manager)
+        {
+            object Row(Type type, string key, object value) => Data(type, (key, value), ("Sprite", new Sprite()));
+            string[] Names(params Type[] enums) => enums.SelectMany(Enum.GetNames).ToArray();
+            Table(manager, "_resourceTypeSprites", Enum.GetValues(typeof(ResourceType)).Cast<object>(), (type, resource) => Row(type, "ResourceType", resource));
+            Table(manager, "_questSprites", Names(typeof(SmallTimeQuestCategory), typeof(BonusMode), typeof(LongTimeQuestCategory), typeof(InteractionObjectConsumable)),
+                (type, name) => Row(type, "SpriteName", name));
+            Table(manager, "_namedSprites", new[] { "Coins" }.Concat(Names(typeof(ResourceType), typeof(BallCategory), typeof(SpellCategory))), (type, name) => Row(type, "Name", name));
+            Table(manager, "_spellSprites", Enum.GetValues(typeof(SpellCategory)).Cast<object>(), (type, spell) => Row(type, "SpellCategory", spell));
+            Table(manager, "_chestSprites", AppWiring.Chests, (type, chest) => Data(type, ("Type", chest), ("SmallSprite", new Sprite()), ("BigSprite", new Sprite())));
         }
 
         // A modal of the start scene: its buttons sit in its hidden panel.

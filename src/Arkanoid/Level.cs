@@ -623,7 +623,7 @@ namespace Welvalin.Arkanoid
             }
 
             var dropableResources = MaxLevelResources.GetDropableResource(bricks.Length);
-            var bricksInRow = Mathf.FloorToInt(bricks.Length / Mathf.Max(1, dropableResources.Count));
+            var bricksInRow = Mathf.FloorToInt(bricks.Length / dropableResources.Count);
 
             bricks.Shuffle();
             var resourceIndex = 0;

@@ -67,6 +67,8 @@ namespace Welvalin.Bricks
         protected override void OnEnable()
         {
             base.OnEnable();
+            ShieldBrickAnimator anim = (ShieldBrickAnimator)BrickAnimator;
+            anim.BrickDestroyEnd += StartDefferedDestroy;
             Orientation = BrickConfig.ShieldOrientation;
         }
 

@@ -75,7 +75,6 @@ namespace Welvalin.EndLevelPanel
         private EventInstance _musicEv;
         private ReplayController _replayController;
         private bool _isPreviewReplayButtonClicked;
-        private RewardToTake _reward;
 
         private Welvalin.Arkanoid.Level Level => _level ?? (_level = FindObjectOfType<Welvalin.Arkanoid.Level>());
 
@@ -85,7 +84,6 @@ namespace Welvalin.EndLevelPanel
         public void Init(bool isWin)
         {
             _points = Level.TotalPoints;
-            _reward = null;
 
             var previosPoints = Level.HouseModel.Points - _points;
 
@@ -149,7 +147,7 @@ namespace Welvalin.EndLevelPanel
                 {
                     _rewardTemplateController.Init(Level.CollectedResources, Level.Consumable);
 
-                    var nextRw = _reward = new RewardToTake();
+                    var nextRw = new RewardToTake();
                     var rws = new List<Reward>();
 
                     foreach (var kv in Level.CollectedResources)
@@ -256,7 +254,7 @@ namespace Welvalin.EndLevelPanel
             _rewardTemplateController.Init(Level.CollectedResources, Level.Consumable);
             _rewardTemplateController.PlayAnimation();
             
-            foreach (var reward in _reward?.Rewards ?? new Reward[0])
+            foreach (var reward in Player.GetNextReward().Rewards)
             {
                 reward.Value *= 2;
             }

@@ -1,4 +1,4 @@
-// Stands in for BestHTTP 1.x: requests go out for real over System.Net.Http; state and response (status, text, cookies) are filled in from the network thread; cookies are kept per host and sent back.
+// Stands in for BestHTTP 1.x: requests go out for real over System.Net.Http with their headers and cookies; state and response (status, text, cookies) are filled in from the network thread.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,7 +13,6 @@ namespace BestHTTP
     public enum HTTPMethods
     {
         Get,
-        Head,
         Post
     }
 
@@ -21,7 +20,6 @@ namespace BestHTTP
     {
         Initial,
         Queued,
-        Processing,
         Finished,
         Error,
         Aborted,
@@ -77,11 +75,10 @@ namespace BestHTTP
 
         private async Task Process()
         {
-            _state = HTTPRequestStates.Processing;
             using var handler = new SocketsHttpHandler { UseCookies = false, ConnectTimeout = ConnectTimeout };
             using var client = new HttpClient(handler) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
             using var timeout = new CancellationTokenSource(Timeout);
-            var method = MethodType == HTTPMethods.Post ? HttpMethod.Post : MethodType == HTTPMethods.Head ? HttpMethod.Head : HttpMethod.Get;
+            var method = MethodType == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get;
             using var message = new HttpRequestMessage(method, Uri);
             if (RawData != null || method == HttpMethod.Post)
             {
@@ -95,10 +92,9 @@ namespace BestHTTP
                 }
             }
             message.Headers.ConnectionClose = !IsKeepAlive;
-            var cookies = CookieJar.Header(Uri.Host, Cookies);
-            if (cookies.Length > 0)
+            if (Cookies.Count > 0)
             {
-                message.Headers.TryAddWithoutValidation("Cookie", cookies);
+                message.Headers.TryAddWithoutValidation("Cookie", string.Join("; ", Cookies.Select(c => c.Name + "=" + c.Value)));
             }
             try
             {
@@ -107,7 +103,6 @@ namespace BestHTTP
                 var received = response.Headers.TryGetValues("Set-Cookie", out var values)
                     ? values.Select(Cookie.Parse).Where(c => c != null).ToList()
                     : new List<Cookie>();
-                CookieJar.Store(Uri.Host, received);
                 Response = new HTTPResponse { StatusCode = (int)response.StatusCode, DataAsText = text, Cookies = received };
                 _state = HTTPRequestStates.Finished;
             }
@@ -143,39 +138,6 @@ namespace BestHTTP.Cookies
             var pair = header.Split(';')[0];
             var at = pair.IndexOf('=');
             return at <= 0 ? null : new Cookie(pair.Substring(0, at).Trim(), pair.Substring(at + 1).Trim());
-        }
-    }
-
-    internal static class CookieJar
-    {
-        private static readonly Dictionary<string, Dictionary<string, string>> Hosts = new Dictionary<string, Dictionary<string, string>>();
-
-        internal static void Store(string host, List<Cookie> cookies)
-        {
-            lock (Hosts)
-            {
-                if (!Hosts.TryGetValue(host, out var jar))
-                {
-                    Hosts[host] = jar = new Dictionary<string, string>();
-                }
-                foreach (var cookie in cookies)
-                {
-                    jar[cookie.Name] = cookie.Value;
-                }
-            }
-        }
-
-        internal static string Header(string host, List<Cookie> own)
-        {
-            lock (Hosts)
-            {
-                var all = Hosts.TryGetValue(host, out var jar) ? new Dictionary<string, string>(jar) : new Dictionary<string, string>();
-                foreach (var cookie in own ?? new List<Cookie>())
-                {
-                    all[cookie.Name] = cookie.Value;
-                }
-                return string.Join("; ", all.Select(c => c.Key + "=" + c.Value));
-            }
         }
     }
 }

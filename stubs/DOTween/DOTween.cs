@@ -6,6 +6,7 @@ using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 using StandIns;
 using UnityEngine;
+using UnityEngine.StandIn;
 using UnityEngine.UI;
 
 namespace DG.Tweening
@@ -260,7 +261,7 @@ namespace DG.Tweening
                     tween.Kill();
                     continue;
                 }
-                PluginRunner.Run(() => tween.Advance(tween.Unscaled ? Time.unscaledDeltaTime : Time.deltaTime));
+                Messages.Guard(() => tween.Advance(tween.Unscaled ? Time.unscaledDeltaTime : Time.deltaTime));
             }
         }
     }

@@ -9,15 +9,11 @@ namespace Facebook.Unity
 {
     public delegate void InitDelegate();
 
-    public delegate void HideUnityDelegate(bool isUnityShown);
-
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
     public enum HttpMethod
     {
-        GET,
-        POST,
-        DELETE
+        GET
     }
 
     public interface IResult
@@ -46,17 +42,15 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        internal AccessToken(string userId, string tokenString, IEnumerable<string> permissions)
+        internal AccessToken(string userId, string tokenString)
         {
             UserId = userId;
             TokenString = tokenString;
-            Permissions = permissions;
         }
 
         public static AccessToken CurrentAccessToken { get; internal set; }
         public string UserId { get; }
         public string TokenString { get; }
-        public IEnumerable<string> Permissions { get; }
     }
 
     public static class FB
@@ -64,33 +58,27 @@ namespace Facebook.Unity
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
-        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        public static void Init(InitDelegate onInitComplete)
         {
             Debug.Log("[Facebook] Init");
             IsInitialized = true;
-            onInitComplete?.Invoke();
+            onInitComplete();
         }
 
         public static void ActivateApp() => Debug.Log("[Facebook] ActivateApp");
 
-        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             var random = new System.Random();
             var userId = string.Concat(random.Next(100000, 999999).ToString(CultureInfo.InvariantCulture), random.Next(100000000, 999999999).ToString(CultureInfo.InvariantCulture));
             var token = Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N");
-            AccessToken.CurrentAccessToken = new AccessToken(userId, token, permissions ?? new string[0]);
-            Debug.Log("[Facebook] LogInWithReadPermissions(" + string.Join(",", permissions ?? new string[0]) + "): logged in as " + userId);
+            AccessToken.CurrentAccessToken = new AccessToken(userId, token);
+            Debug.Log("[Facebook] LogInWithReadPermissions(" + string.Join(",", permissions) + "): logged in as " + userId);
             var result = new Result { AccessToken = AccessToken.CurrentAccessToken };
-            PluginRunner.Post(() => callback?.Invoke(result));
+            PluginRunner.Post(() => callback(result));
         }
 
-        public static void LogOut()
-        {
-            Debug.Log("[Facebook] LogOut");
-            AccessToken.CurrentAccessToken = null;
-        }
-
-        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
         {
             Debug.Log("[Facebook] API " + method + " " + query);
             var result = new Result();
@@ -102,7 +90,7 @@ namespace Facebook.Unity
             {
                 result.Error = "not logged in";
             }
-            PluginRunner.Post(() => callback?.Invoke(result));
+            PluginRunner.Post(() => callback(result));
         }
     }
 

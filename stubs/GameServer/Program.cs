@@ -20,8 +20,8 @@ namespace Welvalin.GameServer
                 options[args[i].Substring(2)] = args[++i];
             }
             var server = new Server(options.GetValueOrDefault("data", "server-data"), options.GetValueOrDefault("packages"), options.GetValueOrDefault("api-key"));
-            server.BuildVersion = options.GetValueOrDefault("version", server.BuildVersion);
-            server.StoreLink = options.GetValueOrDefault("store-link", server.StoreLink);
+            server.BuildVersion = options.GetValueOrDefault("version");
+            server.StoreLink = options.GetValueOrDefault("store-link");
             server.Start(int.Parse(options.GetValueOrDefault("port", Server.DefaultPort.ToString())));
             Console.WriteLine("GameServer listening on " + server.BaseUrl);
 

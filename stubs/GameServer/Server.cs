@@ -25,8 +25,7 @@ namespace Welvalin.GameServer
     {
         public const int DefaultPort = 5080;
         public const string DefaultApiKey = "welvalin-local-api";
-        public const string EncodedDefaultApiKey = "NhUFPQQVKB5EJwoaIBxEKhUQ";
-        public const string CookieName = "_req_struct_token";
+        private const string CookieName = "_req_struct_token";
         private const string BasePath = "api-gw";
         private const string AndroidPackageName = "com.garrono.welvalin";
         private const string SaveName = "u_save";
@@ -48,10 +47,7 @@ namespace Welvalin.GameServer
         {
             _dataDir = Path.GetFullPath(dataDir);
             Directory.CreateDirectory(_dataDir);
-            var settings = ReadJson(Path.Combine(_dataDir, "settings.json")) as JsonObject ?? new JsonObject();
-            ApiKey = apiKey ?? (string)settings["ApiKey"] ?? DefaultApiKey;
-            BuildVersion = (string)settings["BuildVersion"];
-            StoreLink = (string)settings["StoreLink"];
+            ApiKey = apiKey ?? DefaultApiKey;
             _users = ReadJson(Path.Combine(_dataDir, "users.json"))?.Deserialize<List<ServerUser>>() ?? new List<ServerUser>();
             _accounts = ReadJson(Path.Combine(_dataDir, "accounts.json"))?.Deserialize<Dictionary<string, string>>() ?? new Dictionary<string, string>();
             _payments = ReadJson(Path.Combine(_dataDir, "payments.json"))?.Deserialize<HashSet<string>>() ?? new HashSet<string>();
@@ -86,16 +82,6 @@ namespace Welvalin.GameServer
         public IReadOnlyDictionary<string, string> Accounts
         {
             get { lock (_lock) return new Dictionary<string, string>(_accounts); }
-        }
-
-        public static string Encode(string key)
-        {
-            var text = new StringBuilder();
-            for (var i = 0; i < key.Length; i++)
-            {
-                text.Append((char)(key[i] ^ "ApiKey"[i % 6]));
-            }
-            return Convert.ToBase64String(Encoding.UTF8.GetBytes(text.ToString()));
         }
 
         public static string Sha256Hex(string text)
@@ -161,11 +147,6 @@ namespace Welvalin.GameServer
         public string GetSaveRevision(string supportId)
         {
             lock (_lock) return _saves.TryGetValue(supportId, out var save) ? (string)save["drev"] : null;
-        }
-
-        public void SetSave(string supportId, string dataJson)
-        {
-            lock (_lock) Put(_saves, "saves", supportId, JsonNode.Parse(dataJson));
         }
 
         public void AddPackage(string name, string dataJson)
@@ -344,7 +325,7 @@ namespace Welvalin.GameServer
 
         private JsonObject SignUp(string deviceId, JsonNode body, ref string setToken)
         {
-            var user = _users.FirstOrDefault(u => u.DeviceId == deviceId);
+            var user = FindUser(deviceId);
             if (user == null)
             {
                 user = AddUser(deviceId);

@@ -25,7 +25,6 @@ namespace GooglePlayGames.BasicApi
 {
     public enum SignInStatus
     {
-        Success,
-        Canceled
+        Success
     }
 }

@@ -7,13 +7,7 @@ namespace I2.Loc
 {
     public static class LocalizationManager
     {
-        private static string _currentLanguage;
-
-        public static string CurrentLanguage
-        {
-            get => _currentLanguage ??= Application.systemLanguage.ToString();
-            set => _currentLanguage = value;
-        }
+        public static string CurrentLanguage => Application.systemLanguage.ToString();
 
         public static string CurrentLanguageCode =>
             CultureInfo.GetCultures(CultureTypes.NeutralCultures).FirstOrDefault(c => c.EnglishName == CurrentLanguage)?.TwoLetterISOLanguageName ?? string.Empty;

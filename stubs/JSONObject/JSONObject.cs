@@ -72,7 +72,7 @@ public class JSONObject
         }
     }
 
-    public JSONObject(string str, int maxDepth = -2, bool storeExcessLevels = false, bool strict = false)
+    public JSONObject(string str)
     {
         if (string.IsNullOrWhiteSpace(str))
         {
@@ -97,8 +97,7 @@ public class JSONObject
         }
     }
 
-    public static JSONObject Create(string val, int maxDepth = -2, bool storeExcessLevels = false, bool strict = false) =>
-        new JSONObject(val, maxDepth, storeExcessLevels, strict);
+    public static JSONObject Create(string val) => new JSONObject(val);
 
     public static JSONObject CreateStringObject(string val) => new JSONObject { type = Type.STRING, str = val };
 
@@ -108,17 +107,7 @@ public class JSONObject
     public int Count => list == null ? -1 : list.Count;
     public float f => n;
 
-    public JSONObject this[int index]
-    {
-        get => list != null && list.Count > index ? list[index] : null;
-        set
-        {
-            if (list != null && list.Count > index)
-            {
-                list[index] = value;
-            }
-        }
-    }
+    public JSONObject this[int index] => list != null && list.Count > index ? list[index] : null;
 
     public JSONObject this[string index]
     {
@@ -126,18 +115,6 @@ public class JSONObject
         {
             var at = keys == null ? -1 : keys.IndexOf(index);
             return at < 0 ? null : list[at];
-        }
-        set
-        {
-            var at = keys == null ? -1 : keys.IndexOf(index);
-            if (at < 0)
-            {
-                AddField(index, value);
-            }
-            else
-            {
-                list[at] = value;
-            }
         }
     }
 

@@ -38,10 +38,7 @@ namespace PaperPlaneTools
         public string Url { get; private set; }
         public int ShownCount { get; private set; }
 
-        public static string GetStoreUrl(string iosAppId, string androidPackageName) =>
-            Application.platform == RuntimePlatform.IPhonePlayer
-                ? "itms-apps://itunes.apple.com/app/id" + iosAppId
-                : "market://details?id=" + androidPackageName;
+        public static string GetStoreUrl(string iosAppId, string androidPackageName) => "market://details?id=" + androidPackageName;
 
         public void Init(string rateUrl, object conditions = null, RateBoxTextSettings textSettings = null, RateBoxSettings settings = null)
         {

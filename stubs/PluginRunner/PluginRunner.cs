@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace StandIns
 {
@@ -38,21 +39,9 @@ namespace StandIns
             _posted = new List<Action>();
             foreach (var action in posted)
             {
-                Run(action);
+                Messages.Guard(action);
             }
             DG.Tweening.DOTween.Update();
-        }
-
-        internal static void Run(Action action)
-        {
-            try
-            {
-                action();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
         }
     }
 }

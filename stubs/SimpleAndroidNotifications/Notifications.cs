@@ -13,7 +13,6 @@ namespace Assets.SimpleAndroidNotifications
 
     public enum NotificationExecuteMode
     {
-        Inexact,
         Exact
     }
 

@@ -9,7 +9,7 @@ namespace TMPro
         [SerializeField] private string _text = string.Empty;
         [SerializeField] private float _fontSize = 36f;
 
-        public virtual string text
+        public string text
         {
             get => _text;
             set => _text = value;

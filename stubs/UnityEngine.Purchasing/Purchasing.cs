@@ -12,9 +12,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        Consumable
     }
 
     public enum PurchaseProcessingResult
@@ -25,21 +23,13 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
         ExistingPurchasePending,
         ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
     }
 
     public interface IStoreListener
@@ -68,22 +58,18 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        internal ProductDefinition(string id, ProductType type)
+        internal ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
 
         public string id { get; }
-        public string storeSpecificId => id;
-        public ProductType type { get; }
     }
 
     public class ProductMetadata
     {
         public decimal localizedPrice { get; internal set; }
         public string isoCurrencyCode { get; internal set; }
-        public string localizedPriceString => localizedPrice.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " " + isoCurrencyCode;
     }
 
     public class Product
@@ -95,10 +81,8 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; } = new ProductMetadata { localizedPrice = 0.01m, isoCurrencyCode = "USD" };
-        public bool availableToPurchase => true;
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt => receipt != null;
     }
 
     public class ProductCollection
@@ -136,7 +120,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            Products.Add(new ProductDefinition(id, type));
+            Products.Add(new ProductDefinition(id));
             return this;
         }
 
@@ -201,7 +185,7 @@ namespace UnityEngine.Purchasing
             Debug.Log("[Store] purchase of " + productId + ": " + (failure?.ToString() ?? "paid"));
             if (failure != null)
             {
-                PluginRunner.Post(() => _listener.OnPurchaseFailed(product ?? new Product(new ProductDefinition(productId, ProductType.Consumable)), failure.Value));
+                PluginRunner.Post(() => _listener.OnPurchaseFailed(product ?? new Product(new ProductDefinition(productId)), failure.Value));
                 return;
             }
             _payNext = false;
@@ -219,7 +203,7 @@ namespace UnityEngine.Purchasing
             });
             var payload = JsonConvert.SerializeObject(new { json = purchase, signature = Sign(Security.GooglePlayTangle.Data(), purchase) });
             product.receipt = JsonConvert.SerializeObject(new { Store = "GooglePlay", TransactionID = product.transactionID, Payload = payload });
-            Paid.Add(new { product_id = productId, transaction_id = product.transactionID, purchase_date = time });
+            Paid.Add(new { product_id = productId, transaction_id = product.transactionID });
             PluginRunner.Post(() =>
             {
                 if (_listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete)
@@ -255,22 +239,6 @@ namespace UnityEngine.Purchasing.MiniJSON
 {
     public static class Json
     {
-        public static string Serialize(object obj)
-        {
-            switch (obj)
-            {
-                case null:
-                    return "null";
-                case bool b:
-                    return b ? "true" : "false";
-                case string _:
-                case char _:
-                    return JsonConvert.ToString(obj.ToString());
-                case IConvertible number:
-                    return number.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                default:
-                    return JsonConvert.ToString(obj.ToString());
-            }
-        }
+        public static string Serialize(object obj) => JsonConvert.ToString(obj.ToString());
     }
 }

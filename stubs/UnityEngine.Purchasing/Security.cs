@@ -14,46 +14,21 @@ namespace UnityEngine.Purchasing.Security
         }
     }
 
-    public class InvalidSignatureException : IAPSecurityException
-    {
-        public InvalidSignatureException() : base("receipt signature is not valid")
-        {
-        }
-    }
-
-    public class InvalidBundleIdException : IAPSecurityException
-    {
-        public InvalidBundleIdException() : base("receipt is for another app")
-        {
-        }
-    }
-
-    public class InvalidReceiptDataException : IAPSecurityException
-    {
-        public InvalidReceiptDataException() : base("receipt cannot be read")
-        {
-        }
-    }
-
     public enum GooglePurchaseState
     {
-        Purchased,
-        Cancelled,
-        Refunded
+        Purchased
     }
 
     public interface IPurchaseReceipt
     {
         string transactionID { get; }
         string productID { get; }
-        DateTime purchaseDate { get; }
     }
 
     public class GooglePlayReceipt : IPurchaseReceipt
     {
         public string productID { get; internal set; }
         public string transactionID { get; internal set; }
-        public string packageName { get; internal set; }
         public string purchaseToken { get; internal set; }
         public DateTime purchaseDate { get; internal set; }
         public GooglePurchaseState purchaseState { get; internal set; }
@@ -63,7 +38,6 @@ namespace UnityEngine.Purchasing.Security
     {
         public string productID { get; internal set; }
         public string transactionID { get; internal set; }
-        public DateTime purchaseDate { get; internal set; }
     }
 
     public class AppleReceipt
@@ -100,23 +74,23 @@ namespace UnityEngine.Purchasing.Security
                 var receipt = JObject.Parse(unityIAPReceipt);
                 if ((string)receipt["Store"] != "GooglePlay")
                 {
-                    throw new InvalidReceiptDataException();
+                    throw new IAPSecurityException("receipt cannot be read");
                 }
                 var payload = JObject.Parse((string)receipt["Payload"]);
                 var json = (string)payload["json"];
                 if (StandInStore.Sign(_googleKey, json) != (string)payload["signature"])
                 {
-                    throw new InvalidSignatureException();
+                    throw new IAPSecurityException("receipt signature is not valid");
                 }
                 purchase = JObject.Parse(json);
             }
             catch (JsonException)
             {
-                throw new InvalidReceiptDataException();
+                throw new IAPSecurityException("receipt cannot be read");
             }
             if ((string)purchase["packageName"] != _bundleId)
             {
-                throw new InvalidBundleIdException();
+                throw new IAPSecurityException("receipt is for another app");
             }
             return new IPurchaseReceipt[]
             {
@@ -124,7 +98,6 @@ namespace UnityEngine.Purchasing.Security
                 {
                     productID = (string)purchase["productId"],
                     transactionID = (string)purchase["orderId"],
-                    packageName = (string)purchase["packageName"],
                     purchaseToken = (string)purchase["purchaseToken"],
                     purchaseDate = DateTimeOffset.FromUnixTimeMilliseconds((long)purchase["purchaseTime"]).UtcDateTime,
                     purchaseState = (GooglePurchaseState)(int)purchase["purchaseState"]
@@ -148,20 +121,19 @@ namespace UnityEngine.Purchasing.Security
             var at = text.IndexOf('\n');
             if (at < 0)
             {
-                throw new InvalidReceiptDataException();
+                throw new IAPSecurityException("receipt cannot be read");
             }
             var json = text.Substring(at + 1);
             if (StandInStore.Sign(_rootKey, json) != text.Substring(0, at))
             {
-                throw new InvalidSignatureException();
+                throw new IAPSecurityException("receipt signature is not valid");
             }
             return new AppleReceipt
             {
                 inAppPurchaseReceipts = JArray.Parse(json).Select(p => new AppleInAppPurchaseReceipt
                 {
                     productID = (string)p["product_id"],
-                    transactionID = (string)p["transaction_id"],
-                    purchaseDate = DateTimeOffset.FromUnixTimeMilliseconds((long)p["purchase_date"]).UtcDateTime
+                    transactionID = (string)p["transaction_id"]
                 }).ToArray()
             };
         }

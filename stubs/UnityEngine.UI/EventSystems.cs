@@ -59,11 +59,7 @@ namespace UnityEngine.EventSystems
 
         [SerializeField] private List<Entry> _triggers = new List<Entry>();
 
-        public List<Entry> triggers
-        {
-            get => _triggers;
-            set => _triggers = value;
-        }
+        public List<Entry> triggers => _triggers;
 
         public void OnPointerClick(PointerEventData eventData)
         {
@@ -85,7 +81,7 @@ namespace UnityEngine.EventSystems
             {
                 return false;
             }
-            var data = new PointerEventData { pointerCurrentRaycast = new RaycastResult { gameObject = target } };
+            var data = Data(target);
             var handled = Execute<IPointerDownHandler>(target, h => h.OnPointerDown(data));
             handled |= Execute<IPointerUpHandler>(target, h => h.OnPointerUp(data));
             return Execute<IPointerClickHandler>(target, h => h.OnPointerClick(data)) || handled;

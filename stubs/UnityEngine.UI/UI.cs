@@ -9,7 +9,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Color _color = Color.white;
 
-        public virtual Color color
+        public Color color
         {
             get => _color;
             set => _color = value;
@@ -54,11 +54,7 @@ namespace UnityEngine.UI
 
         [SerializeField] private ButtonClickedEvent _onClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick
-        {
-            get => _onClick;
-            set => _onClick = value;
-        }
+        public ButtonClickedEvent onClick => _onClick;
 
         public bool Press()
         {
@@ -118,11 +114,7 @@ namespace UnityEngine.UI
         [SerializeField] private ScrollRectEvent _onValueChanged = new ScrollRectEvent();
         private float _verticalNormalizedPosition = 1f;
 
-        public RectTransform content
-        {
-            get => _content;
-            set => _content = value;
-        }
+        public RectTransform content => _content;
 
         public bool vertical
         {
@@ -132,11 +124,7 @@ namespace UnityEngine.UI
 
         public Vector2 velocity { get; set; }
 
-        public ScrollRectEvent onValueChanged
-        {
-            get => _onValueChanged;
-            set => _onValueChanged = value;
-        }
+        public ScrollRectEvent onValueChanged => _onValueChanged;
 
         public float verticalNormalizedPosition
         {
@@ -176,11 +164,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] private float _spacing;
 
-        public float spacing
-        {
-            get => _spacing;
-            set => _spacing = value;
-        }
+        public float spacing => _spacing;
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup

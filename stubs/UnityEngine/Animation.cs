@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Animator (parameters and the host's clip-event table), legacy Animation, ParticleSystem (plain state).
+// Stand-in for the Unity engine: Animator (triggers, bools and states start the host's clips and clip events), legacy Animation, ParticleSystem (plain state).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.StandIn;
@@ -8,7 +8,6 @@ namespace UnityEngine
     public enum AnimatorUpdateMode
     {
         Normal = 0,
-        AnimatePhysics = 1,
         UnscaledTime = 2
     }
 
@@ -35,7 +34,6 @@ namespace UnityEngine
     public struct AnimatorClipInfo
     {
         public AnimationClip clip { get; internal set; }
-        public float weight { get; internal set; }
     }
 
     public class Animator : Behaviour
@@ -52,8 +50,6 @@ namespace UnityEngine
         private static readonly Dictionary<int, string> Names = new Dictionary<int, string>();
         private static readonly HashSet<Animator> Ticking = new HashSet<Animator>();
 
-        private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
-        private readonly HashSet<string> _triggers = new HashSet<string>();
         private readonly List<Pending> _pending = new List<Pending>();
         private string _clipSource;
         private AnimationClip _clip;
@@ -81,21 +77,20 @@ namespace UnityEngine
 
         private static string NameOf(int id) => Names.TryGetValue(id, out var n) ? n : id.ToString();
 
-        public void SetTrigger(string name)
+        public void SetTrigger(string name) => Fire(name);
+
+        public void SetTrigger(int id) => Fire(NameOf(id));
+
+        public void ResetTrigger(string name)
         {
-            _triggers.Add(name);
-            Fire(name);
         }
 
-        public void SetTrigger(int id) => SetTrigger(NameOf(id));
-
-        public void ResetTrigger(string name) => _triggers.Remove(name);
-
-        public void ResetTrigger(int id) => ResetTrigger(NameOf(id));
+        public void ResetTrigger(int id)
+        {
+        }
 
         public void SetBool(string name, bool value)
         {
-            _parameters[name] = value;
             if (value)
             {
                 EnterClip(name);
@@ -109,22 +104,18 @@ namespace UnityEngine
 
         public void SetBool(int id, bool value) => SetBool(NameOf(id), value);
 
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out var v) && v is bool b ? b : _triggers.Contains(name);
+        public void SetInteger(string name, int value)
+        {
+        }
 
-        public void SetInteger(string name, int value) => _parameters[name] = value;
-
-        public void SetInteger(int id, int value) => SetInteger(NameOf(id), value);
-
-        public int GetInteger(string name) => _parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
-
-        public void SetFloat(string name, float value) => _parameters[name] = value;
-
-        public float GetFloat(string name) => _parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
+        public void SetInteger(int id, int value)
+        {
+        }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Fire(stateName);
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
-            _clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = _clip, weight = 1f } };
+            _clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = _clip } };
 
         private void EnterClip(string name)
         {
@@ -143,7 +134,6 @@ namespace UnityEngine
             {
                 return;
             }
-            _triggers.Remove(name);
             _pending.Clear();
             _pending.AddRange(events.Select(e => new Pending { Method = e.Item1, Remaining = e.Item2 }));
             Ticking.Add(this);
@@ -154,7 +144,6 @@ namespace UnityEngine
             if (!Alive(gameObject) || !gameObject.activeInHierarchy)
             {
                 _pending.Clear();
-                _triggers.Clear();
                 _clip = null;
             }
         }
@@ -178,7 +167,7 @@ namespace UnityEngine
                     p.Remaining -= dt;
                     if (p.Remaining <= 1e-6f && a._pending.Remove(p) && Alive(a))
                     {
-                        a.gameObject.SendMessage(p.Method, SendMessageOptions.DontRequireReceiver);
+                        Messages.SendToAll(a.gameObject, p.Method, null);
                     }
                 }
             }
@@ -194,9 +183,7 @@ namespace UnityEngine
 
     public sealed class AnimationState
     {
-        public string name { get; set; }
         public float speed { get; set; } = 1f;
-        public AnimationClip clip { get; set; }
     }
 
     public sealed class Animation : Behaviour
@@ -213,7 +200,7 @@ namespace UnityEngine
                 {
                     return state;
                 }
-                return clip != null && clip.name == name ? _states[name] = new AnimationState { name = name, clip = clip } : null;
+                return clip != null && clip.name == name ? _states[name] = new AnimationState() : null;
             }
         }
     }

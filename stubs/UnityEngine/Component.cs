@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: Component, Behaviour, MonoBehaviour, ScriptableObject.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -125,7 +124,6 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
-            so.name = "";
             Messages.Invoke(so, "Awake", null, false);
             Messages.Invoke(so, "OnEnable", null, false);
             return so;

@@ -13,7 +13,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour _owner;
-        internal readonly IEnumerator _routine;
         internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         internal object _wait;
         internal int _waitFrame;
@@ -23,7 +22,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             _owner = owner;
-            _routine = routine;
             _stack.Push(routine);
         }
     }
@@ -42,48 +40,7 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current => null;
-
-        public bool MoveNext() => keepWaiting;
-
-        public virtual void Reset()
-        {
-        }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly double _until;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            _until = Time.realtimeSinceStartupAsDouble + time;
-        }
-
-        public override bool keepWaiting => Time.realtimeSinceStartupAsDouble < _until;
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
+    public sealed class WaitWhile : IEnumerator
     {
         private readonly Func<bool> _predicate;
 
@@ -92,7 +49,13 @@ namespace UnityEngine
             _predicate = predicate;
         }
 
-        public override bool keepWaiting => _predicate();
+        public object Current => null;
+
+        public bool MoveNext() => _predicate();
+
+        public void Reset()
+        {
+        }
     }
 
     public class AsyncOperation : YieldInstruction
@@ -136,10 +99,6 @@ namespace UnityEngine.StandIn
 {
     internal static class Coroutines
     {
-        internal const int FramePhase = 0;
-        internal const int FixedPhase = 1;
-        internal const int EndOfFramePhase = 2;
-
         private static readonly List<Coroutine> Running = new List<Coroutine>();
 
         internal static void Clear() => Running.Clear();
@@ -166,17 +125,6 @@ namespace UnityEngine.StandIn
             if (c != null && c._owner == owner)
             {
                 Finish(c);
-            }
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var c in Running.ToArray())
-            {
-                if (c._owner == owner && c._routine == routine)
-                {
-                    Finish(c);
-                }
             }
         }
 
@@ -248,30 +196,30 @@ namespace UnityEngine.StandIn
             }
         }
 
-        private static bool Ready(Coroutine c, int phase)
+        private static bool Ready(Coroutine c, bool endOfFrame)
         {
             switch (c._wait)
             {
-                case WaitForFixedUpdate _:
-                    return phase == FixedPhase;
                 case WaitForEndOfFrame _:
-                    return phase == EndOfFramePhase;
+                    return endOfFrame;
+                case var _ when endOfFrame:
+                    return false;
                 case WaitForSeconds _:
-                    return phase == FramePhase && Time.frameCount > c._waitFrame && Time.timeAsDouble >= c._resumeAt - 1e-6;
+                    return Time.frameCount > c._waitFrame && Time.timeAsDouble >= c._resumeAt - 1e-6;
                 case Coroutine other:
-                    return phase == FramePhase && other._done;
+                    return other._done;
                 case AsyncOperation op:
-                    return phase == FramePhase && op.isDone;
+                    return op.isDone;
                 default:
-                    return phase == FramePhase && Time.frameCount > c._waitFrame;
+                    return Time.frameCount > c._waitFrame;
             }
         }
 
-        internal static void Run(int phase)
+        internal static void Run(bool endOfFrame)
         {
             foreach (var c in Running.ToArray())
             {
-                if (!c._done && Ready(c, phase))
+                if (!c._done && Ready(c, endOfFrame))
                 {
                     c._wait = null;
                     Advance(c);

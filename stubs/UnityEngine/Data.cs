@@ -29,29 +29,18 @@ namespace UnityEngine
 
     public static class Resources
     {
-        private static readonly string[] TextExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".fnt" };
         private static readonly Dictionary<string, TextAsset> Texts = new Dictionary<string, TextAsset>();
 
         internal static void Forget() => Texts.Clear();
 
         public static Object Load(string path) => Load(path, typeof(Object));
 
-        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-
-        public static Object Load(string path, Type systemTypeInstance)
+        public static Object Load(string path, Type type)
         {
             path = path.Replace('\\', '/').Trim('/');
-            var type = systemTypeInstance ?? typeof(Object);
-            if (Runtime.Assets.TryGetValue(path, out var asset))
+            if (Runtime.Assets.TryGetValue(path, out var asset) && type.IsInstanceOfType(asset))
             {
-                if (type.IsInstanceOfType(asset))
-                {
-                    return asset;
-                }
-                if (asset is GameObject go && typeof(Component).IsAssignableFrom(type))
-                {
-                    return go.GetComponent(type);
-                }
+                return asset;
             }
             if (!type.IsAssignableFrom(typeof(TextAsset)))
             {
@@ -61,12 +50,8 @@ namespace UnityEngine
             {
                 return cached;
             }
-            var dir = Path.Combine(Runtime.DataFolder, Path.GetDirectoryName(path) ?? "");
-            var name = Path.GetFileName(path);
-            var file = Directory.Exists(dir)
-                ? Directory.GetFiles(dir, name + ".*").OrderBy(f => f).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name && TextExtensions.Contains(Path.GetExtension(f).ToLowerInvariant()))
-                : null;
-            return file == null ? null : Texts[path] = new TextAsset(File.ReadAllText(file)) { name = name };
+            var file = Path.Combine(Runtime.DataFolder, path + ".json");
+            return File.Exists(file) ? Texts[path] = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) } : null;
         }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Runtime.FindObjects(typeof(T), true).Cast<T>().ToArray();
@@ -176,20 +161,6 @@ namespace UnityEngine
             ContractResolver = new UnityFields(),
             ObjectCreationHandling = ObjectCreationHandling.Auto
         };
-
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint) =>
-            obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
-
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-
-        public static object FromJson(string json, Type type)
-        {
-            var obj = Activator.CreateInstance(type, true);
-            FromJsonOverwrite(json, obj);
-            return obj;
-        }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {

@@ -8,11 +8,7 @@ namespace UnityEngine.StandIn
 {
     public static class Engine
     {
-        public static float FrameTime
-        {
-            get => Runtime.FrameTime;
-            set => Runtime.FrameTime = value;
-        }
+        public static float FrameTime => Runtime.FrameTime;
 
         public static bool QuitRequested => Application.isQuitRequested;
 
@@ -76,36 +72,19 @@ namespace UnityEngine.StandIn
             Runtime.Layers[name] = layer;
         }
 
-        public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single) => Runtime.LoadNow(name, mode);
+        public static void LoadScene(string name) => Runtime.LoadNow(name, LoadSceneMode.Single);
 
         public static void Step() => Runtime.Step();
 
-        public static void RunFrames(int frames)
+        public static void RunSeconds(float seconds)
         {
-            for (var i = 0; i < frames && !QuitRequested; i++)
+            for (var i = 0; i < Math.Ceiling(seconds / FrameTime - 1e-6) && !QuitRequested; i++)
             {
                 Runtime.Step();
             }
-        }
-
-        public static void RunSeconds(float seconds) => RunFrames((int)Math.Ceiling(seconds / FrameTime - 1e-6));
-
-        public static bool RunUntil(Func<bool> condition, float maxSeconds)
-        {
-            for (var t = 0f; t < maxSeconds && !QuitRequested; t += FrameTime)
-            {
-                if (condition())
-                {
-                    return true;
-                }
-                Runtime.Step();
-            }
-            return condition();
         }
 
         public static void ApplicationPause(bool paused) => Runtime.Broadcast("OnApplicationPause", paused);
-
-        public static void ApplicationFocus(bool focused) => Runtime.Broadcast("OnApplicationFocus", focused);
 
         public static void PressKey(KeyCode key) => Input.Queued.Add(key);
 

@@ -74,15 +74,7 @@ namespace UnityEngine
             }
             var was = activeInHierarchy;
             _activeSelf = value;
-            var now = activeInHierarchy;
-            if (!was && now)
-            {
-                Runtime.ActivateTree(this);
-            }
-            else if (was && !now)
-            {
-                Runtime.DeactivateTree(this);
-            }
+            Runtime.ActiveChanged(this, was);
         }
 
         public bool CompareTag(string tag) => this.tag == tag;
@@ -93,27 +85,13 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in _components)
-            {
-                if (!c._destroyed && type.IsInstanceOfType(c))
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
+        public Component GetComponent(Type type) => Components(type).FirstOrDefault();
 
         public T[] GetComponents<T>() => Components(typeof(T)).Cast<T>().ToArray();
 
         internal IEnumerable<Component> Components(Type type) => _components.Where(c => !c._destroyed && type.IsInstanceOfType(c)).ToList();
 
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-
-        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-
-        public Component GetComponentInChildren(Type type, bool includeInactive) => InChildren(type, includeInactive).FirstOrDefault();
+        public T GetComponentInChildren<T>() => InChildren(typeof(T), false).Cast<T>().FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
@@ -139,11 +117,7 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
-
-        public T GetComponentInParent<T>(bool includeInactive) => (T)(object)InParents(typeof(T), includeInactive).FirstOrDefault();
-
-        public Component GetComponentInParent(Type type) => InParents(type, false).FirstOrDefault();
+        public T GetComponentInParent<T>() => InParents(typeof(T), false).Cast<T>().FirstOrDefault();
 
         internal IEnumerable<Component> InParents(Type type, bool includeInactive)
         {
@@ -158,34 +132,7 @@ namespace UnityEngine
             return list;
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) =>
-            Runtime.SendMessage(this, methodName, value, options);
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshRenderer>();
-            switch (type)
-            {
-                case PrimitiveType.Sphere:
-                    go.AddComponent<SphereCollider>();
-                    break;
-                case PrimitiveType.Capsule:
-                case PrimitiveType.Cylinder:
-                    go.AddComponent<CapsuleCollider>();
-                    break;
-                case PrimitiveType.Plane:
-                case PrimitiveType.Quad:
-                    go.AddComponent<BoxCollider>().size = type == PrimitiveType.Plane ? new Vector3(10f, 0f, 10f) : new Vector3(1f, 1f, 0f);
-                    break;
-                default:
-                    go.AddComponent<BoxCollider>();
-                    break;
-            }
-            return go;
-        }
+        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString(), typeof(MeshRenderer), typeof(BoxCollider));
 
         public static GameObject Find(string name)
         {

@@ -23,24 +23,20 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float MoveTowards(float current, float target, float maxDelta) =>
             Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
-        public static float Floor(float f) => (float)Math.Floor(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
-        public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static bool Approximately(float a, float b) =>
             Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
-        public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
+        public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
     }
 
     public static class Random
     {
         private static System.Random _random = new System.Random();
-
-        public static void InitState(int seed) => _random = new System.Random(seed);
 
         internal static void Reset() => _random = new System.Random();
 
@@ -72,12 +68,9 @@ namespace UnityEngine
         }
 
         public static Color white => new Color(1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f);
         public static Color red => new Color(1f, 0f, 0f);
         public static Color blue => new Color(0f, 0f, 1f);
         public static Color magenta => new Color(1f, 0f, 1f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -121,24 +114,11 @@ namespace UnityEngine
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
             color = new Color(1f, 1f, 1f, 1f);
-            if (string.IsNullOrEmpty(htmlString))
+            if (string.IsNullOrEmpty(htmlString) || htmlString[0] != '#')
             {
                 return false;
             }
-            var s = htmlString;
-            if (s[0] != '#')
-            {
-                s = Named(s.ToLowerInvariant());
-                if (s == null)
-                {
-                    return false;
-                }
-            }
-            s = s.Substring(1);
-            if (s.Length == 3 || s.Length == 4)
-            {
-                s = string.Concat(System.Linq.Enumerable.Select(s, ch => new string(ch, 2)));
-            }
+            var s = htmlString.Substring(1);
             if (s.Length == 6)
             {
                 s += "FF";
@@ -149,34 +129,6 @@ namespace UnityEngine
             }
             color = new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
             return true;
-        }
-
-        private static string Named(string n)
-        {
-            switch (n)
-            {
-                case "red": return "#FF0000";
-                case "cyan": case "aqua": return "#00FFFF";
-                case "blue": return "#0000FF";
-                case "darkblue": return "#0000A0";
-                case "lightblue": return "#ADD8E6";
-                case "purple": return "#800080";
-                case "yellow": return "#FFFF00";
-                case "lime": return "#00FF00";
-                case "fuchsia": case "magenta": return "#FF00FF";
-                case "white": return "#FFFFFF";
-                case "silver": return "#C0C0C0";
-                case "grey": case "gray": return "#808080";
-                case "black": return "#000000";
-                case "orange": return "#FFA500";
-                case "brown": return "#A52A2A";
-                case "maroon": return "#800000";
-                case "green": return "#008000";
-                case "olive": return "#808000";
-                case "navy": return "#000080";
-                case "teal": return "#008080";
-                default: return null;
-            }
         }
 
         public static string ToHtmlStringRGBA(Color color)
@@ -201,95 +153,53 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        public float xMin => x;
-        public float yMin => y;
-        public float xMax => x + width;
-        public float yMax => y + height;
-        public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
     }
 
     public struct Bounds
     {
+        private readonly Vector3 _extents;
+
         public Bounds(Vector3 center, Vector3 size)
         {
             this.center = center;
-            extents = size * 0.5f;
+            _extents = size * 0.5f;
         }
 
         public Vector3 center { get; set; }
-        public Vector3 extents { get; set; }
-
-        public Vector3 size
-        {
-            get => extents * 2f;
-            set => extents = value * 0.5f;
-        }
-
-        public Vector3 min
-        {
-            get => center - extents;
-            set => SetMinMax(value, max);
-        }
-
-        public Vector3 max
-        {
-            get => center + extents;
-            set => SetMinMax(min, value);
-        }
-
-        public void SetMinMax(Vector3 min, Vector3 max)
-        {
-            extents = (max - min) * 0.5f;
-            center = min + extents;
-        }
+        public Vector3 size => _extents * 2f;
+        public Vector3 min => center - _extents;
+        public Vector3 max => center + _extents;
 
         public bool Contains(Vector3 p) =>
             p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
 
         public bool Intersects(Bounds b) =>
             min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
-
-        public override string ToString() => $"Center: {center}, Extents: {extents}";
     }
 
     public struct Ray
     {
-        private Vector3 _direction;
-
         public Ray(Vector3 origin, Vector3 direction)
         {
             this.origin = origin;
-            _direction = direction.normalized;
+            this.direction = direction.normalized;
         }
 
-        public Vector3 origin { get; set; }
-
-        public Vector3 direction
-        {
-            get => _direction;
-            set => _direction = value.normalized;
-        }
-
-        public override string ToString() => $"Origin: {origin}, Dir: {_direction}";
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
     }
 
     [Serializable]
     public struct Keyframe
     {
-        public Keyframe(float time, float value, float inTangent = 0f, float outTangent = 0f)
+        public Keyframe(float time, float value)
         {
             this.time = time;
             this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
         }
 
-        public float time { get; set; }
-        public float value { get; set; }
-        public float inTangent { get; set; }
-        public float outTangent { get; set; }
+        public float time { get; }
+        public float value { get; }
     }
 
     [Serializable]
@@ -326,10 +236,7 @@ namespace UnityEngine
                     return k1.value;
                 }
                 var t = (time - k0.time) / dt;
-                var t2 = t * t;
-                var t3 = t2 * t;
-                return (2f * t3 - 3f * t2 + 1f) * k0.value + (t3 - 2f * t2 + t) * dt * k0.outTangent
-                    + (-2f * t3 + 3f * t2) * k1.value + (t3 - t2) * dt * k1.inTangent;
+                return k0.value + (k1.value - k0.value) * t * t * (3f - 2f * t);
             }
             return keys[keys.Length - 1].value;
         }

@@ -25,17 +25,17 @@ namespace UnityEngine
         public int fontSize { get; set; }
         public bool wordWrap { get; set; }
         public float fixedWidth { get; set; }
-        public GUIStyleState normal { get; set; } = new GUIStyleState();
-        public GUIStyleState active { get; set; } = new GUIStyleState();
-        public GUIStyleState focused { get; set; } = new GUIStyleState();
+        public GUIStyleState normal { get; } = new GUIStyleState();
+        public GUIStyleState active { get; } = new GUIStyleState();
+        public GUIStyleState focused { get; } = new GUIStyleState();
 
         public static implicit operator GUIStyle(string str) => new GUIStyle();
     }
 
     public sealed class GUISkin
     {
-        public GUIStyle verticalScrollbar { get; set; } = new GUIStyle();
-        public GUIStyle verticalScrollbarThumb { get; set; } = new GUIStyle();
+        public GUIStyle verticalScrollbar { get; } = new GUIStyle();
+        public GUIStyle verticalScrollbarThumb { get; } = new GUIStyle();
     }
 
     public sealed class GUILayoutOption

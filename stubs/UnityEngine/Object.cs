@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: UnityEngine.Object (fake null, Instantiate, Destroy, Find).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.StandIn;
 
@@ -14,26 +13,9 @@ namespace UnityEngine
         HideInInspector = 2
     }
 
-    public enum SendMessageOptions
-    {
-        RequireReceiver = 0,
-        DontRequireReceiver = 1
-    }
-
     public enum PrimitiveType
     {
-        Sphere = 0,
-        Capsule = 1,
-        Cylinder = 2,
-        Cube = 3,
-        Plane = 4,
-        Quad = 5
-    }
-
-    public enum Space
-    {
-        World = 0,
-        Self = 1
+        Cube = 3
     }
 
     public class Object
@@ -75,19 +57,12 @@ namespace UnityEngine
 
         public override string ToString() => _name + " (" + GetType().FullName + ")";
 
-        public static Object Instantiate(Object original) => Runtime.Clone(original, null, false, null, null);
+        public static T Instantiate<T>(T original) where T : Object => (T)Runtime.Clone(original, null, null, null);
 
-        public static Object Instantiate(Object original, Transform parent) => Runtime.Clone(original, parent, false, null, null);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-            Runtime.Clone(original, null, true, position, rotation);
-
-        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Runtime.Clone(original, parent, null, null);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation);
+            (T)Runtime.Clone(original, null, position, rotation);
 
         public static void Destroy(Object obj) => Runtime.Destroy(obj, 0f);
 
@@ -97,9 +72,7 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target) => Runtime.DontDestroyOnLoad(target);
 
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-
-        public static Object FindObjectOfType(Type type) => Runtime.FindObjects(type, false).FirstOrDefault();
+        public static T FindObjectOfType<T>() where T : Object => (T)Runtime.FindObjects(typeof(T), false).FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object => Runtime.FindObjects(typeof(T), false).Cast<T>().ToArray();
     }

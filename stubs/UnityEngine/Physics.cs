@@ -6,21 +6,13 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction
-    {
-        UseGlobal = 0,
-        Ignore = 1,
-        Collide = 2
-    }
-
     [Flags]
     public enum RigidbodyConstraints
     {
         None = 0,
         FreezePositionX = 2,
         FreezePositionY = 4,
-        FreezePositionZ = 8,
-        FreezePosition = 14
+        FreezePositionZ = 8
     }
 
     public struct LayerMask
@@ -32,22 +24,6 @@ namespace UnityEngine
         public static implicit operator LayerMask(int intVal) => new LayerMask { value = intVal };
 
         public static int NameToLayer(string layerName) => Runtime.Layers.TryGetValue(layerName ?? "", out var l) ? l : -1;
-
-        public static string LayerToName(int layer) => Runtime.Layers.FirstOrDefault(p => p.Value == layer).Key ?? "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            var mask = 0;
-            foreach (var n in layerNames)
-            {
-                var l = NameToLayer(n);
-                if (l >= 0)
-                {
-                    mask |= 1 << l;
-                }
-            }
-            return mask;
-        }
     }
 
     public class Collider : Component
@@ -55,7 +31,7 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 
-        public Rigidbody attachedRigidbody => gameObject.GetComponentInParent<Rigidbody>(true);
+        public Rigidbody attachedRigidbody => (Rigidbody)gameObject.InParents(typeof(Rigidbody), true).FirstOrDefault();
 
         public Bounds bounds
         {
@@ -106,30 +82,6 @@ namespace UnityEngine
         }
     }
 
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
-
-        internal override Shape Shape
-        {
-            get
-            {
-                var t = transform;
-                var s = Abs(t.lossyScale);
-                var axis = Vector3.zero;
-                axis[direction] = 1f;
-                var r = radius * (direction == 0 ? Math.Max(s.y, s.z) : direction == 1 ? Math.Max(s.x, s.z) : Math.Max(s.x, s.y));
-                var half = Math.Max(0f, height * s[direction] * 0.5f - r);
-                var c = t.position + t.rotation * Vector3.Scale(t.lossyScale, center);
-                var a = t.rotation * axis * half;
-                return Shape.Capsule(c - a, c + a, r);
-            }
-        }
-    }
-
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
@@ -142,16 +94,12 @@ namespace UnityEngine
     public struct ContactPoint
     {
         public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
-        public Collider thisCollider { get; internal set; }
-        public Collider otherCollider { get; internal set; }
     }
 
     public class Collision
     {
         public Collider collider { get; internal set; }
         public Rigidbody rigidbody { get; internal set; }
-        public Vector3 relativeVelocity { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
         public Transform transform => gameObject.transform;
@@ -171,33 +119,22 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = -5;
 
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-        public static bool queriesHitTriggers { get; set; } = true;
+        public static void IgnoreCollision(Collider collider1, Collider collider2) => PhysicsWorld.Ignore(collider1, collider2);
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) => PhysicsWorld.Ignore(collider1, collider2, ignore);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
+            First(PhysicsWorld.Cast(ray.origin, ray.direction, 0, 0f, Vector3.zero, maxDistance, layerMask), out hitInfo);
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            First(PhysicsWorld.Cast(origin, direction, 0, 0f, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction), out hitInfo);
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance) =>
+            First(PhysicsWorld.Cast(origin, direction, 1, radius, Vector3.zero, maxDistance, DefaultRaycastLayers), out hitInfo);
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo) =>
+            First(BoxCastAll(center, halfExtents, direction, Quaternion.identity, Mathf.Infinity, DefaultRaycastLayers), out hitInfo);
 
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            First(PhysicsWorld.Cast(origin, direction, 1, radius, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction), out hitInfo);
-
-        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation = default,
-            float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            First(BoxCastAll(center, halfExtents, direction, orientation, maxDistance, layerMask, queryTriggerInteraction), out hitInfo);
-
-        public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation = default,
-            float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance, int layerMask)
         {
-            var r = orientation.w == 0f && orientation.x == 0f && orientation.y == 0f && orientation.z == 0f ? Quaternion.identity : orientation;
-            var e = Collider.Abs(r * new Vector3(halfExtents.x, 0f, 0f)) + Collider.Abs(r * new Vector3(0f, halfExtents.y, 0f)) + Collider.Abs(r * new Vector3(0f, 0f, halfExtents.z));
-            return PhysicsWorld.Cast(center, direction, 2, 0f, e, maxDistance, layerMask, queryTriggerInteraction).ToArray();
+            var e = Collider.Abs(orientation * new Vector3(halfExtents.x, 0f, 0f)) + Collider.Abs(orientation * new Vector3(0f, halfExtents.y, 0f))
+                + Collider.Abs(orientation * new Vector3(0f, 0f, halfExtents.z));
+            return PhysicsWorld.Cast(center, direction, 2, 0f, e, maxDistance, layerMask).ToArray();
         }
 
         private static bool First(IEnumerable<RaycastHit> hits, out RaycastHit hit)

@@ -11,16 +11,12 @@ namespace UnityEngine.StandIn
         public Vector3 C;
         public Vector3 H;
         public float R;
-        public Vector3 A;
-        public Vector3 B;
 
         public static Shape Box(Vector3 c, Vector3 h) => new Shape { Kind = 0, C = c, H = h };
 
         public static Shape Sphere(Vector3 c, float r) => new Shape { Kind = 1, C = c, R = r };
 
-        public static Shape Capsule(Vector3 a, Vector3 b, float r) => new Shape { Kind = 2, C = (a + b) * 0.5f, A = a, B = b, R = r };
-
-        public Vector3 Extents => Kind == 0 ? H : Kind == 1 ? new Vector3(R, R, R) : Collider.Abs(B - A) * 0.5f + new Vector3(R, R, R);
+        public Vector3 Extents => Kind == 0 ? H : new Vector3(R, R, R);
 
         public float Thickness => Kind == 0 ? Math.Min(H.x, Math.Min(H.y, H.z)) : R;
     }
@@ -29,40 +25,22 @@ namespace UnityEngine.StandIn
     {
         private const float Skin = 0.001f;
         private const float ContactOffset = 0.01f;
+        private static readonly Vector3 Gravity = new Vector3(0f, -9.81f, 0f);
 
-        private struct Contact
-        {
-            public Vector3 Normal;
-            public Vector3 Point;
-            public Vector3 RelativeVelocity;
-            public bool Trigger;
-        }
-
-        private static readonly HashSet<(int, int)> Ignored = new HashSet<(int, int)>();
-        private static Dictionary<(Collider, Collider), Contact> _previous = new Dictionary<(Collider, Collider), Contact>();
+        private static readonly HashSet<(Collider, Collider)> Ignored = new HashSet<(Collider, Collider)>();
+        private static Dictionary<(Collider, Collider), Vector3?> _previous = new Dictionary<(Collider, Collider), Vector3?>();
 
         internal static void Clear()
         {
             Ignored.Clear();
-            _previous = new Dictionary<(Collider, Collider), Contact>();
+            _previous = new Dictionary<(Collider, Collider), Vector3?>();
         }
 
-        private static (int, int) Key(Collider a, Collider b) =>
-            a.GetInstanceID() < b.GetInstanceID() ? (a.GetInstanceID(), b.GetInstanceID()) : (b.GetInstanceID(), a.GetInstanceID());
+        private static (Collider, Collider) Pair(Collider a, Collider b) => a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
 
-        internal static void Ignore(Collider a, Collider b, bool ignore)
-        {
-            if (ignore)
-            {
-                Ignored.Add(Key(a, b));
-            }
-            else
-            {
-                Ignored.Remove(Key(a, b));
-            }
-        }
+        internal static void Ignore(Collider a, Collider b) => Ignored.Add(Pair(a, b));
 
-        internal static bool IsIgnored(Collider a, Collider b) => Ignored.Contains(Key(a, b));
+        private static bool IsIgnored(Collider a, Collider b) => Ignored.Contains(Pair(a, b));
 
         private static List<Collider> LiveColliders() =>
             Runtime.FindObjects(typeof(Collider), false).Cast<Collider>().Where(c => c.enabled).ToList();
@@ -74,7 +52,7 @@ namespace UnityEngine.StandIn
             var colliders = LiveColliders();
             var bodyOf = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
             var fixedShapes = colliders.Where(c => !Dynamic(bodyOf[c])).ToDictionary(c => c, c => c.Shape);
-            var touching = new Dictionary<(Collider, Collider), Contact>();
+            var touching = new Dictionary<(Collider, Collider), Vector3?>();
             foreach (var body in bodyOf.Values.Where(Dynamic).Distinct().ToList())
             {
                 if (!Object.Alive(body))
@@ -83,7 +61,7 @@ namespace UnityEngine.StandIn
                 }
                 if (body.useGravity)
                 {
-                    body.velocity += Physics.gravity * dt;
+                    body.velocity += Gravity * dt;
                 }
                 body.velocity = Constrain(body, body.velocity);
                 var own = colliders.Where(c => bodyOf[c] == body && !c.isTrigger).ToList();
@@ -102,12 +80,11 @@ namespace UnityEngine.StandIn
                             {
                                 continue;
                             }
-                            var rel = body.velocity - (ob != null ? ob.velocity : Vector3.zero);
                             if (Dynamic(ob))
                             {
                                 body.transform.position += Constrain(body, n * (depth * 0.5f + Skin));
                                 ob.transform.position -= Constrain(ob, n * (depth * 0.5f + Skin));
-                                var approach = Vector3.Dot(rel, n);
+                                var approach = Vector3.Dot(body.velocity - ob.velocity, n);
                                 if (approach < 0f)
                                 {
                                     var total = body.mass + ob.mass;
@@ -123,13 +100,13 @@ namespace UnityEngine.StandIn
                                     body.velocity = Constrain(body, Vector3.Reflect(body.velocity, n));
                                 }
                             }
-                            touching[Pair(c, o, ref n)] = new Contact { Normal = n, Point = point, RelativeVelocity = rel };
+                            touching[Pair(c, o)] = point;
                         }
                     }
                 }
             }
 
-            var current = new Dictionary<(Collider, Collider), Contact>();
+            var current = new Dictionary<(Collider, Collider), Vector3?>();
             var shapes = colliders.Where(Object.Alive).ToDictionary(c => c, c => c.Shape);
             var withBody = colliders.Where(c => bodyOf[c] != null).ToList();
             foreach (var c in withBody)
@@ -140,8 +117,7 @@ namespace UnityEngine.StandIn
                     {
                         continue;
                     }
-                    var n = Vector3.zero;
-                    var key = Pair(c, o, ref n);
+                    var key = Pair(c, o);
                     var trigger = c.isTrigger || o.isTrigger;
                     if (current.ContainsKey(key) || (!trigger && !Dynamic(bodyOf[c]) && !Dynamic(bodyOf[o])))
                     {
@@ -151,14 +127,9 @@ namespace UnityEngine.StandIn
                     {
                         current[key] = hit;
                     }
-                    else if (Overlap(shapes[key.Item1], shapes[key.Item2], trigger ? 0f : ContactOffset, out n, out _, out var point))
+                    else if (Overlap(shapes[key.Item1], shapes[key.Item2], trigger ? 0f : ContactOffset, out _, out _, out var point))
                     {
-                        current[key] = trigger ? new Contact { Trigger = true } : new Contact
-                        {
-                            Normal = n,
-                            Point = point,
-                            RelativeVelocity = (bodyOf[key.Item1]?.velocity ?? Vector3.zero) - (bodyOf[key.Item2]?.velocity ?? Vector3.zero)
-                        };
+                        current[key] = trigger ? (Vector3?)null : point;
                     }
                 }
             }
@@ -178,16 +149,6 @@ namespace UnityEngine.StandIn
             }
         }
 
-        private static (Collider, Collider) Pair(Collider a, Collider b, ref Vector3 normalTowardA)
-        {
-            if (a.GetInstanceID() < b.GetInstanceID())
-            {
-                return (a, b);
-            }
-            normalTowardA = -normalTowardA;
-            return (b, a);
-        }
-
         private static Vector3 Constrain(Rigidbody rb, Vector3 v)
         {
             var c = rb.constraints;
@@ -196,26 +157,25 @@ namespace UnityEngine.StandIn
                 (c & RigidbodyConstraints.FreezePositionZ) != 0 ? 0f : v.z);
         }
 
-        private static void Notify((Collider, Collider) pair, Contact contact, string phase)
+        private static void Notify((Collider, Collider) pair, Vector3? point, string phase)
         {
             var (a, b) = pair;
-            if (contact.Trigger)
+            if (point == null)
             {
                 Deliver(a, "OnTrigger" + phase, b);
                 Deliver(b, "OnTrigger" + phase, a);
                 return;
             }
-            Deliver(a, "OnCollision" + phase, MakeCollision(a, b, contact.Normal, contact.Point, contact.RelativeVelocity));
-            Deliver(b, "OnCollision" + phase, MakeCollision(b, a, -contact.Normal, contact.Point, -contact.RelativeVelocity));
+            Deliver(a, "OnCollision" + phase, MakeCollision(b, point.Value));
+            Deliver(b, "OnCollision" + phase, MakeCollision(a, point.Value));
         }
 
-        private static Collision MakeCollision(Collider self, Collider other, Vector3 normal, Vector3 point, Vector3 relativeVelocity) =>
+        private static Collision MakeCollision(Collider other, Vector3 point) =>
             new Collision
             {
                 collider = other,
                 rigidbody = Object.Alive(other) ? other.attachedRigidbody : null,
-                relativeVelocity = relativeVelocity,
-                contacts = new[] { new ContactPoint { point = point, normal = normal, thisCollider = self, otherCollider = other } }
+                contacts = new[] { new ContactPoint { point = point } }
             };
 
         private static void Deliver(Collider target, string message, object arg)
@@ -231,13 +191,6 @@ namespace UnityEngine.StandIn
             {
                 Messages.SendToAll(rb.gameObject, message, arg);
             }
-        }
-
-        private static Vector3 ClosestOnSegment(Vector3 a, Vector3 b, Vector3 p)
-        {
-            var ab = b - a;
-            var l = ab.sqrMagnitude;
-            return l < 1e-12f ? a : a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / l);
         }
 
         private static Vector3 ClosestInBox(Shape box, Vector3 p) => Vector3.Min(Vector3.Max(p, box.C - box.H), box.C + box.H);
@@ -269,15 +222,6 @@ namespace UnityEngine.StandIn
                 return true;
             }
             var p = s.C;
-            if (s.Kind == 2)
-            {
-                var target = o.Kind == 0 ? o.C : o.Kind == 1 ? o.C : ClosestOnSegment(o.A, o.B, s.C);
-                p = ClosestOnSegment(s.A, s.B, target);
-                if (o.Kind == 0)
-                {
-                    p = ClosestOnSegment(s.A, s.B, ClosestInBox(o, p));
-                }
-            }
             if (o.Kind == 0)
             {
                 var q = ClosestInBox(o, p);
@@ -303,8 +247,7 @@ namespace UnityEngine.StandIn
                 point[axis] = o.C[axis] + normal[axis] * o.H[axis];
                 return true;
             }
-            var po = o.Kind == 1 ? o.C : ClosestOnSegment(o.A, o.B, p);
-            var dd = p - po;
+            var dd = p - o.C;
             var dl = dd.magnitude;
             if (dl > s.R + o.R + margin)
             {
@@ -312,12 +255,12 @@ namespace UnityEngine.StandIn
             }
             normal = dl > 1e-6f ? dd / dl : Vector3.up;
             depth = s.R + o.R - dl;
-            point = po + normal * o.R;
+            point = o.C + normal * o.R;
             return true;
         }
 
         internal static IEnumerable<RaycastHit> Cast(Vector3 origin, Vector3 direction, int kind, float radius, Vector3 halfExtents,
-            float maxDistance, int layerMask, QueryTriggerInteraction query)
+            float maxDistance, int layerMask)
         {
             var dir = direction.normalized;
             var hits = new List<RaycastHit>();
@@ -325,17 +268,16 @@ namespace UnityEngine.StandIn
             {
                 return hits;
             }
-            var triggers = query == QueryTriggerInteraction.Collide || (query == QueryTriggerInteraction.UseGlobal && Physics.queriesHitTriggers);
             foreach (var c in LiveColliders())
             {
-                if ((layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !triggers))
+                if ((layerMask & (1 << c.gameObject.layer)) == 0)
                 {
                     continue;
                 }
                 var s = c.Shape;
                 if (kind == 1)
                 {
-                    s = s.Kind == 0 ? Shape.Box(s.C, s.H + new Vector3(radius, radius, radius)) : s.Kind == 1 ? Shape.Sphere(s.C, s.R + radius) : Shape.Capsule(s.A, s.B, s.R + radius);
+                    s = s.Kind == 0 ? Shape.Box(s.C, s.H + new Vector3(radius, radius, radius)) : Shape.Sphere(s.C, s.R + radius);
                 }
                 else if (kind == 2)
                 {
@@ -352,62 +294,8 @@ namespace UnityEngine.StandIn
             return hits.OrderBy(h => h.distance).ToList();
         }
 
-        private static bool RayShape(Vector3 o, Vector3 d, Shape s, out float t, out Vector3 n)
-        {
-            t = 0f;
-            n = Vector3.up;
-            if (s.Kind == 0)
-            {
-                return RayBox(o, d, s.C, s.H, out t, out n);
-            }
-            if (s.Kind == 1)
-            {
-                return RaySphere(o, d, s.C, s.R, out t, out n);
-            }
-            if ((o - ClosestOnSegment(s.A, s.B, o)).magnitude < s.R - 1e-4f)
-            {
-                return false;
-            }
-            var found = false;
-            t = float.MaxValue;
-            if (RaySphere(o, d, s.A, s.R, out var ta, out var na))
-            {
-                found = true;
-                t = ta;
-                n = na;
-            }
-            if (RaySphere(o, d, s.B, s.R, out var tb, out var nb) && tb < t)
-            {
-                found = true;
-                t = tb;
-                n = nb;
-            }
-            var axis = s.B - s.A;
-            var len = axis.magnitude;
-            if (len > 1e-6f)
-            {
-                var u = axis / len;
-                var m = o - s.A;
-                var mp = m - u * Vector3.Dot(m, u);
-                var dp = d - u * Vector3.Dot(d, u);
-                var a = Vector3.Dot(dp, dp);
-                var b = 2f * Vector3.Dot(mp, dp);
-                var c = Vector3.Dot(mp, mp) - s.R * s.R;
-                var disc = b * b - 4f * a * c;
-                if (a > 1e-9f && disc >= 0f)
-                {
-                    var tc = Math.Max(0f, (-b - (float)Math.Sqrt(disc)) / (2f * a));
-                    var along = Vector3.Dot(m + d * tc, u);
-                    if (along >= 0f && along <= len && tc < t)
-                    {
-                        found = true;
-                        t = tc;
-                        n = ((mp + dp * tc) / s.R).normalized;
-                    }
-                }
-            }
-            return found;
-        }
+        private static bool RayShape(Vector3 o, Vector3 d, Shape s, out float t, out Vector3 n) =>
+            s.Kind == 0 ? RayBox(o, d, s.C, s.H, out t, out n) : RaySphere(o, d, s.C, s.R, out t, out n);
 
         private static bool RaySphere(Vector3 o, Vector3 d, Vector3 c, float r, out float t, out Vector3 n)
         {

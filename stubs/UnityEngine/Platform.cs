@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static double _time, _unscaledTime, _fixedTime;
+        internal static double _time;
         internal static float _deltaTime, _unscaledDeltaTime;
         internal static bool _inFixedStep;
         private static float _timeScale = 1f;
@@ -16,14 +16,9 @@ namespace UnityEngine
         public static float time => (float)_time;
         public static double timeAsDouble => _time;
         public static float deltaTime => _inFixedStep ? fixedDeltaTime : _deltaTime;
-        public static float unscaledTime => (float)_unscaledTime;
         public static float unscaledDeltaTime => _unscaledDeltaTime;
-        public static float fixedTime => (float)_fixedTime;
-        public static float realtimeSinceStartup => (float)_unscaledTime;
-        public static double realtimeSinceStartupAsDouble => _unscaledTime;
         public static int frameCount { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
         public static float timeScale
         {
@@ -33,7 +28,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            _time = _unscaledTime = _fixedTime = 0;
+            _time = 0;
             _deltaTime = _unscaledDeltaTime = 0f;
             _inFixedStep = false;
             _timeScale = 1f;
@@ -87,25 +82,14 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => Down.Contains(key);
     }
 
-    public enum RuntimePlatform
-    {
-        IPhonePlayer = 8,
-        Android = 11
-    }
-
     public enum SystemLanguage
     {
-        English = 10,
-        French = 14,
-        German = 15,
-        Russian = 30,
-        Spanish = 34
+        English = 10
     }
 
     public enum NetworkReachability
     {
         NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
         ReachableViaLocalAreaNetwork = 2
     }
 
@@ -120,11 +104,10 @@ namespace UnityEngine
         public static string persistentDataPath => Runtime.PersistentDataPath;
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static SystemLanguage systemLanguage => SystemLanguage.English;
+        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
-        public static string identifier { get; set; } = "com.garrono.welvalin";
+        public static string identifier => "com.garrono.welvalin";
         internal static bool isQuitRequested { get; set; }
 
         public static void Quit()
@@ -138,14 +121,6 @@ namespace UnityEngine
             Debug.Log("Application.OpenURL: " + url);
         }
 
-        internal static void Reset()
-        {
-            isQuitRequested = false;
-            targetFrameRate = -1;
-            internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            systemLanguage = SystemLanguage.English;
-            platform = RuntimePlatform.Android;
-        }
     }
 
     public static class SystemInfo
@@ -162,15 +137,13 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 
     public static class Screen
     {
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        public static int width => 1080;
+        public static int height => 1920;
+        public static Resolution currentResolution => new Resolution { width = width, height = height };
     }
 
     public static class QualitySettings

@@ -5,10 +5,6 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public class Texture : Object
-    {
-    }
-
     public sealed class Sprite : Object
     {
     }
@@ -24,7 +20,6 @@ namespace UnityEngine
         public Material(Material source)
         {
             name = source.name;
-            mainTexture = source.mainTexture;
             mainTextureScale = source.mainTextureScale;
             foreach (var pair in source._colors)
             {
@@ -34,16 +29,13 @@ namespace UnityEngine
 
         public Color color
         {
-            get => GetColor("_Color");
+            get => _colors.TryGetValue("_Color", out var c) ? c : Color.white;
             set => SetColor("_Color", value);
         }
 
-        public Texture mainTexture { get; set; }
         public Vector2 mainTextureScale { get; set; } = Vector2.one;
 
         public void SetColor(string propertyName, Color value) => _colors[propertyName] = value;
-
-        public Color GetColor(string propertyName) => _colors.TryGetValue(propertyName, out var c) ? c : Color.white;
     }
 
     public class Renderer : Component
@@ -72,27 +64,10 @@ namespace UnityEngine
             set => SetFirst(value, true);
         }
 
-        public Material[] sharedMaterials
-        {
-            get => (Material[])_materials.Clone();
-            set
-            {
-                _materials = (Material[])value.Clone();
-                _instanced = false;
-            }
-        }
+        public Material[] sharedMaterials => (Material[])_materials.Clone();
 
         public Material[] materials
         {
-            get
-            {
-                if (!_instanced)
-                {
-                    _materials = _materials.Select(m => m == null ? null : new Material(m) { name = m.name + " (Instance)" }).ToArray();
-                    _instanced = true;
-                }
-                return (Material[])_materials.Clone();
-            }
             set
             {
                 _materials = (Material[])value.Clone();
@@ -145,30 +120,25 @@ namespace UnityEngine
         public static Camera main =>
             Runtime.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
-        public float orthographicSize { get; set; } = 5f;
-        public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
+        private const float Height = 10f;
+        private static float Width => Height * Screen.width / Screen.height;
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             var c = transform.position;
-            return new Vector3((position.x - c.x) / (2f * orthographicSize * aspect) + 0.5f, (position.z - c.z) / (2f * orthographicSize) + 0.5f, c.y - position.y);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            var c = transform.position;
-            return new Vector3(c.x + (position.x - 0.5f) * 2f * orthographicSize * aspect, c.y - position.z, c.z + (position.y - 0.5f) * 2f * orthographicSize);
+            return new Vector3((position.x - c.x) / Width + 0.5f, (position.z - c.z) / Height + 0.5f, c.y - position.y);
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             var v = WorldToViewportPoint(position);
-            return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
+            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) =>
-            ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            var c = transform.position;
+            return new Vector3(c.x + (position.x / Screen.width - 0.5f) * Width, c.y - position.z, c.z + (position.y / Screen.height - 0.5f) * Height);
+        }
     }
 }

@@ -11,17 +11,12 @@ namespace UnityEngine.StandIn
 {
     internal sealed class SceneData
     {
-        private static int _nextHandle;
-
         public SceneData(string name)
         {
             Name = name;
-            Handle = ++_nextHandle;
         }
 
         public string Name { get; }
-        public int Handle { get; }
-        public bool Loaded { get; set; } = true;
     }
 
     internal static class Messages
@@ -125,7 +120,6 @@ namespace UnityEngine.StandIn
         private static readonly List<Object> Doomed = new List<Object>();
         private static readonly List<(Object, double)> DoomedLater = new List<(Object, double)>();
         private static readonly List<(string, LoadSceneMode, AsyncOperation)> Loads = new List<(string, LoadSceneMode, AsyncOperation)>();
-        private static readonly List<SceneData> Loaded = new List<SceneData>();
         internal static readonly Dictionary<string, Action> Builders = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, Object> Assets = new Dictionary<string, Object>();
         internal static readonly Dictionary<string, int> Layers = new Dictionary<string, int>();
@@ -140,7 +134,7 @@ namespace UnityEngine.StandIn
 
         internal static string DataFolder;
         internal static string PersistentDataPath;
-        internal static float FrameTime;
+        internal const float FrameTime = 0.0167f; // about 60 fps; like a device's frames, not an exact divisor of the game's delays
 
         static Runtime()
         {
@@ -148,8 +142,6 @@ namespace UnityEngine.StandIn
         }
 
         internal static SceneData ActiveScene => _active;
-
-        internal static IEnumerable<SceneData> LoadedScenes => Loaded;
 
         internal static void Reset()
         {
@@ -183,8 +175,6 @@ namespace UnityEngine.StandIn
             }
             _active = new SceneData("");
             _dontDestroy = new SceneData("DontDestroyOnLoad");
-            Loaded.Clear();
-            Loaded.Add(_active);
             _target = null;
             _deferred = null;
             _suspended = 0;
@@ -192,19 +182,14 @@ namespace UnityEngine.StandIn
             _fixedAccumulator = 0;
             DataFolder = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
             PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "UnityStandIn", "persistent");
-            FrameTime = 0.0167f; // about 60 fps; like a device's frames, not an exact divisor of the game's delays
             Time.Reset();
             Input.Down.Clear();
             Input.Queued.Clear();
-            Application.Reset();
+            Application.isQuitRequested = false;
             PlayerPrefs.Forget();
             Resources.Forget();
             Random.Reset();
             Social.Active = new SocialPlatforms.Local();
-            Physics.gravity = new Vector3(0f, -9.81f, 0f);
-            Physics.queriesHitTriggers = true;
-            Screen.width = 1080;
-            Screen.height = 1920;
         }
 
         #region Registry
@@ -318,7 +303,7 @@ namespace UnityEngine.StandIn
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (var r in new[] { req.m_Type0, req.m_Type1 })
                 {
                     if (r != null && !r.IsAbstract && go.GetComponent(r) == null)
                     {
@@ -414,6 +399,18 @@ namespace UnityEngine.StandIn
             }
         }
 
+        internal static void ActiveChanged(GameObject go, bool was)
+        {
+            if (!was && go.activeInHierarchy)
+            {
+                ActivateTree(go);
+            }
+            else if (was && !go.activeInHierarchy)
+            {
+                DeactivateTree(go);
+            }
+        }
+
         internal static void DeactivateTree(GameObject go)
         {
             foreach (var t in Tree(go.transform))
@@ -492,14 +489,6 @@ namespace UnityEngine.StandIn
                 {
                     Messages.Invoke(mb, message, arg, true);
                 }
-            }
-        }
-
-        internal static void SendMessage(GameObject go, string name, object value, SendMessageOptions options)
-        {
-            if (!Messages.SendToAll(go, name, value) && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + name + " has no receiver!");
             }
         }
 
@@ -616,7 +605,7 @@ namespace UnityEngine.StandIn
 
         #region Instantiate
 
-        internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
         {
             if (!Object.Alive(original))
             {
@@ -658,7 +647,7 @@ namespace UnityEngine.StandIn
                     root.transform.position = position.Value;
                     root.transform.rotation = rotation.Value;
                 }
-                else if (parent == null || worldSpace)
+                else if (parent == null)
                 {
                     root.transform.position = source.transform.position;
                     root.transform.rotation = source.transform.rotation;
@@ -874,14 +863,8 @@ namespace UnityEngine.StandIn
                         DestroyNow(go);
                     }
                 }
-                foreach (var s in Loaded)
-                {
-                    s.Loaded = false;
-                }
-                Loaded.Clear();
             }
             var scene = new SceneData(name);
-            Loaded.Add(scene);
             if (mode == LoadSceneMode.Single)
             {
                 _active = scene;
@@ -914,9 +897,6 @@ namespace UnityEngine.StandIn
             }
         }
 
-        internal static GameObject[] Roots(SceneData scene) =>
-            LiveObjects().Where(go => go.transform._parent == null && go._scene == scene).ToArray();
-
         #endregion
 
         #region Frame
@@ -926,8 +906,7 @@ namespace UnityEngine.StandIn
             var dt = FrameTime;
             Time.frameCount++;
             Time._unscaledDeltaTime = dt;
-            Time._unscaledTime += dt;
-            Time._deltaTime = Math.Min(dt, Time.maximumDeltaTime) * Time.timeScale;
+            Time._deltaTime = dt * Time.timeScale;
             Time._time += Time._deltaTime;
             Input.Down.Clear();
             Input.Down.UnionWith(Input.Queued);
@@ -940,13 +919,11 @@ namespace UnityEngine.StandIn
             while (Time.fixedDeltaTime > 0f && _fixedAccumulator >= Time.fixedDeltaTime - 1e-7)
             {
                 _fixedAccumulator -= Time.fixedDeltaTime;
-                Time._fixedTime += Time.fixedDeltaTime;
                 Time._inFixedStep = true;
                 try
                 {
                     RunUpdates(mb => mb._fixedUpdate);
                     PhysicsWorld.Simulate(Time.fixedDeltaTime);
-                    Coroutines.Run(Coroutines.FixedPhase);
                 }
                 finally
                 {
@@ -955,12 +932,12 @@ namespace UnityEngine.StandIn
             }
 
             RunUpdates(mb => mb._update);
-            Coroutines.Run(Coroutines.FramePhase);
+            Coroutines.Run(false);
             Animator.Tick();
             RunUpdates(mb => mb._lateUpdate);
             ImmediateGui.Pass(() => RunUpdates(mb => mb._onGUI));
             ProcessDestroys();
-            Coroutines.Run(Coroutines.EndOfFramePhase);
+            Coroutines.Run(true);
             ProcessDestroys();
         }
 

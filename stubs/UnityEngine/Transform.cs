@@ -99,15 +99,7 @@ namespace UnityEngine
                 position = pos;
                 rotation = rot;
             }
-            var now = go.activeInHierarchy;
-            if (!was && now)
-            {
-                Runtime.ActivateTree(go);
-            }
-            else if (was && !now)
-            {
-                Runtime.DeactivateTree(go);
-            }
+            Runtime.ActiveChanged(go, was);
         }
 
         public Transform GetChild(int index) => _children[index];
@@ -126,18 +118,7 @@ namespace UnityEngine
             return t;
         }
 
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self)
-            {
-                _localRotation = _localRotation * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
+        public void Rotate(Vector3 axis, float angle) => _localRotation *= Quaternion.AngleAxis(angle, axis);
 
         public void LookAt(Vector3 worldPosition)
         {

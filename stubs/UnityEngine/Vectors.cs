@@ -205,7 +205,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Deg(ex), Deg(ey), Deg(ez));
             }
-            set => this = Euler(value);
         }
 
         private static float Deg(float rad) => Mathf.Repeat(rad * Mathf.Rad2Deg, 360f);
@@ -236,16 +235,14 @@ namespace UnityEngine
             return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
         }
 
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        public static Quaternion LookRotation(Vector3 forward)
         {
             var f = forward.normalized;
             if (f.sqrMagnitude < 1E-12f)
             {
                 return identity;
             }
-            var r = Vector3.Cross(upwards, f).normalized;
+            var r = Vector3.Cross(Vector3.up, f).normalized;
             if (r.sqrMagnitude < 1E-12f)
             {
                 return FromToRotation(Vector3.forward, f);

@@ -1,3 +1,4 @@
+using Welvalin.Balls.Scripts.Helper;
 using Welvalin.Level.Balls.Scripts;
 using Welvalin.Level.Scenes.Scripts.Base;
 using Welvalin.Paddle;

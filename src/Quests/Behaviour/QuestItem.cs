@@ -201,7 +201,8 @@ namespace Welvalin.Quests.Behaviour
             continue;
         }
 
-        for (var extra = 1; extra < rewardModifier; extra++) this.Quest.Rewards[i].TakeReward();
+        for (int extra = 1; extra < rewardModifier; extra++)
+          this.Quest.Rewards[i].TakeReward();
         value *= rewardModifier;
         
         var rectTransform = i == 0

@@ -26,10 +26,6 @@ namespace Welvalin.Tutorial.Behaviour
             MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new TutorialActivatedMessage(Type));
         }
 
-        public void Update()
-        {
-        }
-
         public void Complete()
         {
             MonoSingleton<MessagingSystem>.Instance.RemoveListener(MessageType.DialogComplete, DialogCompleteMessageHandler, ListenerPriority.MiddleLevel);

@@ -37,8 +37,7 @@ namespace Welvalin.Map.InteractionObjects.Controllers
             var resourcesCount = Farm.GetGeneratedResourcesCount();
             Farm.CollectGeneratedResources();
             MonoSingleton<FlyingResourcesManager>.Instance.Spawn(resourcesCount, Farm.GetSettings().ResourceType, IconAnchor);
-            Game.SaveManager.PlayerSaveController.Save();
-            Game.SaveManager.MapSaveController.Save();
+            Game.SaveManager.SaveAll();
         }
     }
 }

@@ -48,11 +48,7 @@ namespace Welvalin.Map.InteractionObjects.Controllers
 
         public void OpenRepairModal()
         {
-            RepairInteractionObjectModal.Show(Model, () =>
-            {
-                Game.SaveManager.PlayerSaveController.Save();
-                Game.SaveManager.MapSaveController.Save();
-            });
+            RepairInteractionObjectModal.Show(Model, () => Game.SaveManager.SaveAll());
         }
 
         protected virtual void UpdateView()

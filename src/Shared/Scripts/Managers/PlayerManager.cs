@@ -326,7 +326,7 @@ namespace Welvalin.Shared.Scripts.Managers
 
         public int GetBallCount(BallCategory category)
         {
-            int prizeValue = _prizeBuffs.TryGetValue(category, out var prize) && prize ? 1 : 0;
+            int prizeValue = _prizeBuffs[category] ? 1 : 0;
             switch (category)
             {
                 case BallCategory.None:
@@ -379,7 +379,7 @@ namespace Welvalin.Shared.Scripts.Managers
             {
                 _prizeBuffs[category] = true;
             }
-            else if (_ballCounts.ContainsKey(category))
+            else
                 _ballCounts[category] += count;
             
             OnBonusCountIncreased.Invoke(category, type, GetBallCount(category));
@@ -404,13 +404,14 @@ namespace Welvalin.Shared.Scripts.Managers
         
         public void DecreaseBallCount(BallCategory category, int count = 1)
         {
-            if (_prizeBuffs.TryGetValue(category, out var prize) && prize)
+            if (_prizeBuffs[category])
             {
                 _prizeBuffs[category] = false;
                 return;
             }
             
-            if (!_ballCounts.TryGetValue(category, out var lastValue) || lastValue - count < 0)
+            var lastValue = _ballCounts[category];
+            if (lastValue - count < 0)
                 return;
             _ballCounts[category] -= count;
             OnBallCountDecreased.Invoke(category, GetBallCount(category));

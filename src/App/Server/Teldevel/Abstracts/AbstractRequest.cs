@@ -161,7 +161,6 @@ namespace Welvalin.App.Server.Teldevel.Abstracts
 					? AppReponseStatus.StatusEmptyToken : AppReponseStatus.StatusError;
 				}
 				else {
-					Result = AppReponseStatus.StatusOk;
 					var actionSuccessResult = ResponseActionsManager.RunActions(this);
 					Result = actionSuccessResult ? AppReponseStatus.StatusOk : AppReponseStatus.StatusError;
 				}
