@@ -170,7 +170,9 @@ namespace Welvalin.Host
                     var value = f.GetValue(target);
                     if (value == null || value is Object o && !o)
                     {
-                        value = Placeholder(f.FieldType, f.Name.TrimStart('_'), owner, depth);
+                        value = f.IsDefined(typeof(FMODUnity.EventRefAttribute), false)
+                            ? "event:/" + t.Name + "/" + f.Name.TrimStart('_')
+                            : Placeholder(f.FieldType, f.Name.TrimStart('_'), owner, depth);
                         if (value != null)
                         {
                             f.SetValue(target, value);

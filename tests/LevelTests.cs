@@ -184,6 +184,22 @@ namespace Welvalin.Tests
         }
 
         [Fact]
+        public void ABallThatBreaksABrickOpeningAnInfoCardComesBackDownAfterTheCard()
+        {
+            Play.Offline();
+            Game.MapManager.GetHouseById(4).CompleteLevel(1);
+            var level = LevelPlay.Load(2);
+            LevelPlay.Launch();
+
+            Assert.True(LevelPlay.Until(() => Object.FindObjectOfType<ResourceInfoController>() != null, closeCards: false));
+            Assert.True(level.Paused);
+            GameHost.RunCommand("click ResourceInfoController/closeButton");
+
+            Assert.True(level.Balls[0].Velocity.z < 0f);
+            Assert.Equal(4, level.GetBricks().Length);
+        }
+
+        [Fact]
         public void TheLastBrickWinsTheLevelAndTheEndPanelQueuesTheRewardsAndReturnsToTheMap()
         {
             Play.Offline();

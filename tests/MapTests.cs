@@ -296,6 +296,9 @@ namespace Welvalin.Tests
             Assert.False(Object.FindObjectOfType<PortalModel>().IsWorking());
             Assert.DoesNotContain(Buttons(), b => b.EndsWith("WorldsButton/button"));
             Run("click Episode2Pin/button", "wait 3");
+            Assert.True(Play.OnMap(1));
+            Game.SceneManager.LoadEpisode(2);
+            Run("wait 3");
             Settle();
             Run("tap 0 0");
             Assert.Contains("Main/popup_start_blocked_by", Texts(PanelsManager.Instance.GetPanel(PopUpPanelType.DummyPanel)));

@@ -122,7 +122,7 @@ namespace Welvalin.Host.Scenes
             Add<EpisodeController>(pin, c =>
             {
                 Set(c, "_id", episode + 1);
-                Button("button", pin.transform, c.Load);
+                Button("button", pin.transform, c.OnPinClick);
             });
         }
 

@@ -50,6 +50,7 @@ namespace Welvalin.Host.Scenes
                 });
             });
             Persistent<MusicController>();
+            Persistent<FacebookService>();
             Persistent<QuestController>(q =>
             {
                 Set(q, "_maxQuestCount", 5);
@@ -63,7 +64,6 @@ namespace Welvalin.Host.Scenes
             Persistent<LocalNotificationsManager>(AppWiring.Notifications);
             Persistent<CheatManager>();
             Persistent<SpriteManager>(Sprites);
-            Persistent<FacebookService>();
             Make<TouchInputSwitcher>("TouchInputSwitcher");
 
             var canvas = Canvas("Canvas").transform;

@@ -67,6 +67,13 @@ namespace Facebook.Unity
 
         public static void ActivateApp() => Debug.Log("[Facebook] ActivateApp");
 
+        // A new start of the game: not initialized, nobody logged in.
+        internal static void Reset()
+        {
+            IsInitialized = false;
+            AccessToken.CurrentAccessToken = null;
+        }
+
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             var random = new System.Random();

@@ -32,13 +32,6 @@ namespace Welvalin.GameServer
                 done.Set();
             };
             AppDomain.CurrentDomain.ProcessExit += (sender, e) => server.Stop();
-            new Thread(() =>
-            {
-                if (Console.In.ReadLine() != null)
-                {
-                    done.Set();
-                }
-            }) { IsBackground = true }.Start();
             done.Wait();
             server.Stop();
             return 0;

@@ -183,6 +183,7 @@ namespace UnityEngine.StandIn
             DataFolder = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
             PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "UnityStandIn", "persistent");
             Time.Reset();
+            Facebook.Unity.FB.Reset();
             Input.Down.Clear();
             Input.Queued.Clear();
             Application.isQuitRequested = false;

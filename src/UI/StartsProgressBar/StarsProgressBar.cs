@@ -23,12 +23,21 @@ namespace Welvalin.UI.StartsProgressBar
         public void SetCollectedValue(float[] newFill, int points)
         {
             StopAllCoroutines();
-            StartCoroutine(Animate(newFill, 0, points));
+            Play(Animate(newFill, 0, points));
         }
 
         public void PlayComboPointsAnimation(int points, int comboPoints)
         {
-            StartCoroutine(Animate(null, points, points + comboPoints));
+            Play(Animate(null, points, points + comboPoints));
+        }
+
+        // A hidden bar (the lose form's) does not animate: a coroutine can't start on an inactive object.
+        private void Play(IEnumerator animation)
+        {
+            if (gameObject.activeInHierarchy)
+            {
+                StartCoroutine(animation);
+            }
         }
 
         private IEnumerator Animate(float[] newFill, int pointsFrom, int pointsTo)

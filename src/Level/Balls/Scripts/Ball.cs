@@ -164,6 +164,8 @@ namespace Welvalin.Level.Balls.Scripts
 
         public override void Pause()
         {
+            // Takes up a bounce of the last physics step, so that Unpause goes on with it.
+            FixedUpdate();
             base.Pause();
             UpdateVelocity();
         }

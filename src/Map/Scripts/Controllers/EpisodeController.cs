@@ -25,6 +25,17 @@ namespace Welvalin.Map.Scripts.Controllers
             SceneManager.LoadEpisode(_id);
         }
 
+        public void OnPinClick()
+        {
+            if (CanLoad())
+            {
+                Load();
+                return;
+            }
+
+            _tapAnimator.SetTrigger("Tap");
+        }
+
         public bool CanLoad()
         {
             return Shared.Scripts.Game.MapManager.IsPlayable(Id);
