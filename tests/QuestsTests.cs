@@ -7,6 +7,7 @@ using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Welvalin.App.Achievments;
+using Welvalin.App.Server.Managers;
 using Welvalin.Balls.Enums;
 using Welvalin.Dialogs;
 using Welvalin.Enums;
@@ -62,17 +63,16 @@ namespace Welvalin.Tests
 
         private static List<string> Achievements() => Play.Listen(MessageType.AchievmentComplete, m => ((AchievmentCompleteMessage)m).Achievment.Id);
 
-        // A fresh game service account (`held` by it before the start), then a start and the settings' achievements button, which signs in.
-        private static void StartSignedIn(Action held = null)
+        // A fresh game service account, then a start and the settings' achievements button, which signs in; returns the save folder.
+        private static string StartSignedIn()
         {
             Social.Active = new Local();
-            PlayGamesPlatform.Instance.Achievements.Clear();
             PlayGamesPlatform.Instance.Scores.Clear();
-            held?.Invoke();
-            Play.Ready();
+            var save = Play.Ready();
             Play.Click("SettingsButton/button");
             Play.Click("achievments");
             Play.Click("SettingsModal/closeButton");
+            return save;
         }
 
         #region Jobs
@@ -483,18 +483,22 @@ namespace Welvalin.Tests
         }
 
         [Fact]
-        public void AnAchievementTheGameServiceHoldsIsRestoredAndNotCompletedAgain()
+        public void AnAchievementCompletedBeforeIsRestoredOnTheSecondStartAndNotCompletedAgain()
         {
-            StartSignedIn(() =>
+            var save = StartSignedIn();
+            Play.Won(1, 2);
+            Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1).SetWorking();
+            GameHost.Run(1f);
+            Play.Restart(save);
+
+            var log = Play.Log(() =>
             {
-                PlayGamesPlatform.Instance.localUser.Authenticate((ok, error) => { });
-                PlayGamesPlatform.Instance.ReportProgress("GPGS_ID_P3_R_PROGRESS_1", 100, ok => { });
+                RequestsManager.Instance.StartSocialLogin();
+                GameHost.Run(1f);
             });
-            var completed = Achievements();
 
-            Play.Won(1, 2, 3, 4, 5);
-
-            Assert.Empty(completed);
+            Assert.Contains("[Achievments]: Initialization...", log);
+            Assert.DoesNotContain(log, l => l.Contains("Try to unlock"));
         }
 
         #endregion

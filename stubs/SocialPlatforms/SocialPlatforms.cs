@@ -1,7 +1,9 @@
-// Stands in for UnityEngine.SocialPlatforms: the platform interfaces and Local, a local game service: sign-in succeeds, score and achievement reports are logged and kept in memory.
+// Stands in for UnityEngine.SocialPlatforms: the platform interfaces and Local, a local game service: sign-in succeeds, score and achievement reports are logged; scores are kept in memory, each account's achievements in a file beside the save.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using StandIns;
 
 namespace UnityEngine.SocialPlatforms
@@ -57,6 +59,7 @@ namespace UnityEngine.SocialPlatforms
             {
                 authenticated = true;
                 _platform.Log("signed in as " + id);
+                _platform.Load();
                 PluginRunner.Post(() => callback?.Invoke(true, null));
             }
         }
@@ -84,6 +87,25 @@ namespace UnityEngine.SocialPlatforms
 
         internal void Log(string text) => Debug.Log("[" + Name + "] " + text);
 
+        private string AchievementsFile => Path.Combine(Application.persistentDataPath, Name + "Achievements.json");
+
+        private Dictionary<string, Dictionary<string, double>> Accounts() => File.Exists(AchievementsFile)
+            ? JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, double>>>(File.ReadAllText(AchievementsFile))
+            : new Dictionary<string, Dictionary<string, double>>();
+
+        // The signed-in account's achievements as the service holds them.
+        internal void Load()
+        {
+            Achievements.Clear();
+            if (Accounts().TryGetValue(_user.id, out var held))
+            {
+                foreach (var pair in held)
+                {
+                    Achievements[pair.Key] = new Achievement { id = pair.Key, percentCompleted = pair.Value };
+                }
+            }
+        }
+
         public void ReportScore(long score, string board, Action<bool> callback)
         {
             Log("score " + score + " to leaderboard " + board + (_user.authenticated ? string.Empty : " refused: not signed in"));
@@ -104,6 +126,10 @@ namespace UnityEngine.SocialPlatforms
                     Achievements[achievementID] = achievement = new Achievement { id = achievementID };
                 }
                 achievement.percentCompleted = Math.Max(achievement.percentCompleted, progress);
+                var accounts = Accounts();
+                accounts[_user.id] = Achievements.Values.ToDictionary(a => a.id, a => a.percentCompleted);
+                Directory.CreateDirectory(Application.persistentDataPath);
+                File.WriteAllText(AchievementsFile, JsonConvert.SerializeObject(accounts, Formatting.Indented));
             }
             PluginRunner.Post(() => callback?.Invoke(_user.authenticated));
         }

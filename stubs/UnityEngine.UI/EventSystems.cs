@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
+using UnityEngine.StandIn;
 
 namespace UnityEngine.EventSystems
 {
@@ -100,7 +101,7 @@ namespace UnityEngine.EventSystems
                 var handlers = Array.FindAll(t.GetComponents<T>(), h => !(h is Behaviour behaviour) || behaviour.isActiveAndEnabled);
                 foreach (var handler in handlers)
                 {
-                    call(handler);
+                    Messages.Guard(() => call(handler));
                 }
                 if (handlers.Length > 0)
                 {

@@ -2,6 +2,7 @@
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
 
 namespace UnityEngine.UI
 {
@@ -62,7 +63,7 @@ namespace UnityEngine.UI
             {
                 return false;
             }
-            _onClick.Invoke();
+            Messages.Guard(_onClick.Invoke);
             return true;
         }
 
