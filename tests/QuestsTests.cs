@@ -66,8 +66,6 @@ namespace Welvalin.Tests
         // A fresh game service account, then a start and the settings' achievements button, which signs in; returns the save folder.
         private static string StartSignedIn()
         {
-            Social.Active = new Local();
-            PlayGamesPlatform.Instance.Scores.Clear();
             var save = Play.Ready();
             Play.Click("SettingsButton/button");
             Play.Click("achievments");

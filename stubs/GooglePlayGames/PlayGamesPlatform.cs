@@ -8,7 +8,7 @@ namespace GooglePlayGames
     {
         public static bool DebugLogEnabled { get; set; }
 
-        public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
+        public static PlayGamesPlatform Instance { get; private set; } = new PlayGamesPlatform();
 
         protected override string Name => "GooglePlayGames";
 
@@ -18,6 +18,9 @@ namespace GooglePlayGames
             Instance.Log("activated");
             return Instance;
         }
+
+        // A new start of the game: nobody signed in, nothing loaded from the service yet.
+        internal static void Reset() => Instance = new PlayGamesPlatform();
     }
 }
 

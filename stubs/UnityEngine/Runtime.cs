@@ -184,6 +184,7 @@ namespace UnityEngine.StandIn
             PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "UnityStandIn", "persistent");
             Time.Reset();
             Facebook.Unity.FB.Reset();
+            GooglePlayGames.PlayGamesPlatform.Reset();
             Input.Down.Clear();
             Input.Queued.Clear();
             Application.isQuitRequested = false;
