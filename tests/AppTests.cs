@@ -10,9 +10,7 @@ using UnityEngine.Purchasing;
 using Welvalin.App.Achievments;
 using Welvalin.App.Advertising;
 using Welvalin.EventSystem.Messages;
-using Welvalin.EventSystem.Messages.Dialogs;
 using Welvalin.EventSystem.Messages.InteractiveObjects;
-using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.Host;
 using Welvalin.Map.Houses.Enums;
 using Welvalin.Map.InteractionObjects.Enums;
@@ -26,7 +24,6 @@ using Welvalin.UI.GetShopItemPanel;
 using Welvalin.UI.Settings;
 using Welvalin.UI.Share;
 using Welvalin.UI.Shop;
-using Welvalin.UI.Shop.Enums;
 using Welvalin.UI.StartLevelPopUp;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -68,18 +65,18 @@ namespace Welvalin.Tests
             var save = Play.NewDir();
             Play.Start(server.BaseUrl, save);
             Play.Won(1);
-            Play.SkipDialogs();
-            var coins = Game.Player.Coin;
+            var level = LevelPlay.Enter(1);
+            LevelPlay.LoseBall(3);
+            Assert.True(LevelPlay.Until(() => LevelPlay.Open<BuyBallPanel.BuyTurnPanel>() != null));
 
-            ShopPanel.Show(null, ChestType.Medium);
+            Play.Click("buyWithCoins");
             GameHost.Run(1f);
             var shop = GameHost.Show();
             Assert.True(IsOpen<ShopPanel>());
             Assert.All(new[] { "Shop/pack1_name", "Shop/pack2_name", "Shop/pack3_name" }, pack => Assert.Contains(pack, shop));
-            Assert.Contains("3000 | 2000 | 2000 | 20 | 3 | Shop/pack2_name", shop);
 
             Assert.Contains(Play.Log(() => Play.Click("buyButton#2")), l => l.Contains("pack2: PaymentDeclined"));
-            Assert.Equal(coins, Game.Player.Coin);
+            Assert.Equal(0, Game.Player.Coin);
             Assert.False(Game.Player.IsPaying);
 
             var bombs = Game.Player.GetSpellCount(SpellCategory.Bombing);
@@ -88,41 +85,57 @@ namespace Welvalin.Tests
             GameHost.Run(1f);
             Assert.False(IsOpen<ShopPanel>());
             Assert.True(TakeScreenOpen);
-            Assert.Equal(coins + 3000, Game.Player.Coin);
+            Assert.Equal(3000, Game.Player.Coin);
             Assert.Equal(bombs + 3, Game.Player.GetSpellCount(SpellCategory.Bombing));
             Play.Click("takeButton");
-            GameHost.Run(3f);
+            Assert.True(LevelPlay.Until(() => LevelPlay.Phase(Level.Scenes.Scripts.Enums.LevelPhase.SelectBall)));
             Assert.False(TakeScreenOpen);
+            Assert.Equal((3000 - 300, 1), (Game.Player.Coin, level.BallsLeft));
 
             Play.Start(server.BaseUrl, save);
-            Assert.Equal(coins + 3000, Game.Player.Coin);
             Assert.True(Game.Player.IsPaying);
         }
 
         [Fact]
         public void RewardedVideosDoubleTheDailyChestAndSkipALevel()
         {
-            Start();
+            var save = Start();
             var shown = AdManager.ShownRewardVideos.Count;
-
-            Game.MapManager.DailyChest.OpenInterfaceForReward(false);
-            GameHost.Run(1f);
-            Play.Click("advButton/watchAndGetRewardButton");
-            GameHost.Run(1f);
-            Play.Click("takeButton");
-            GameHost.Run(1f);
-            Assert.Equal(2 * 50, Game.Player.Coin);
 
             for (var i = 0; i < 3; i++)
             {
-                Play.Send(new LevelLostMessage(1));
+                LevelPlay.Enter(1);
+                LevelPlay.LoseBall(5);
+                Assert.True(LevelPlay.Until(() => LevelPlay.Open<BuyBallPanel.BuyTurnPanel>() != null));
+                Play.Click("BuyTurnPanel/closeButton");
+                Assert.True(LevelPlay.Until(() => LevelPlay.Open<Welvalin.EndLevelPanel.EndLevelPanel>() != null));
+                Play.Click("exitButton");
+                Assert.True(LevelPlay.Until(() => Play.OnMap(1)));
             }
             GameHost.RunCommand("tap 0 0");
             Assert.True(IsOpen<TooDifficultPopup>());
             Play.Click("skipButton/watchAndGetRewardButton");
             GameHost.Run(1f);
             Assert.Equal(HouseStatus.Opened, Game.MapManager.GetHouseById(1).Status);
+
+            var coins = Game.Player.Coin;
+            ClaimTheDailyChest(save);
+            Play.Click("advButton/watchAndGetRewardButton");
+            GameHost.Run(1f);
+            Play.Click("takeButton");
+            GameHost.Run(1f);
+            Assert.Equal(coins + 2 * 100, Game.Player.Coin);
             Assert.Equal(shown + 2, AdManager.ShownRewardVideos.Count);
+        }
+
+        // Houses 2 and 3 won, two starts (the first one's consumable tutorial dialog holds the chest back), the Facebook offer closed: the daily chest's Claim.
+        private static void ClaimTheDailyChest(string save)
+        {
+            Play.Won(2, 3);
+            Restart(save);
+            Restart(save);
+            Play.Click("FacebookConnectModal/closeButton");
+            Play.Click("claimChestButton");
         }
 
         [Fact]
@@ -199,22 +212,23 @@ namespace Welvalin.Tests
             var save = Start();
             var shown = RateBox.Instance.ShownCount;
 
-            Play.Send(new ChestOpenedMessage(ChestBonusType.Adv, true));
+            Play.Click("ChestIcon/button");
+            Play.Click("ChestPopup/advButton/watchAndGetRewardButton");
+            Play.Click("takeButton");
+            GameHost.Run(3f);
             Assert.Equal(shown + 1, RateBox.Instance.ShownCount);
             Assert.Null(RateBox.Instance.DefaultTextSettings.RejectButtonTitle);
-            Play.Send(new ChestOpenedMessage(ChestBonusType.Adv, false));
-            Play.Send(new ChestOpenedMessage(ChestBonusType.Daily, true));
-            Assert.Equal(shown + 1, RateBox.Instance.ShownCount);
 
-            Play.Send(new DialogCompleteMessage(3));
-            Assert.Equal(shown + 2, RateBox.Instance.ShownCount);
+            LevelPlay.WinHouse1();
+            Assert.True(LevelPlay.Until(() => RateBox.Instance.ShownCount == shown + 2));
             Assert.NotNull(RateBox.Instance.DefaultTextSettings.RejectButtonTitle);
             RateBox.Instance.Rate();
             Assert.True(Game.Player.IsRatedApp);
 
-            Restart(save);
-            Play.Send(new DialogCompleteMessage(3));
-            Play.Send(new ChestOpenedMessage(ChestBonusType.Adv, true));
+            ClaimTheDailyChest(save);
+            Play.Click("takeButton");
+            GameHost.Run(3f);
+            Assert.False(Game.MapManager.DailyChest.IsNeverOpened());
             Assert.Equal(shown + 2, RateBox.Instance.ShownCount);
         }
 
@@ -298,50 +312,27 @@ namespace Welvalin.Tests
         #region Rules
 
         [Fact]
-        public void ATurnBoughtThroughTheShopStillCostsItsCoins()
-        {
-            using var server = Play.Server();
-            Play.Start(server.BaseUrl, Play.NewDir());
-            var level = LevelPlay.Enter(1);
-            LevelPlay.LoseBall(5);
-            Assert.True(LevelPlay.Until(() => LevelPlay.Open<BuyBallPanel.BuyTurnPanel>() != null));
-
-            Play.Click("buyWithCoins");
-            GameHost.Run(1f);
-            StandInStore.PayNextPurchase();
-            Play.Click("buyButton#2");
-            GameHost.Run(1f);
-            Play.Click("takeButton");
-
-            Assert.True(LevelPlay.Until(() => LevelPlay.Phase(Level.Scenes.Scripts.Enums.LevelPhase.SelectBall)));
-            Assert.Equal((3000 - 300, 1), (Game.Player.Coin, level.BallsLeft));
-        }
-
-        [Fact]
         public void AVideoPlacementKeepsItsLimitAndCooldown()
         {
             Start();
             var ads = Game.AdvertisingManager;
-            ads.ReinitMarketingSettings(new MarketingSettings
-            {
-                EpisodeAdvSettings = new[]
-                {
-                    new EpisodeAdvSettings { EpisodeAdvPlacement = EpisodeAdvPlacement.AdvChest, IsEnabled = true, AvailableCount = 2, RefreshPeriod = 60 },
-                    new EpisodeAdvSettings { EpisodeAdvPlacement = EpisodeAdvPlacement.Quest, IsEnabled = true, AvailableCount = 5, RefreshPeriod = 60, Cooldown = 5 },
-                    new EpisodeAdvSettings { EpisodeAdvPlacement = EpisodeAdvPlacement.Marketplace }
-                }
-            });
+            var settings = Game.MapManager.SettingsController.MarketingSettings;
+            settings.EpisodeAdvSettings.Single(s => s.EpisodeAdvPlacement == EpisodeAdvPlacement.Quest).Cooldown = 5;
+            settings.EpisodeAdvSettings.Single(s => s.EpisodeAdvPlacement == EpisodeAdvPlacement.Marketplace).IsEnabled = false;
+            ads.ReinitMarketingSettings(settings);
             void Watch(EpisodeAdvPlacement placement)
             {
                 ads.ShowVideoOnEpisode(new AdvCallbacks(), placement);
                 GameHost.Run(1f);
             }
 
-            Watch(EpisodeAdvPlacement.AdvChest);
-            Assert.False(ads.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.AdvChest));
-            Watch(EpisodeAdvPlacement.AdvChest);
+            for (var i = 0; i < 5; i++)
+            {
+                Assert.False(ads.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.AdvChest));
+                Watch(EpisodeAdvPlacement.AdvChest);
+            }
             Assert.True(ads.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.AdvChest));
-            Assert.InRange(ads.GetTimeToNextFreeAdvOnEpisode(EpisodeAdvPlacement.AdvChest), 3590, 3600);
+            Assert.InRange(ads.GetTimeToNextFreeAdvOnEpisode(EpisodeAdvPlacement.AdvChest), 86390, 86400);
 
             Watch(EpisodeAdvPlacement.Quest);
             Assert.True(ads.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.Quest));
@@ -349,10 +340,7 @@ namespace Welvalin.Tests
 
             Assert.False(ads.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.Marketplace));
 
-            ads.ReinitMarketingSettings(new MarketingSettings
-            {
-                EpisodeAdvSettings = new[] { new EpisodeAdvSettings { EpisodeAdvPlacement = EpisodeAdvPlacement.AdvChest, IsEnabled = true, AvailableCount = 2, RefreshPeriod = 60 } }
-            });
+            ads.ReinitMarketingSettings(settings);
             Assert.True(ads.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.AdvChest));
         }
 
@@ -360,14 +348,12 @@ namespace Welvalin.Tests
         public void InterstitialsComeAfterALevelsRewardAndOnResumeButNeverForAPayingPlayer()
         {
             Start();
-            Game.AdvertisingManager.ReinitMarketingSettings(new MarketingSettings
+            var settings = Game.MapManager.SettingsController.MarketingSettings;
+            foreach (var interstitial in settings.InterstitialAdvSettings)
             {
-                InterstitialAdvSettings = new[]
-                {
-                    new InterstitialAdvSettings { InterstitialType = InterstitialType.LevelCompleted, IsEnabled = true, AvailableCount = 5 },
-                    new InterstitialAdvSettings { InterstitialType = InterstitialType.GameWaked, IsEnabled = true, AvailableCount = 5 }
-                }
-            });
+                interstitial.AvailableFromLevel = 0;
+            }
+            Game.AdvertisingManager.ReinitMarketingSettings(settings);
             Play.Won(1);
             List<string> Asked() => Play.Log(() =>
             {

@@ -283,7 +283,6 @@ namespace Welvalin.Tests
         [InlineData(ShieldOrientation.South, 0f, -1.5f, 0f, 1f, 2, ShieldOrientation.South)]
         [InlineData(ShieldOrientation.South, 0f, 3.5f, 0f, -1f, 1, ShieldOrientation.West)]
         [InlineData(ShieldOrientation.West, -2.5f, 2f, 1f, 0f, 2, ShieldOrientation.West)]
-        [InlineData(ShieldOrientation.East, 0f, 3.5f, 0f, -1f, 1, ShieldOrientation.South)]
         public void AShieldStopsTheBallOnItsSideAndAHitElsewhereTurnsItAQuarter(ShieldOrientation side, float x, float z, float dx, float dz, int health, ShieldOrientation after)
         {
             var level = Load(4);

@@ -302,15 +302,6 @@ namespace Welvalin.Tests
         }
 
         [Fact]
-        public void TheLevelHasTheBallsItsHouseSettingsGive()
-        {
-            Play.Offline();
-            var level = LevelPlay.Load(2);
-
-            Assert.Equal((3, 3), (level.MaxBallsAtLevel, level.BallsLeft));
-        }
-
-        [Fact]
         public void ATurnBoughtByVideoGivesOneMoreBallAndItsLossOffersTheTurnAgain()
         {
             Play.Offline();

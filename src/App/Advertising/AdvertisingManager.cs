@@ -77,7 +77,7 @@ namespace Welvalin.App.Advertising {
 
                 var interstitialKeyName = interstitial + "AdvStat";
 
-                var interstitialState = new InterstitialAdvPlacementState(interstitialKeyName, interstitialAdvSettings ?? new InterstitialAdvSettings());
+                var interstitialState = new InterstitialAdvPlacementState(interstitialKeyName, interstitialAdvSettings);
 
                 _interstitialAdvSettings.Add(interstitial, interstitialState);
             }
