@@ -89,7 +89,6 @@ namespace Welvalin.Tests
         public void AnObjectIsBuiltFromItsIconAndTheHousesItBlockedOpen()
         {
             Begin(1, 2, 3, 4, 5);
-            Play.Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.EpisodeBlockerEpisode1));
             Game.Player.AddResources(ResourceType.Coin, 400);
             Game.Player.AddResources(ResourceType.Elixir, 150);
             var coins = Game.Player.Coin;
@@ -152,7 +151,6 @@ namespace Welvalin.Tests
             Game.Player.AddRepairConsumable(Consumable1, 2);
             Game.Player.AddResources(ResourceType.Coin, 100);
             Game.Player.AddResources(ResourceType.Wood, 20);
-            Play.Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.ElixirFarmEpisode1));
             Run("tap 0 23", "click buildButton", "pause");
 
             Later(3600, "Map.json", "InteractionObjectsSaveData", "Farms", "0", "LastFarmTime");
@@ -168,8 +166,8 @@ namespace Welvalin.Tests
         [Fact]
         public void TheMarketplaceExchangesOverTimeIsCollectedFromItsIconAndUpgrades()
         {
-            Begin(1);
-            BuildMarketplace();
+            Begin(1, 2, 3, 4);
+            Build(InteractionObjectAlias.MarketPlaceEpisode1);
             Game.Player.AddResources(ResourceType.Elixir, 20);
 
             Run("tap 10 20", "click confirmButton");
@@ -194,13 +192,12 @@ namespace Welvalin.Tests
         [Fact]
         public void TooFewResourcesLeadToTheShop()
         {
-            Begin();
-            Play.Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.MarketPlaceEpisode1));
+            Begin(1, 2, 3, 4);
             Run("tap 10 23", "click shopItem/shopButton");
             Assert.True(Panel(ModalPanelType.ShopPanel).IsOpened);
             Settle();
 
-            BuildMarketplace();
+            Build(InteractionObjectAlias.MarketPlaceEpisode1);
             Run("tap 10 20", "click upgradeTabButton", "click confirmUpdateButton");
             var modal = Panel(ModalPanelType.NotEnoughResources);
             Assert.True(modal.IsOpened);
@@ -275,18 +272,24 @@ namespace Welvalin.Tests
         [Fact]
         public void OnceTheObeliskWorksFireBallsAreSoldForCoinsOrAVideo()
         {
-            Begin();
+            Begin(1, 2, 3, 4, 5);
+            Build(InteractionObjectAlias.EpisodeBlockerEpisode1);
+            Win(6, 300);
+            Win(7, 300);
+            Build(InteractionObjectAlias.LevelBlocker1Episode2);
+            Win(8, 300);
+            Win(9, 300);
             Build(InteractionObjectAlias.ObeliskEpisode2);
             Game.Player.AddResources(ResourceType.Coin, 1100);
+            LevelPlay.Enter(10);
 
-            BuyFireBuffModal.Show();
-            Run("wait 1", "click pack2/buyButton");
+            Run("click FireBallView/button", "click BuyFireBuffModal/advButton/watchAndGetRewardButton");
+            Assert.Equal(1, Game.Player.GetBallCount(Balls.Enums.BallCategory.Fire));
+
+            LevelPlay.Launch();
+            Run("click FireBallView/button", "click pack2/buyButton");
             Assert.Equal(3, Game.Player.GetBallCount(Balls.Enums.BallCategory.Fire));
             Assert.Equal(850, Game.Player.Coin);
-
-            BuyFireBuffModal.Show();
-            Run("wait 1", "click BuyFireBuffModal/advButton/watchAndGetRewardButton");
-            Assert.Equal(4, Game.Player.GetBallCount(Balls.Enums.BallCategory.Fire));
         }
 
         [Fact]
@@ -305,7 +308,6 @@ namespace Welvalin.Tests
             Run("wait 3");
             Settle();
             var completed = Play.Listen(MessageType.PortalCompleted, m => m);
-            Play.Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.EpisodeBlockerEpisode1));
             Game.Player.AddResources(ResourceType.Coin, 300);
             Game.Player.AddResources(ResourceType.Elixir, 100);
             Run("tap 20 23", "click buildButton", "wait 1");
@@ -412,8 +414,8 @@ namespace Welvalin.Tests
         [InlineData(300, MarketPlaceExchangeStatus.Finished)]
         public void AnExchangeFinishesAfterItsPositionsTime(int secondsAgo, MarketPlaceExchangeStatus status)
         {
-            Begin();
-            BuildMarketplace();
+            Begin(1, 2, 3, 4);
+            Build(InteractionObjectAlias.MarketPlaceEpisode1);
             Game.Player.AddResources(ResourceType.Elixir, 20);
             var exchange = Game.MapManager.MarketExchangePositionManager;
 
@@ -427,8 +429,8 @@ namespace Welvalin.Tests
         [Fact]
         public void AOneTimePositionIsGoneOnceExchanged()
         {
-            Begin();
-            BuildMarketplace();
+            Begin(1, 2, 3, 4);
+            Build(InteractionObjectAlias.MarketPlaceEpisode1);
             Game.Player.AddResources(ResourceType.Coin, 300);
             var exchange = Game.MapManager.MarketExchangePositionManager;
 
@@ -441,17 +443,13 @@ namespace Welvalin.Tests
             Assert.NotNull(exchange.GetPositionByName("e1_elixir_coin_0"));
         }
 
+        // The blocker is built only after house 5 (its quest's level): both conditions then hold, as the portal job shows.
         [Theory]
-        [InlineData(0, false, 0)]
-        [InlineData(0, true, 1)]
-        [InlineData(5, false, 1)]
-        public void ThePortalCountsItsConditions(int housesWon, bool blockerBuilt, int state)
+        [InlineData(0, 0)]
+        [InlineData(5, 1)]
+        public void ThePortalCountsItsConditions(int housesWon, int state)
         {
             Begin(Enumerable.Range(1, housesWon).ToArray());
-            if (blockerBuilt)
-            {
-                Build(InteractionObjectAlias.EpisodeBlockerEpisode1);
-            }
             var portal = Object.FindObjectOfType<PortalModel>();
 
             Assert.Equal((state, false), (portal.State, portal.IsWorking()));
@@ -517,20 +515,16 @@ namespace Welvalin.Tests
             return false;
         }
 
-        // The object is enabled (as a quest does) and built (as the repair modal does).
+        // The object, enabled by its quest, is built from its icon through the repair modal (its price given first).
         private static void Build(InteractionObjectAlias alias)
         {
-            Play.Send(new InteractiveObjectEnabledMessage(alias));
-            Game.MapManager.GetInteractionObjectByAlias(alias).SetWorking();
-            GameHost.Run(1f);
-        }
-
-        private static void BuildMarketplace()
-        {
-            Play.Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.MarketPlaceEpisode1));
-            Game.Player.AddResources(ResourceType.Coin, 200);
-            Game.Player.AddResources(ResourceType.Elixir, 50);
-            Run("tap 10 23", "click buildButton");
+            Settle();
+            foreach (var price in Game.MapManager.GetInteractionObjectByAlias(alias).Settings.RepairPrice.Resources)
+            {
+                Game.Player.AddResources(price.Resource, price.Count);
+            }
+            var icon = Game.MapManager.FindInteractionObjectBaseControllerByAlias(alias).IconAnchor.position;
+            Run($"tap {icon.x} {icon.z}", "click buildButton");
         }
 
         // Time passes while the game is closed: the saved timestamp (by its JSON path) moves back, then the game starts again.

@@ -58,6 +58,19 @@ namespace Welvalin.Tests
             File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"LastRefreshDate\"\\s*:\\s*-?\\d+", "\"LastRefreshDate\" : " + date));
         }
 
+        // The object, enabled by its quest, is built from its icon on the map through the repair modal (its price given first).
+        private static void Build(InteractionObjectAlias alias)
+        {
+            foreach (var price in Game.MapManager.GetInteractionObjectByAlias(alias).Settings.RepairPrice.Resources)
+            {
+                Game.Player.AddResources(price.Resource, price.Count);
+            }
+            var icon = Game.MapManager.FindInteractionObjectBaseControllerByAlias(alias).IconAnchor.position;
+            GameHost.RunCommand($"tap {icon.x} {icon.z}");
+            Play.Click("buildButton");
+            GameHost.Run(1f);
+        }
+
         private static bool Done(TutorialType type) => TutorialController.Instance.FindTutorialByType(type).IsComplete;
 
         private static List<string> Achievements() => Play.Listen(MessageType.AchievmentComplete, m => ((AchievmentCompleteMessage)m).Achievment.Id);
@@ -277,19 +290,21 @@ namespace Welvalin.Tests
             Assert.True(PlayGamesPlatform.Instance.Achievements["GPGS_ID_P3_R_PROGRESS_1"].completed);
             Assert.Equal(250 * 5, PlayGamesPlatform.Instance.Scores.Last().Value);
 
-            Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1).SetWorking();
-            GameHost.Run(1f);
+            Build(InteractionObjectAlias.ElixirFarmEpisode1);
             Assert.Equal("GPGS_ID_P3_R_RESTORE_1", completed.Last());
             Assert.Contains(Play.Log(() => Assert.Equal("", Play.Click("CompletedAcievementPanel/shareButton"))), l => l.Contains("startActivity"));
             Play.Click("CompletedAcievementPanel/closeButton");
 
-            Play.Send(new InteractiveObjectEnabledMessage(InteractionObjectAlias.MarketPlaceEpisode1));
-            Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.MarketPlaceEpisode1).SetWorking();
+            Build(InteractionObjectAlias.MarketPlaceEpisode1);
             var market = Game.MapManager.MarketExchangePositionManager;
             var position = market.GetAllMarketPlacePositions().First(p => !p.Revolving);
             Game.Player.AddResources(position.From.Resource, position.From.Count);
-            market.StartExchange(position.Name);
-            market.FinishExchange();
+            // Only the one-time position is affordable (no elixir yet): its confirm button is the active one; its time then passes.
+            GameHost.RunCommand("tap 10 20");
+            Play.Click("ExchangePosition(Clone)/confirmButton");
+            market.ExchangeStartedTime -= position.Time;
+            GameHost.Run(1f);
+            GameHost.RunCommand("tap 10 23");
             GameHost.Run(1f);
             Assert.Equal("GPGS_ID_P3_R_RES_5", completed.Last());
             var logs = Play.Log(() =>
@@ -314,8 +329,7 @@ namespace Welvalin.Tests
 
             Play.Won(5);
             Assert.Equal(InteractionObjectStatus.Damaged, blocker.Status);
-            blocker.SetWorking();
-            GameHost.Run(1f);
+            Build(InteractionObjectAlias.EpisodeBlockerEpisode1);
 
             Assert.Equal(QuestState.Finished, Quest("UnlockEpisode2").QuestState);
             Play.Send(new OpenEpisodeMessage(2));
