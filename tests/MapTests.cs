@@ -522,12 +522,7 @@ namespace Welvalin.Tests
         private static void Build(InteractionObjectAlias alias)
         {
             Settle();
-            foreach (var price in Game.MapManager.GetInteractionObjectByAlias(alias).Settings.RepairPrice.Resources)
-            {
-                Game.Player.AddResources(price.Resource, price.Count);
-            }
-            var icon = Game.MapManager.FindInteractionObjectBaseControllerByAlias(alias).IconAnchor.position;
-            Run($"tap {icon.x} {icon.z}", "click buildButton");
+            Play.Build(alias);
         }
 
         // Time passes while the game is closed: the saved timestamp (by its JSON path) moves back, then the game starts again.

@@ -12,7 +12,9 @@ using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.GameServer;
 using Welvalin.Host;
+using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.Scripts.Controllers;
+using Welvalin.Shared.Scripts;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -128,6 +130,19 @@ namespace Welvalin.Tests
         {
             LevelPlay.WinHouse1();
             GameHost.RunCommand("pause");
+        }
+
+        // The object, enabled by its quest, is built from its icon on the map through the repair modal (its price given first).
+        public static void Build(InteractionObjectAlias alias)
+        {
+            foreach (var price in Game.MapManager.GetInteractionObjectByAlias(alias).Settings.RepairPrice.Resources)
+            {
+                Game.Player.AddResources(price.Resource, price.Count);
+            }
+            var icon = Game.MapManager.FindInteractionObjectBaseControllerByAlias(alias).IconAnchor.position;
+            GameHost.RunCommand($"tap {icon.x} {icon.z}");
+            Click("buildButton");
+            GameHost.Run(1f);
         }
 
         public static JSONObject Read(string save, string file) => new JSONObject(File.ReadAllText(Path.Combine(save, file)));

@@ -59,19 +59,6 @@ namespace Welvalin.Tests
             File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"LastRefreshDate\"\\s*:\\s*-?\\d+", "\"LastRefreshDate\" : " + date));
         }
 
-        // The object, enabled by its quest, is built from its icon on the map through the repair modal (its price given first).
-        private static void Build(InteractionObjectAlias alias)
-        {
-            foreach (var price in Game.MapManager.GetInteractionObjectByAlias(alias).Settings.RepairPrice.Resources)
-            {
-                Game.Player.AddResources(price.Resource, price.Count);
-            }
-            var icon = Game.MapManager.FindInteractionObjectBaseControllerByAlias(alias).IconAnchor.position;
-            GameHost.RunCommand($"tap {icon.x} {icon.z}");
-            Play.Click("buildButton");
-            GameHost.Run(1f);
-        }
-
         private static bool Done(TutorialType type) => TutorialController.Instance.FindTutorialByType(type).IsComplete;
 
         private static List<string> Achievements() => Play.Listen(MessageType.AchievmentComplete, m => ((AchievmentCompleteMessage)m).Achievment.Id);
@@ -288,12 +275,12 @@ namespace Welvalin.Tests
             Assert.True(PlayGamesPlatform.Instance.Achievements["GPGS_ID_P3_R_PROGRESS_1"].completed);
             Assert.Equal(250 * 5, PlayGamesPlatform.Instance.Scores.Last().Value);
 
-            Build(InteractionObjectAlias.ElixirFarmEpisode1);
+            Play.Build(InteractionObjectAlias.ElixirFarmEpisode1);
             Assert.Equal("GPGS_ID_P3_R_RESTORE_1", completed.Last());
             Assert.Contains(Play.Log(() => Assert.Equal("", Play.Click("CompletedAcievementPanel/shareButton"))), l => l.Contains("startActivity"));
             Play.Click("CompletedAcievementPanel/closeButton");
 
-            Build(InteractionObjectAlias.MarketPlaceEpisode1);
+            Play.Build(InteractionObjectAlias.MarketPlaceEpisode1);
             var market = Game.MapManager.MarketExchangePositionManager;
             var position = market.GetAllMarketPlacePositions().First(p => !p.Revolving);
             Game.Player.AddResources(position.From.Resource, position.From.Count);
@@ -327,7 +314,7 @@ namespace Welvalin.Tests
 
             Play.Won(5);
             Assert.Equal(InteractionObjectStatus.Damaged, blocker.Status);
-            Build(InteractionObjectAlias.EpisodeBlockerEpisode1);
+            Play.Build(InteractionObjectAlias.EpisodeBlockerEpisode1);
 
             Assert.Equal(QuestState.Finished, Quest("UnlockEpisode2").QuestState);
             Play.Send(new OpenEpisodeMessage(2));
@@ -499,8 +486,7 @@ namespace Welvalin.Tests
         {
             var save = StartSignedIn();
             Play.Won(1, 2);
-            Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1).SetWorking();
-            GameHost.Run(1f);
+            Play.Build(InteractionObjectAlias.ElixirFarmEpisode1);
             Play.Restart(save);
 
             var log = Play.Log(() =>
