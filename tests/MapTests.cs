@@ -86,6 +86,27 @@ namespace Welvalin.Tests
         }
 
         [Fact]
+        public void AHouseReplayedUntilItsRewardsRunLowIsUpgradedFromStartLevelModalForItsPrice()
+        {
+            Begin(1, 1, 1);
+            Run("tap 0 0");
+            Assert.DoesNotContain(Buttons(), b => b.EndsWith("upgradeButton"));
+            Win(1, 300);
+            var house = Game.MapManager.GetHouseById(1);
+
+            Run("tap 0 0", "click upgradeButton", "click confirmUpdateButton");
+            Assert.True(Panel(ModalPanelType.NotEnoughResources).IsOpened);
+            Settle();
+            var coins = Game.Player.Coin;
+            Game.Player.AddResources(ResourceType.Coin, 100);
+            Game.Player.AddResources(ResourceType.Elixir, 50);
+            Run("tap 0 0", "click upgradeButton", "click confirmUpdateButton");
+
+            Assert.Equal((2, coins, 0), (house.Level, Game.Player.Coin, Game.Player.Elixir));
+            Assert.Equal(40, house.GetLevelResources().Coin);
+        }
+
+        [Fact]
         public void AnObjectIsBuiltFromItsIconAndTheHousesItBlockedOpen()
         {
             Begin(1, 2, 3, 4, 5);

@@ -21,6 +21,7 @@ using Welvalin.Map.Scripts.Controllers;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.UI.Shop;
+using Welvalin.UI.StartLevelPopUp;
 using static Welvalin.Host.Wiring;
 
 namespace Welvalin.Host.Scenes
@@ -60,6 +61,7 @@ namespace Welvalin.Host.Scenes
                 Set(p, "_upgradeTabDescriptionText", Text("descriptionText", upgradeTab.transform));
                 Set(p, "_upgradeTabNotAvailableText", Text("notAvailableText", upgradeTab.transform, false));
             };
+            Panels.Extra[typeof(NewStartLevelPopup)] = p => Set(p, "_upgradeTabPriceItemTemplate", PriceItem());
             Panels.Extra[typeof(NotEnoughResourcesModal)] = p => Set(p, "_items", Resources.Select(r =>
                 Add<NotEnoughResourcesItem>(Node(r.ToString(), p.transform, null, false), i => Set(i, "_resourceType", r))).ToArray());
             Panels.Extra[typeof(NoEnergyToStartModal)] = p =>

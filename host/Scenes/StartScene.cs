@@ -74,7 +74,7 @@ namespace Welvalin.Host.Scenes
             Make<Welvalin.StartScene.StartScene>("StartScene");
         }
 
-        // One blank sprite per key of the SpriteManager's editor lists: resources, quest icons, reward icons, spells, chests (small and big).
+        // One blank sprite per key of the SpriteManager's editor lists: resources, quest icons, reward icons, spells, chests (small and big), houses (episode, level).
         private static void Sprites(SpriteManager manager)
         {
             object Row(Type type, string key, object value) => Data(type, (key, value), ("Sprite", new Sprite()));
@@ -85,6 +85,8 @@ namespace Welvalin.Host.Scenes
             Table(manager, "_namedSprites", new[] { "Coins" }.Concat(Names(typeof(ResourceType), typeof(BallCategory), typeof(SpellCategory))), (type, name) => Row(type, "Name", name));
             Table(manager, "_spellSprites", Enum.GetValues(typeof(SpellCategory)).Cast<object>(), (type, spell) => Row(type, "SpellCategory", spell));
             Table(manager, "_chestSprites", AppWiring.Chests, (type, chest) => Data(type, ("Type", chest), ("SmallSprite", new Sprite()), ("BigSprite", new Sprite())));
+            Table(manager, "_houseSprites", Enumerable.Range(1, 3).SelectMany(episode => Enumerable.Range(0, 3).Select(level => (episode, level))),
+                (type, house) => Data(type, ("EpisodeId", house.episode), ("HouseLevel", house.level), ("Sprite", new Sprite())));
         }
 
         // A modal of the start scene: its buttons sit in its hidden panel.
