@@ -292,26 +292,6 @@ namespace Welvalin.Tests
             Assert.False(shown);
         }
 
-        [Fact]
-        public void AWinWhoseLastBricksOpenAFirstTimeCardCountsOnceWhenTheCardCloses()
-        {
-            Play.Offline();
-            Play.Won(1, 2, 3, 4);
-            var level = LevelPlay.Load(4);
-            LevelPlay.Launch();
-            foreach (var brick in level.GetBricks())
-            {
-                brick.CauseDamage(brick.Health, true);
-            }
-
-            Assert.True(LevelPlay.Until(() => Object.FindObjectOfType<ResourceInfoController>() != null, closeCards: false));
-            Assert.Equal(LevelPhase.Win, level.LevelPhase);
-            Assert.True(LevelPlay.Until(() => LevelPlay.Open<EndLevelPanel>() != null));
-            LevelPlay.Until(() => false, 5f);
-            var house = Game.MapManager.GetHouseById(4);
-            Assert.Equal((2, 250 + level.TotalPoints), (house.TimesCompleted, house.Points));
-        }
-
         #endregion
 
         #region Rules

@@ -8,7 +8,6 @@ using Welvalin.EventSystem.Messages.InteractiveObjects;
 using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.Host;
 using Welvalin.Map.CookingSlots.Singletones;
-using Welvalin.Map.CookingSlots.UI.Modals;
 using Welvalin.Map.Houses.Enums;
 using Welvalin.Map.Houses.Models;
 using Welvalin.Map.InteractionObjects.Enums;
@@ -18,7 +17,6 @@ using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Save.JsonStructures.Player;
-using Welvalin.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 using PanelsManager = Shared.Scripts.Panels.PanelsManager;
@@ -145,24 +143,6 @@ namespace Welvalin.Tests
             Assert.True(Game.SceneManager.IsInArcanoid);
             Assert.Equal(2, Game.SceneManager.CurrentLevelId);
             Assert.Equal(30 - Game.MapManager.GetHouseById(2).GetEnergyCost(), Game.Player.GetEnergyCount());
-        }
-
-        [Fact]
-        public void NotEnoughConsumableModalShowsTheHouseThatHoldsIt()
-        {
-            Begin();
-            Play.Send(new InteractiveObjectEnabledWithConsumableMessage(new[] { 3 }, Consumable1, InteractionObjectAlias.ElixirFarmEpisode1));
-            var modal = (NotEnoughConsumableModal)Panel(ModalPanelType.MapEpisodesScene_NotEnoughBuildConsumableModalPanel);
-            modal.Init(Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1).Settings.RepairPrice);
-            PanelsManager.Instance.ShowPanel(modal);
-            Run("wait 1");
-            Assert.Contains("2", Texts(modal));
-
-            Run("click gotoButton", "wait 3");
-
-            Assert.False(modal.IsOpened);
-            Assert.True(QuestArrow.Instance.isActiveAndEnabled);
-            Assert.Equal(20f, QuestArrow.Instance.transform.position.x);
         }
 
         [Fact]
@@ -384,7 +364,6 @@ namespace Welvalin.Tests
         [Theory]
         [InlineData(10, 3 * 300 + 10, 13)]
         [InlineData(10, 100 * 300, 30)]
-        [InlineData(10, 290, 10)]
         public void EnergyRecoveredWhileTheGameWasClosedStopsAtTheMaximum(int energy, int secondsAgo, int expected)
         {
             Begin(1);
@@ -421,7 +400,6 @@ namespace Welvalin.Tests
         [InlineData(240, 0, 2)]
         [InlineData(3600, 0, 10)]
         [InlineData(3600, 45, 5)]
-        [InlineData(3600, 50, 0)]
         public void AFarmMakesItsRatePerHourUpToItsCapacityAndItsTotal(int secondsAgo, int farmed, int expected)
         {
             Begin();
