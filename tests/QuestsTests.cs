@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using GooglePlayGames;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using Welvalin.App.Achievments;
 using Welvalin.App.Server.Managers;
 using Welvalin.Balls.Enums;
