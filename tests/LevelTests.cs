@@ -200,6 +200,27 @@ namespace Welvalin.Tests
         }
 
         [Fact]
+        public void AnInfoCardOpenedByTheWinningBrickCountsTheWinOnceWhenClosed()
+        {
+            Play.Offline();
+            var house = Game.MapManager.GetHouseById(4);
+            house.CompleteLevel(1);
+            var level = LevelPlay.Load(4);
+            LevelPlay.Launch();
+            var score = Game.Player.TotalScore;
+            foreach (var brick in level.GetBricks())
+            {
+                brick.CauseDamage(brick.Health, true);
+            }
+
+            Assert.True(LevelPlay.Until(() => Object.FindObjectOfType<ResourceInfoController>() != null, closeCards: false));
+            Assert.Equal(LevelPhase.Win, level.LevelPhase);
+            GameHost.RunCommand("click ResourceInfoController/closeButton");
+            Assert.True(LevelPlay.Until(() => LevelPlay.Open<EndLevelPanel>() != null));
+            Assert.Equal((2, score + level.TotalPoints), (house.TimesCompleted, Game.Player.TotalScore));
+        }
+
+        [Fact]
         public void TheLastBrickWinsTheLevelAndTheEndPanelQueuesTheRewardsAndReturnsToTheMap()
         {
             Play.Offline();
