@@ -42,6 +42,14 @@ namespace Welvalin.Tests
             bus.EnqueueMessage(new LevelUnlockMessage(3));
             Engine.Step();
             Assert.Equal(new[] { "high" }, heard);
+
+            heard.Clear();
+            for (var i = 0; i < 20; i++)
+            {
+                bus.EnqueueMessage(new LevelUnlockMessage(4));
+            }
+            Engine.Step();
+            Assert.Equal(60, heard.Count);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -13,6 +14,7 @@ using Welvalin.Map.Houses.Models;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.Models;
 using Welvalin.Map.InteractionObjects.Models.Portal;
+using Welvalin.Map.InteractionObjects.UI;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Scripts.Panels;
@@ -156,10 +158,13 @@ namespace Welvalin.Tests
 
             Later(3600, "Map.json", "InteractionObjectsSaveData", "Farms", "0", "LastFarmTime");
             Assert.Contains("object ElixirFarmEpisode1: Working, 10 Elixir ready", GameHost.Show());
+            var changes = new List<(ResourceType, int)>();
+            Game.Player.OnResourceCountChanged += (type, delta) => changes.Add((type, delta));
             Run("tap 0 23");
 
             var farm = (FarmObject)Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1);
             Assert.Equal(10, Game.Player.Elixir);
+            Assert.Equal(new[] { (ResourceType.Elixir, 10) }, changes);
             Assert.Equal(10, farm.FarmedCount);
             Assert.Equal(0, farm.GetGeneratedResourcesCount());
         }
@@ -216,6 +221,12 @@ namespace Welvalin.Tests
             Run("click ChestIcon/button", "click ChestPopup/advButton/watchAndGetRewardButton", "click takeButton", "wait 1");
             Assert.Equal(coins + 50, Game.Player.Coin);
             Assert.InRange(Game.MapManager.AdvChest.SecondsToChestReady(), 30 * 60 - 2, 30 * 60);
+            var icon = Object.FindObjectOfType<ChestIcon>();
+            Assert.Matches(@"^(30:00|29:\d\d)$", Texts(icon).Single());
+            Game.MapManager.AdvChest.MakeReadyToOpen(); // its half hour has passed (as the debug panel's chest timer reset does)
+            Run("wait 1");
+            Assert.Equal("Main/icon_free_resources", Texts(icon).Single());
+            Assert.True(icon.transform.Find("readyStateParticles").gameObject.activeSelf);
 
             Win(3, 300);
             var reward = Game.MapManager.DailyChest.GetRewardItems();
@@ -246,6 +257,7 @@ namespace Welvalin.Tests
             Run("tap 10 0", "click playTabButton");
             Assert.True(Panel(ModalPanelType.NoEnergy).IsOpened);
             var price = Game.Player.SecondsToCoins(EnergyRecoveryManager.Instance.EnergyRecoverySlot.SecondsToFullStorage(3), 1);
+            Assert.Equal(27 * 5, price);
             Run("click buyEnergyWithCoins/buyButton", "wait 2");
 
             Assert.Equal(30, Game.Player.GetEnergyCount());

@@ -197,6 +197,7 @@ namespace Welvalin.EventSystem
         void Update()
         {
             var timer = 0.0f;
+            var started = System.Diagnostics.Stopwatch.GetTimestamp();
 
             while (_messageQueue.Count > 0)
             {
@@ -217,7 +218,7 @@ namespace Welvalin.EventSystem
 
                 if (_maxQueueProcessingTime > 0.0f)
                 {
-                    timer += Time.deltaTime;
+                    timer = (float) (System.Diagnostics.Stopwatch.GetTimestamp() - started) / System.Diagnostics.Stopwatch.Frequency;
                 }
             }
         }

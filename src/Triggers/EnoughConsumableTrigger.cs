@@ -46,8 +46,8 @@ namespace Welvalin.Triggers
         public override bool GetRealIsTiggered(bool triggerStateFromSave)
         {
             var playerData = new PlayerSaveController().Load();
-            var neededConsumableType = InteractionObject.Settings.RepairPrice.Consumable.Consumable;
-            var needCount = InteractionObject.Settings.RepairPrice.Consumable.Count;
+            var neededConsumableType = InteractionObject?.Settings.RepairPrice.Consumable.Consumable;
+            var needCount = InteractionObject?.Settings.RepairPrice.Consumable.Count;
             var currentCount = playerData.RepairConsumables.FirstOrDefault(x => x.Consumable == neededConsumableType);
 
             if (currentCount == null)
@@ -69,7 +69,7 @@ namespace Welvalin.Triggers
             if (IsTriggered) return false;
             var message = (ConsumableCountChangedMessage) msg;
 
-            if (message.Consumable != InteractionObject.Settings.RepairPrice.Consumable.Consumable) return false;
+            if (message.Consumable != InteractionObject?.Settings.RepairPrice.Consumable.Consumable) return false;
 
             if (message.Count >= InteractionObject.Settings.RepairPrice.Consumable.Count)
             {

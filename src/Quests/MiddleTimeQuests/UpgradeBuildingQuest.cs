@@ -47,7 +47,7 @@ namespace Welvalin.Quests.MiddleTimeQuests
 
         private void UpdateQuest(UpgradeBuildingQuest quest)
         {
-            for (int i = 0; i < LevelsList.Count; i++)
+            for (int i = 0; i < LevelsList.Count && i < quest.LevelsList.Count; i++)
             {
                 if (LevelsList[i].LevelId == quest.LevelsList[i].LevelId)
                     LevelsList[i].IsComplete = quest.LevelsList[i].IsComplete;

@@ -118,7 +118,7 @@ namespace Welvalin.Map.CookingSlots.Models
         public int SecondsToFullStorage(int currentBallsCount)
         {
             return SecondsToFinishCooking() + (Settings.CookingTime *
-                                               (Settings.MaxAmount - currentBallsCount));
+                                               (Settings.MaxAmount - currentBallsCount - 1));
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Welvalin.Map.InteractionObjects.UI
             }
         }
 
-        private void OnDisable()
+        private void OnDestroy()
         {
             _chest.OnCollected -= OnChestCollected;
         }
@@ -123,7 +123,7 @@ namespace Welvalin.Map.InteractionObjects.UI
                 Debug.LogError("Chest in chest icon is null");
                 return;
             }
-            if (!_isTicking || !_chest.IsAvalilable() || _chest.IsReadyToOpen())
+            if (!_isTicking || !_chest.IsAvalilable())
                 return;
             int time = _chest.SecondsToChestReady();
             if (time == _previousTimerValue)

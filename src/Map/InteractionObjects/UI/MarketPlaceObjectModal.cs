@@ -159,6 +159,9 @@ namespace Welvalin.Map.InteractionObjects.UI
                 _upgradeTabNotAvailableText.gameObject.SetActive(true);
                 return;
             }
+            _upgradeTabDescriptionText.gameObject.SetActive(true);
+            _confirmUpdateButton.gameObject.SetActive(true);
+            _upgradeTabNotAvailableText.gameObject.SetActive(false);
             var priceItems = _marketPlaceObject.GetSettings().Levels[_marketPlaceObject.Level + 1].UpgradePrice;
             foreach (var priceItem in priceItems)
             {

@@ -187,8 +187,7 @@ namespace Welvalin.Shared.Scripts.Managers
             get => _resources[ResourceType.Elixir];
             set
             {
-                _resources[ResourceType.Elixir] = UnityEngine.Mathf.Max(value, 0);
-                ChangeResourceCount(ResourceType.Elixir, Elixir);
+                ChangeResourceCount(ResourceType.Elixir, UnityEngine.Mathf.Max(value, 0));
             }
         }
         
@@ -197,8 +196,7 @@ namespace Welvalin.Shared.Scripts.Managers
             get => _resources[ResourceType.Wood];
             set
             {
-                _resources[ResourceType.Wood] = UnityEngine.Mathf.Max(value, 0);
-                ChangeResourceCount(ResourceType.Wood, Wood);
+                ChangeResourceCount(ResourceType.Wood, UnityEngine.Mathf.Max(value, 0));
             }
         }
         
@@ -207,8 +205,7 @@ namespace Welvalin.Shared.Scripts.Managers
             get => _resources[ResourceType.Crystal];
             set
             {
-                _resources[ResourceType.Crystal] = UnityEngine.Mathf.Max(value, 0);
-                ChangeResourceCount(ResourceType.Crystal, Crystal);
+                ChangeResourceCount(ResourceType.Crystal, UnityEngine.Mathf.Max(value, 0));
             }
         }
         
@@ -217,8 +214,7 @@ namespace Welvalin.Shared.Scripts.Managers
             get => _resources[ResourceType.Coin];
             set
             {
-                _resources[ResourceType.Coin] = UnityEngine.Mathf.Max(value, 0);
-                ChangeResourceCount(ResourceType.Coin, Coin);
+                ChangeResourceCount(ResourceType.Coin, UnityEngine.Mathf.Max(value, 0));
             }
         }
 
@@ -238,7 +234,7 @@ namespace Welvalin.Shared.Scripts.Managers
 
         public bool EnoughResource(PriceItem[] price)
         {
-            return price.All(priceItem => priceItem.Count <= GetResources(priceItem.Resource));
+            return price.All(priceItem => EnoughResource(priceItem));
         }
 
         public bool EnoughResource(RepairPrice repairPrice)
@@ -278,7 +274,7 @@ namespace Welvalin.Shared.Scripts.Managers
 
             foreach (var item in price)
             {
-                ChangeResourceCount(item.Resource, _resources[item.Resource] - item.Count);
+                TakeResources(item);
             }
 
             return true;
@@ -301,7 +297,7 @@ namespace Welvalin.Shared.Scripts.Managers
 
             foreach (var item in repairPrice.Resources)
             {
-                ChangeResourceCount(item.Resource, _resources[item.Resource] - item.Count);
+                TakeResources(item);
             }
 
             return true;
@@ -326,7 +322,7 @@ namespace Welvalin.Shared.Scripts.Managers
 
         public int GetBallCount(BallCategory category)
         {
-            int prizeValue = _prizeBuffs[category] ? 1 : 0;
+            int prizeValue = _prizeBuffs.TryGetValue(category, out var prize) && prize ? 1 : 0;
             switch (category)
             {
                 case BallCategory.None:

@@ -212,7 +212,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
             
                PriceItem price = new PriceItem()
                {
-                  Count = GetAvailableEnergyCountToBuyWithCoin(),
+                  Count = realPrice.Count,
                   Resource = ResourceType.Coin
                };
             

@@ -153,7 +153,8 @@ namespace Welvalin.Shared.Scripts.Save.Configs
 
                 foreach (SectionData sectionData in wallData.Sections)
                 {
-                    GameObject newSection = Instantiate(Resources.Load("Level/Bricks/Prefabs/Walls/" + sectionData.Tag) as GameObject);
+                    GameObject sectionPrefab = Resources.Load("Level/Bricks/Prefabs/Walls/" + sectionData.Tag) as GameObject;
+                    GameObject newSection = sectionPrefab == null ? null : Instantiate(sectionPrefab);
 
                     if (newSection == null)
                     {

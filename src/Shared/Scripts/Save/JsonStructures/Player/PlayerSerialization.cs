@@ -70,16 +70,15 @@ namespace Welvalin.Shared.Scripts.Save.JsonStructures.Player
             jsonObject.AddField(RepairConsumablesField, repairConsumables);
 
             data.Energy = Game.Player.EnergySave;
-            jsonObject.AddField("Energy", data.Energy.ToJson());
             {
                 int maxEnergy = Game.MapManager.SettingsController.EnergyRecoverySettings.MaxAmount;
                 if (data.Energy.StartedAt == 0 && data.Energy.Count < maxEnergy)
                 {
                     UnityEngine.Debug.LogError("Logic error. Will produce nothing while offline");
                     data.Energy.StartedAt = Game.CurrentUnixTimestamp();
-                    throw new Exception();
                 }
             }
+            jsonObject.AddField("Energy", data.Energy.ToJson());
 
             jsonObject.AddField("LastRefreshDate", data.LastRefreshDate);
             jsonObject.AddField("Dialogs", data.DialogsJsonData);
