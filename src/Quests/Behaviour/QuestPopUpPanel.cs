@@ -94,12 +94,13 @@ namespace Welvalin.Quests.Behaviour
                 RuntimeManager.PlayOneShot("event:/UI/button_press");
             }
 
-            RuntimeManager.PlayOneShot(_pandelOpen);
+            RuntimeManager.PlayOneShot(_isOpened ? _pandelOpen : _panelClose);
             PanelAnimator.SetTrigger(!_isOpened ? CloseTrigger : OpenTrigger);
 
             UpdateIndicator();
 
             _scrollViewHeight = _scrollRect.GetComponent<RectTransform>().sizeDelta.y;
+            _scrollRect.onValueChanged.RemoveListener(OnScrollValueChanged);
             _scrollRect.onValueChanged.AddListener(OnScrollValueChanged);
         }
 

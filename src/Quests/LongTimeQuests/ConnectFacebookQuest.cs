@@ -90,6 +90,9 @@ namespace Welvalin.Quests.LongTimeQuests
             QuestState = RequestsManager.Instance.LocalDataManager.IsFbConnected()
                 ? QuestState.Finished
                 : QuestState.Closed;
+            MessagingSystem.Instance.RemoveListener(MessageType.SocialNetworkConnected,
+                HandleSocialNetworkConnectedMessage);
+            MessagingSystem.Instance.RemoveListener(MessageType.TutorialActivated, HandleTutorialActivatedMessage);
 
             return false;
         }

@@ -86,7 +86,7 @@ namespace Welvalin.Map.CookingSlots.UI
         
         protected void Update()
         {
-            _advButtonContent.Update();
+            _advButtonContent?.Update();
         }
     }
     

@@ -84,7 +84,7 @@ namespace Welvalin.Map.InteractionObjects.Models
 
         public bool IsMinimumGenerated()
         {
-            return GetGeneratedResourcesCount() > MinAmountOfGeneratedResourcesToShowIcon;
+            return GetGeneratedResourcesCount() >= MinAmountOfGeneratedResourcesToShowIcon;
         }
 
         public bool IsFull()

@@ -201,7 +201,7 @@ namespace Welvalin.Map.InteractionObjects.UI
         public void GoToShop()
         {
             Close();
-            ShopPanel.Show(() => { Build(); }, _choosenPack.ChestType, () => { Show(_interactionObject); });
+            ShopPanel.Show(() => { Build(); }, _choosenPack.ChestType, () => { Show(_interactionObject, _afterBuildCallback); });
         }
     }
 }

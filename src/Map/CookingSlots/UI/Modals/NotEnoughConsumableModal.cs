@@ -44,7 +44,6 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
          _gotoButton.onClick.AddListener(() =>
          {
             RuntimeManager.PlayOneShot(ButtonClickEvent);
-            _gotoButton.onClick.RemoveAllListeners();
             HouseModel model = Shared.Scripts.Game.MapManager.Houses.Values.FirstOrDefault(x => x.Consumable == _repairPrice.Consumable.Consumable);
             var episodeSceneController = FindObjectOfType<EpisodeSceneController>();
             if (model == null || episodeSceneController == null || !episodeSceneController.LevelControllers.ContainsKey(model.Settings.Id))
@@ -52,6 +51,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
                return;
             }
 
+            _gotoButton.onClick.RemoveAllListeners();
             var _levelController = episodeSceneController.LevelControllers[model.Settings.Id];
             episodeSceneController.ScrollableCamera.MoveCameraToTarget(_levelController.View.IconAnchorTransform, () =>
             {
