@@ -90,15 +90,16 @@ namespace Welvalin.Host
                 return "";
             }
             float F(int i) => float.Parse(parts[i], CultureInfo.InvariantCulture);
+            bool Numbers(params int[] at) => at.All(i => float.TryParse(parts[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _));
             switch (parts[0])
             {
-                case "wait" when parts.Length == 2:
+                case "wait" when parts.Length == 2 && Numbers(1):
                     Run(F(1));
                     return "";
-                case "tap" when parts.Length == 3:
+                case "tap" when parts.Length == 3 && Numbers(1, 2):
                     var icon = MapParts.IconAt(F(1), F(2));
                     return After(icon != null ? icon.Press() : LeanTouch.SimulateTap(F(1), F(2)), "tap");
-                case "drag" when parts.Length == 5:
+                case "drag" when parts.Length == 5 && Numbers(1, 2, 3, 4):
                     return After(LeanTouch.SimulateDrag(F(1), F(2), F(3), F(4)), "drag");
                 case "click" when parts.Length >= 2:
                     var name = string.Join(" ", parts.Skip(1));
@@ -107,7 +108,7 @@ namespace Welvalin.Host
                 case "key" when parts.Length == 2 && Enum.TryParse<KeyCode>(parts[1], true, out var key):
                     Engine.PressKey(key);
                     return After(true, "key");
-                case "hold" when parts.Length == 3:
+                case "hold" when parts.Length == 3 && Numbers(2):
                     var target = Find(parts[1]);
                     var held = target != null && ExecuteEvents.PointerDown(target);
                     Run(F(2));

@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Welvalin.App.Achievments;
 using Welvalin.App.Advertising;
+using Welvalin.App.Notifications.Local;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.InteractiveObjects;
 using Welvalin.Host;
@@ -202,6 +203,13 @@ namespace Welvalin.Tests
             Play.Won(1, 3);
             GameHost.RunCommand("pause");
             Assert.Equal(new[] { "hour_8_1", "hour_24_2", "day_3", "day_7" }, Scheduled());
+
+            // No quiet hours and 12 hours between two: the one due in 8 hours moves to 12.
+            Wiring.Set(LocalNotificationsManager.Instance, "_disableTimeTo", 0);
+            Wiring.Set(LocalNotificationsManager.Instance, "_disableTimeFrom", 24);
+            Wiring.Set(LocalNotificationsManager.Instance, "_minimumSecondsBetweenNotifications", 12 * 3600);
+            GameHost.RunCommand("pause");
+            Assert.Equal(new[] { 12.0, 24, 72, 168 }, NotificationManager.Scheduled.Select(n => System.Math.Round(n.Delay.TotalHours)));
         }
 
         private static string[] Scheduled() => NotificationManager.Scheduled.Select(n => n.Message.Replace("LocalNotifications/", "")).ToArray();
@@ -342,6 +350,10 @@ namespace Welvalin.Tests
 
             ads.ReinitMarketingSettings(settings);
             Assert.True(ads.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.AdvChest));
+
+            settings.LevelAdvSettings = null;
+            ads.ReinitMarketingSettings(settings);
+            Assert.True(ads.CanViewVideoAdvOnLevel(AdvTypeOnLevel.ExtraStep));
         }
 
         [Fact]

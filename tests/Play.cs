@@ -125,11 +125,12 @@ namespace Welvalin.Tests
             return lines;
         }
 
-        // House 1 won through its level (LevelPlay), then the app is paused: save and upload.
+        // House 1 won through its level (LevelPlay), then the app is paused: save and upload, whose answer the next frames take.
         public static void WinHouse1AndPause()
         {
             LevelPlay.WinHouse1();
             GameHost.RunCommand("pause");
+            GameHost.Run(1f);
         }
 
         // The object, enabled by its quest, is built from its icon on the map through the repair modal (its price given first).

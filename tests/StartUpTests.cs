@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Welvalin.Host;
@@ -112,6 +113,44 @@ namespace Welvalin.Tests
             Assert.True(Play.OnMap(1));
             Assert.Equal(takesOtherSave, Play.Read(save, "LocalData.json")["SupportId"].str == other);
             Assert.Equal(takesOtherSave ? HouseStatus.Opened : HouseStatus.Current, Game.MapManager.GetHouseById(1).Status);
+        }
+
+        [Fact]
+        public void AnIndexRowWithoutUpdateTimeIsSkippedAndTheNextPackageDownloads()
+        {
+            using var endpoint = new Recorder
+            {
+                Answer = path => path.EndsWith("/index")
+                    ? ("{\"code\":200,\"data\":[{\"name_admin\":\"c_level_data_2\",\"drev\":\"1\"},{\"name_admin\":\"c_level_data_1\",\"drev\":\"1\",\"t_upd\":5}]}", null)
+                    : path.EndsWith("/download/c_level_data_1")
+                        ? ("{\"code\":200,\"pack\":{\"name_admin\":\"c_level_data_1\",\"drev\":\"1\"},\"data\":{\"Bricks\":[]}}", null)
+                        : ("{\"code\":200}", null)
+            };
+            var save = Play.NewDir();
+
+            Play.Start(endpoint.Url, save);
+
+            Assert.True(File.Exists(Path.Combine(save, "Resources/Data/Levels/Level1.json")));
+            Assert.True(Play.OnMap(1));
+        }
+
+        [Fact]
+        public void PauseSendsTheUploadAndTheFramesGoOnUntilItsAnswer()
+        {
+            var answer = new ManualResetEventSlim();
+            using var endpoint = new Recorder
+            {
+                Answer = path => path.EndsWith("/upload/u_save") && answer.Wait(30000) ? ("{\"code\":200,\"pack\":{\"drev\":\"7\"}}", null) : ("{\"code\":200}", null)
+            };
+            var save = Play.NewDir();
+            Play.Start(endpoint.Url, save);
+            LevelPlay.WinHouse1();
+
+            GameHost.RunCommand("pause");
+            answer.Set();
+            GameHost.Run(1f);
+
+            Assert.Equal("7", Play.Read(save, "Revisions.json")["u_save"].str);
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace Welvalin.App
                     }
             }
          
-            _disabledTags.Add(disableTag, seconds);
+            _disabledTags[disableTag] = seconds;
 
             _disabledSafeTimer = 0;
         }

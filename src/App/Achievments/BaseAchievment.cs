@@ -60,10 +60,10 @@ namespace Welvalin.App.Achievments {
             }
             Debug.Log(AchievmentLogKey + "Try to unlock: " + Id);
             MessagingSystem.Instance.EnqueueMessage(new AchievmentCompleteMessage(this));
+            Unsubscribe();
             Social.ReportProgress(Id, 100, success => {
                 if (success) {
                     IsDone = true;
-                    Unsubscribe();
                     Debug.Log(AchievmentLogKey + "Achievment unlock success: " + Id);
                 } else {
                     Debug.LogError(AchievmentLogKey + "Achievment unlock failed: " + Id);

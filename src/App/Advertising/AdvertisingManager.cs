@@ -171,12 +171,12 @@ namespace Welvalin.App.Advertising {
         }
 
         public bool CanViewVideoAdvOnLevel(AdvTypeOnLevel advTypeOnLevel) {
-            var levelAdvSettings = MapManager.SettingsController.MarketingSettings.LevelAdvSettings.FirstOrDefault(x => x.LevelAdvPlacement == advTypeOnLevel);
+            var levelAdvSettings = MapManager.SettingsController.MarketingSettings.LevelAdvSettings?.FirstOrDefault(x => x.LevelAdvPlacement == advTypeOnLevel);
 
             var isPlacementShowedOnLevel = _advShowedOnLevel.ContainsKey(advTypeOnLevel);
 
             if (levelAdvSettings == null) {
-                return isPlacementShowedOnLevel;
+                return !isPlacementShowedOnLevel;
             }
 
             var isAdvLimitExceededOnLevel = isPlacementShowedOnLevel && _advShowedOnLevel[advTypeOnLevel] >= levelAdvSettings.MaxCountPerLevel;

@@ -81,10 +81,8 @@ namespace Welvalin.App.Cheats
         public void ResetChestTimer()
         {
             var chest = Game.MapManager.AdvChest;
-            if (!chest.IsAvalilable())
-                return;
-
-            chest.MakeReadyToOpen();
+            if (chest.IsAvalilable())
+                chest.MakeReadyToOpen();
 
             var dailyChest = Game.MapManager.DailyChest;
             if (!dailyChest.IsAvalilable())

@@ -32,11 +32,13 @@ namespace Welvalin.App.DebugInfo
             if (GUILayout.Button("Add spells", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 App.Cheats.CheatManager.Instance.SetSpells();
+                GUILayout.EndHorizontal();
                 return;
             }
             if (GUILayout.Button("Reset spells", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 App.Cheats.CheatManager.Instance.ResetSpells();
+                GUILayout.EndHorizontal();
                 return;
             }
             GUILayout.EndHorizontal();
@@ -49,6 +51,7 @@ namespace Welvalin.App.DebugInfo
             {
                 App.Cheats.CheatManager.Instance.ResetSave();
                 _needReload = true;
+                GUILayout.EndHorizontal();
                 return;
             }
             GUILayout.EndHorizontal();
@@ -61,6 +64,7 @@ namespace Welvalin.App.DebugInfo
             if (GUILayout.Button("Destroy all bricks", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 App.Cheats.CheatManager.Instance.DestroyAllBricks();
+                GUILayout.EndHorizontal();
                 return;
             }
             GUILayout.EndHorizontal();
@@ -74,6 +78,7 @@ namespace Welvalin.App.DebugInfo
             if (GUILayout.Button($"Finish current level: {currentLevelId}", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 App.Cheats.CheatManager.Instance.FinishLevel(currentLevelId);
+                GUILayout.EndHorizontal();
                 return;
             }
             for (var i = 1; i <= Game.SceneManager.GetEpisodesCount(); i++)
@@ -81,6 +86,7 @@ namespace Welvalin.App.DebugInfo
                 if (GUILayout.Button($"Finish episode: {i}", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
                 {
                     App.Cheats.CheatManager.Instance.FinishAllLevelOnEpisode(i);
+                    GUILayout.EndHorizontal();
                     return;
                 }
             }
@@ -91,21 +97,25 @@ namespace Welvalin.App.DebugInfo
             if (GUILayout.Button("Add resources", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 App.Cheats.CheatManager.Instance.SetMaximumResources();
+                GUILayout.EndHorizontal();
                 return;
             }
             if (GUILayout.Button("Reset resources", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 App.Cheats.CheatManager.Instance.ResetResources();
+                GUILayout.EndHorizontal();
                 return;
             }
             if (GUILayout.Button("Max energy", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 App.Cheats.CheatManager.Instance.SetMaximumEnergy();
+                GUILayout.EndHorizontal();
                 return;
             }
             if (GUILayout.Button("Reset energy", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 App.Cheats.CheatManager.Instance.ResetEnergy();
+                GUILayout.EndHorizontal();
                 return;
             }
             GUILayout.EndHorizontal();
@@ -115,16 +125,19 @@ namespace Welvalin.App.DebugInfo
             if (GUILayout.Button("Reset chest timer", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 App.Cheats.CheatManager.Instance.ResetChestTimer();
+                GUILayout.EndHorizontal();
                 return;
             }
             if (GUILayout.Button("Reset adv timers", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 App.Cheats.CheatManager.Instance.ResetAdvertisingViewHistory();
+                GUILayout.EndHorizontal();
                 return;
             }
             if (GUILayout.Button("Set all adv watched", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 App.Cheats.CheatManager.Instance.SetAdvertisingViewHistory();
+                GUILayout.EndHorizontal();
                 return;
             }
             GUILayout.EndHorizontal();
@@ -171,8 +184,8 @@ namespace Welvalin.App.DebugInfo
             
             DrawCommonCheats(labelsStyle, buttonStyle, buttonWidth, buttonHeight);
 
-            GUILayout.EndScrollView();
             GUILayout.EndVertical();
+            GUILayout.EndScrollView();
             GUILayout.EndArea();
         }
 

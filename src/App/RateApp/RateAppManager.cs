@@ -33,6 +33,8 @@ namespace Welvalin.App.RateApp
 
         private void OnConditionHappened(IRateAppCondition rateAppCondition)
         {
+            if (PaperPlaneTools.RateBox.Instance.Statistics.DialogIsRated)
+                return;
             PaperPlaneTools.RateBox.Instance.DefaultTextSettings = GetTextSettings(rateAppCondition.ShowRejectRateButton);
             PaperPlaneTools.RateBox.Instance.ForceShow(OnRateButtonClicked);
         }

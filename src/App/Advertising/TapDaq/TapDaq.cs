@@ -77,7 +77,9 @@ namespace Welvalin.App.Advertising.TapDaq
             }
             else
             {
+                _onAfterShowAdv = onAfterShowAdv;
                 Cancel();
+                failedCallback?.Invoke();
                     
                 ReloadAdv();
             }
@@ -89,7 +91,7 @@ namespace Welvalin.App.Advertising.TapDaq
                          System.Action    successCallback,
                          System.Action    failedCallback = null)
         {
-            Show(onBeforeShowAdv, onAfterShowAdv, successCallback);
+            Show(onBeforeShowAdv, onAfterShowAdv, successCallback, failedCallback);
         }
 
         public void InitIntersticialCallbacks(System.Action onStart, System.Action onFinish) { }

@@ -54,10 +54,7 @@ namespace Welvalin.App.Notifications.Local
                 var gapWithPreviousNotifications = fireDate.Subtract(prevFiredNotificationDate).TotalSeconds;
                 if (gapWithPreviousNotifications < _minimumSecondsBetweenNotifications)
                 {
-                    var newGap = gapWithPreviousNotifications <= 0
-                        ? _minimumSecondsBetweenNotifications
-                        : _minimumSecondsBetweenNotifications - gapWithPreviousNotifications;
-                    fireDate = prevFiredNotificationDate.AddSeconds(newGap);
+                    fireDate = prevFiredNotificationDate.AddSeconds(_minimumSecondsBetweenNotifications);
                     if (!IsValidFireDate(fireDate))
                     {
                         fireDate = ModifyFireDate(fireDate);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using BestHTTP;
 using UnityEngine;
 
@@ -38,20 +39,13 @@ namespace Welvalin.App.Server.Teldevel.Abstracts
 	        SetCookies();
 	        Request.Send();
 			
-	        while (true) {
+	        StartCoroutine(WaitForResponse(Request));
+        }
 
-		        if(Request.State == HTTPRequestStates.Finished) {
-			        OnFinishRequest(Request, Request.Response);
-			        break;
-		        }
-
-		        if(Request.State == HTTPRequestStates.Aborted ||
-		           Request.State == HTTPRequestStates.ConnectionTimedOut ||
-		           Request.State == HTTPRequestStates.Error ||
-		           Request.State == HTTPRequestStates.TimedOut) {
-			        break;
-		        }
-	        }
+        private IEnumerator WaitForResponse(HTTPRequest request)
+        {
+	        yield return request;
+	        OnFinishRequest(request, request.Response);
         }
     }
 }

@@ -30,7 +30,8 @@ namespace Welvalin.App.Server.Teldevel.Requests
             var requiredFields = new[]
             {
                 "name_admin",
-                "drev"
+                "drev",
+                "t_upd"
             }; 
             
             foreach (var row in listOfPackages)

@@ -31,7 +31,7 @@ namespace Welvalin.App.Server.Teldevel.Responses
 
                 if (action == null)
                 {
-                    return true;
+                    continue;
                 }
 
                 var run = action.Run(request);
