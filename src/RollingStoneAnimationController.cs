@@ -23,12 +23,18 @@ public class RollingStoneAnimationController : MonoBehaviour
       }
    }
 
+   private void OnDisable()
+   {
+      StopAllCoroutines();
+      _coroutine = null;
+   }
+
    private IEnumerator PauseAnimation()
    {
       yield return new WaitForSeconds(Animator.ClipLength(_clipName));
       Animator.enabled = false;
 
-      yield return new WaitForSeconds(Random.Range(_timeToAppearMin, _timeToAppearMax));
+      yield return new WaitForSeconds(Random.Range(_timeToAppearMin, _timeToAppearMax + 1));
       Animator.enabled = true;
       Animator.Play(_clipName, -1, 0);
 

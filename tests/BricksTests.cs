@@ -1,11 +1,13 @@
 using System;
 using System.Linq;
+using FMOD.Studio;
 using UnityEngine;
 using Welvalin.Arkanoid;
 using Welvalin.Bricks;
 using Welvalin.Bricks.BrickSkills;
 using Welvalin.Bricks.King;
 using Welvalin.Bricks.LevelObjects;
+using Welvalin.BuffsDebuffs.Spells;
 using Welvalin.Enums;
 using Welvalin.Host;
 using Welvalin.Host.Scenes;
@@ -134,6 +136,7 @@ namespace Welvalin.Tests
             Assert.Contains("health 3/6, phase 2/2", GameHost.Show());
             Assert.True(LevelPlay.Until(() => Fog.Length == 8, 10f));
             Assert.True(LevelPlay.Until(() => brick.Health == 2, 15f));
+            Assert.True(king.BricksRecoverySkill.IsPlaying);
             Kill(king);
             Assert.True(LevelPlay.Until(() => LevelPlay.Phase(LevelPhase.Win)));
             Assert.Empty(level.GetBricks());
@@ -243,6 +246,14 @@ namespace Welvalin.Tests
             level.Balls[0].Position = LevelSceneBuilder.BallStart;
             Wait(3f);
             Assert.Equal(1f, Alpha());
+
+            level.Balls[0].Position = section.transform.position;
+            GameHost.Run(0.5f);
+            level.Balls[0].Position = LevelSceneBuilder.BallStart;
+            GameHost.Run(0.5f);
+            level.Balls[0].Position = section.transform.position;
+            Wait(3f);
+            Assert.Equal(0f, Alpha());
         }
 
         #endregion
@@ -277,6 +288,21 @@ namespace Welvalin.Tests
             GameHost.Run(0.3f);
             Assert.Equal((3, 3, 1), (near.Health, far.Health, outside.Health));
             Assert.NotEqual(colour, near.BrickConfig.BrickColor);
+        }
+
+        [Fact]
+        public void AHealersDeathWithNoBrickInItsRadiusLeavesNoHealEffectOn()
+        {
+            var level = Load(4);
+            var healer = At(level, 4f, 2f);
+            var effect = Wiring.Get<Transform>(Wiring.Get<BrickHealer>(healer, "_brickHealer"), "_startHealEffectTransform").gameObject;
+            Kill(At(level, 0f, 2f));
+            Kill(At(level, 2f, 6f));
+
+            Kill(healer);
+            Wait(3f);
+
+            Assert.False(effect.activeSelf);
         }
 
         [Theory]
@@ -338,6 +364,22 @@ namespace Welvalin.Tests
             Assert.Equal(2, Phase(king));
         }
 
+        // House 15's king: a state at 40 s listed before the one at half health; one more at 41 s listed after that.
+        [Fact]
+        public void AKingsTimeStateListedAfterThePhaseItsHealthReachedStillComesAtItsTime()
+        {
+            var level = Load(15);
+            var king = King(level);
+            var states = king.Config.KingStates;
+            king.Config.KingStates = states.Append(new KingState { Id = 3, KingTriggerType = KingTriggerType.TimeFromStartInSeconds, ConditionValue = 41, KingBrickConfigData = states[2].KingBrickConfigData }).ToArray();
+            Hold(level);
+
+            king.CauseDamage(5, true);
+
+            Assert.Equal(3, Phase(king));
+            Assert.True(LevelPlay.Until(() => Phase(king) == 4, 45f));
+        }
+
         [Fact]
         public void TheKingsSuperHitStunsThePaddleAndItsAntibonusesFallFromIt()
         {
@@ -363,7 +405,7 @@ namespace Welvalin.Tests
         [InlineData(BonusMode.ExtraBalls)]
         [InlineData(BonusMode.StickyPaddle)]
         [InlineData(BonusMode.FallingPaddle)]
-        public void EachBonusChangesTheBallOrThePaddleUntilTheBallIsLost(BonusMode mode)
+        public void EachBonusChangesTheBallOrThePaddleUntilTheBallIsLostAndWorksAgainWithTheNextBall(BonusMode mode)
         {
             var level = Load(8);
             Launch(7f);
@@ -388,6 +430,9 @@ namespace Welvalin.Tests
                 b.Die();
             }
             Assert.Equal((radius, 1, false, 0, null, 0f), (ball.Radius, ball.Damage, level.Paddle.Sticky, Object.FindObjectsOfType<GunPaddle>().Length, GameObject.Find("FieldIce"), level.Paddle.Speed));
+            Assert.True(LevelPlay.Until(() => LevelPlay.Phase(LevelPhase.SelectBall)));
+            Launch(7f);
+            Assert.True(level.SetBonus(level.PrefabFactory.GetBonusPrefab(mode)));
         }
 
         [Theory]
@@ -439,6 +484,24 @@ namespace Welvalin.Tests
             }
 
             Assert.Equal(new[] { 3, 3, 3, 2 }, new[] { SpellCategory.Wall, SpellCategory.SlowTime, SpellCategory.Earthshake, SpellCategory.Bombing }.Select(Game.Player.GetSpellCount));
+        }
+
+        [Fact]
+        public void ComboLightningWithNoBrickToStrikeEndsAtOnceAndStopsItsSound()
+        {
+            var level = Load(10);
+            Hold(level);
+            foreach (var brick in level.GetBricks().Where(b => !(b is KingBrick)).ToArray())
+            {
+                Kill(brick);
+            }
+
+            Hit(level, 4);
+            Wait(1f);
+
+            Assert.Equal(2, level.ComboManager.MaxLevel);
+            Wiring.Get<EventInstance>(Object.FindObjectOfType<LightingSpell>(), "_lightningSoundEffect").getPlaybackState(out var sound);
+            Assert.Equal(PLAYBACK_STATE.STOPPED, sound);
         }
 
         // Past house 2 (or once the house is won) the combo shows its effects: the job's test on house 10.

@@ -243,6 +243,10 @@ namespace Welvalin.Arkanoid
                 _nextState = null;
                 _isChangeColor = true;
             }
+            else
+            {
+                _nextState = null;
+            }
         }
 
         private void OnTriggerEnter(Collider other)
@@ -283,6 +287,7 @@ namespace Welvalin.Arkanoid
                         
                         if (_nextState != null && !_isNeedTurnOff)
                         {
+                            _nextState.CurrentColor = _currentState.TargetColor;
                             _elapsedTime = 0;
                             _currentState = _nextState;
                             _nextState = null;

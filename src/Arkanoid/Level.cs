@@ -988,6 +988,7 @@ namespace Welvalin.Arkanoid
             BallsLeft -= 1;
             OnBallDied.Invoke(ball);
             DisableAllBonusesForPaddle();
+            Paddle.ActiveBonuses[BonusMode.ExtraBalls] = false;
             DisableAllSpells();
             DestroyAllPaddleBullets();
             foreach (var ballItem in Balls)

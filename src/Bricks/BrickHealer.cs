@@ -24,6 +24,7 @@ namespace Welvalin.Bricks
 
             if (bricks.Length == 0)
             {
+                _startHealEffectTransform.gameObject.SetActive(false);
                 return;
             }
 

@@ -441,7 +441,7 @@ namespace Welvalin.Paddle
                 if (p2.x > rightWallMin)
                 {
                     var x = rightWallMin;
-                    p2 = new Vector3(x, p2.y, Mathf.Lerp(p1.z, p2.z, xRange == 0f ? 0f : (p2.x - x) / xRange));
+                    p2 = new Vector3(x, p2.y, Mathf.Lerp(p1.z, p2.z, xRange == 0f ? 0f : (x - p1.x) / (p2.x - p1.x)));
                 }
 
                 if (Origin.x <= End.x)
@@ -645,14 +645,14 @@ namespace Welvalin.Paddle
         {
             _paddleSetEvent.getPlaybackState(out var plstate);
 
-            if (plstate != PLAYBACK_STATE.PLAYING)
+            if (plstate == PLAYBACK_STATE.PLAYING)
             {
                 _paddleSetEvent.stop(STOP_MODE.IMMEDIATE);
             }
 
             _paddleFaleEvent.getPlaybackState(out plstate);
 
-            if (plstate != PLAYBACK_STATE.PLAYING)
+            if (plstate == PLAYBACK_STATE.PLAYING)
             {
                 _paddleFaleEvent.stop(STOP_MODE.IMMEDIATE);
             }

@@ -99,7 +99,7 @@ namespace Paddle
                 
                 if (_hittedRomeAnimator.isInitialized)
                 {
-                    _hittedRomeAnimator.SetBool(IsHittedAction, !IsHitted && !IsSticky);
+                    _hittedRomeAnimator.SetBool(IsHittedAction, IsHitted && !IsSticky);
                 }
                 
                 if (_leftPilarAnimator.isInitialized)

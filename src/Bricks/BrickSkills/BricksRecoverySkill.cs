@@ -76,7 +76,7 @@ namespace Welvalin.Bricks.BrickSkills
                 }
                 IsPlaying = true;
                 StartCoroutine(RecoveryBricks(needCorrect.ToArray(), len));
-                IsPlaying = false;
+                return;
             }
             OnEndEvent();
         }
@@ -109,13 +109,15 @@ namespace Welvalin.Bricks.BrickSkills
         {
             for (var i = 0; i < len; i++)
             {
-                if (_brick.Health < 0)
+                if (_brick.Health <= 0)
                 {
                     yield break;
                 }
                 bricks[i].Recovery();
                 yield return new WaitForSeconds(_delay);
             }
+            IsPlaying = false;
+            OnEndEvent();
         }
     }
 }

@@ -102,7 +102,11 @@ namespace Welvalin.Bricks.King
             _timeFromStateAaccept += Time.deltaTime;
             if (_time >= _targetTime && _targetTimeState != null)
             {
-                if (_targetTimeState.IsAccepted) return;
+                if (_targetTimeState.IsAccepted)
+                {
+                    UpdateTargetTime();
+                    return;
+                }
 
                 _targetTimeState.IsAccepted = true;
                 AcceptState(_targetTimeState);

@@ -72,8 +72,8 @@ namespace Welvalin.BuffsDebuffs.Spells
             _maxBricksCount = bricksCount;
             _pureDamage = pureDamage;
             _targetBricks = FindBricks();
-            AddLightingComponentToBricks(_targetBricks);
             _lightningSoundEffect.start();
+            AddLightingComponentToBricks(_targetBricks);
         }
 
         private void OnEnable()
@@ -166,6 +166,7 @@ namespace Welvalin.BuffsDebuffs.Spells
         {
             if (targetBricks.Count == 0)
             {
+                ResetSpell();
                 return;
             }
 
