@@ -33,7 +33,7 @@ namespace Welvalin.Bricks
 
             Position = Vector3.MoveTowards(Position, _targetPosition, _moveSpeed * Time.deltaTime);
 
-            if (Physics.BoxCast(Position, BoxCollider.size / 2, _direction, out RaycastHit hit))
+            if (Physics.BoxCast(Transform.position, BoxCollider.size / 2, _direction, out RaycastHit hit))
             {
                 if (!hit.transform.gameObject.CompareTag("Ball") && hit.distance <= BoxCollider.size.x / 2f)
                 {

@@ -17,6 +17,8 @@ namespace Welvalin.Bricks
 
         private Renderer _renderer;
 
+        private Material _material;
+
         private Renderer Renderer
         {
             get
@@ -33,7 +35,7 @@ namespace Welvalin.Bricks
             }
             else
             {
-                var material = new Material(_coloredMaterial);
+                var material = _material ?? (_material = new Material(_coloredMaterial));
                 material.SetColor("_Color", _brickColorSettings.GetNormalColorByName(brickColorName));
                 Renderer.material = material;
             }

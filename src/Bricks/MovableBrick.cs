@@ -148,6 +148,11 @@ namespace Welvalin.Bricks
 
         private void StartTween()
         {
+            if (!Movable)
+            {
+                return;
+            }
+
             float time = Brick.BrickConfig.MoveTime;
 
             if (Brick.BrickConfig.MoveSpeed > 0)

@@ -115,8 +115,8 @@ namespace Welvalin.BuffsDebuffs
 
             MessagingSystem.Instance.EnqueueMessage(new BonusCaughtMessage((BaseBonus.BonusMode)));
             
-            _level.LevelStatistic.OnBonusCaught();
-            _level.SpawnFloatingText(ScriptLocalization.Get(BaseBonus.GetLocalizationKey()), _floatingTextStartPoint, false);
+            Level.LevelStatistic.OnBonusCaught();
+            Level.SpawnFloatingText(ScriptLocalization.Get(BaseBonus.GetLocalizationKey()), _floatingTextStartPoint, false);
             StartCoroutine(DefferedBonusDestroy());
 
             if (Level.SetBonus(BaseBonus) &&

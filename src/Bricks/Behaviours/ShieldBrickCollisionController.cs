@@ -1,4 +1,5 @@
 using FMODUnity;
+using Welvalin.Level.Scenes.Scripts.Enums;
 using UnityEngine;
 
 namespace Welvalin.Bricks.Behaviours
@@ -27,6 +28,11 @@ namespace Welvalin.Bricks.Behaviours
             }
 
             ShieldBrick shieldBrick = (ShieldBrick) _brick;
+
+            if (shieldBrick.Level.LevelPhase != LevelPhase.Game)
+            {
+                return;
+            }
 
             if (collision.gameObject.CompareTag("Ball"))
             {

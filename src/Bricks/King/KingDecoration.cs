@@ -56,6 +56,14 @@ namespace Welvalin.Bricks.King
             }
         }
 
+        private void OnEnable()
+        {
+            if (_isDecorationKingVisible)
+            {
+                Level.OnBallDied += LevelOnOnBallDied;
+            }
+        }
+
         private void OnDisable()
         {
             if (_isDecorationKingVisible)

@@ -110,14 +110,14 @@ namespace Welvalin.Level.Resources.Scripts
             _splashParticles.gameObject.SetActive(false);
             _collider.enabled = true;
             var rightDirection = Random.Range(0, 2) != 0;
-            _speed = Random.Range(_speed * .9f, _speed * 1.1f);
+            var speed = Random.Range(_speed * .9f, _speed * 1.1f);
             var moveTime = Random.Range(.8f, 1.1f);
-            var forwardMultyplier = Random.Range(_speed, _speed * 2f);
+            var forwardMultyplier = Random.Range(speed, speed * 2f);
             _velocity = new Vector3(rightDirection ? 1 : -1, 0, 2f) * forwardMultyplier;
 
             DOTween.To(() => _velocity,
                     x => _velocity = x,
-                    Vector3.back * _speed,
+                    Vector3.back * speed,
                     moveTime)
                 .SetEase(Ease.OutQuad)
                 .SetUpdate(true);
