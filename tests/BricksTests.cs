@@ -469,6 +469,20 @@ namespace Welvalin.Tests
             Assert.Equal((0, 0f), (level.ComboManager.CurrentLevel, level.ComboManager.CurrentProgress));
         }
 
+        [Fact]
+        public void AComboThatReachedItsLastLevelStartsAgainWithTheNextBall()
+        {
+            var level = Load(10);
+            Hold(level);
+            Hit(level, 12);
+            level.Balls[0].Die();
+            Assert.True(LevelPlay.Until(() => LevelPlay.Phase(LevelPhase.SelectBall)));
+
+            Hold(level);
+            Hit(level, 4);
+            Assert.Equal(1, level.ComboManager.CurrentLevel);
+        }
+
         #endregion
     }
 }

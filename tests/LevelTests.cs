@@ -4,6 +4,8 @@ using System.Globalization;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Welvalin.Arkanoid.InfoCard;
 using Welvalin.Balls.Enums;
 using Welvalin.BuyBallPanel;
@@ -17,8 +19,10 @@ using Welvalin.Map.Scripts.Controllers;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Scripts.Panels;
+using Welvalin.UI;
 using Welvalin.UI.Arkanoid.Balls;
 using Welvalin.UI.Arkanoid.Pause;
+using Welvalin.UI.Shop;
 using Welvalin.UI.StartLevelPopUp;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -257,6 +261,42 @@ namespace Welvalin.Tests
             Assert.Equal((0, 1), (Game.MapManager.GetHouseById(1).TimesCompleted, Game.MapManager.GetHouseById(1).TimesLost));
             GameHost.RunCommand("click exitButton");
             Assert.True(LevelPlay.Until(() => Play.OnMap(1)));
+        }
+
+        [Fact]
+        public void ClosingTheShopOpenedForATurnLosesTheLevelAndHidesTheResourcesAsGivingUpDoes()
+        {
+            Play.Offline();
+            LevelPlay.Enter(1);
+            LevelPlay.LoseBall(5);
+            Assert.True(LevelPlay.Until(() => LevelPlay.Open<BuyTurnPanel>() != null));
+
+            GameHost.RunCommand("click buyWithCoins");
+            Assert.True(LevelPlay.Until(() => LevelPlay.Open<ShopPanel>() != null));
+            GameHost.RunCommand("click ShopPanel");
+
+            Assert.True(LevelPlay.Until(() => LevelPlay.Open<EndLevelPanel>() != null));
+            Assert.False(Wiring.Get<GameObject>(Object.FindObjectOfType<ResourceController>(), "_panel").activeSelf);
+            Assert.True(Wiring.Get<Button>(Object.FindObjectOfType<PauseModalController>(), "_pauseButton").gameObject.activeSelf);
+        }
+
+        // The counter runs at its speed, 100 a second: the 20 coins of house 1 in a fifth of a second.
+        [Fact]
+        public void TheEndPanelCountsTheRewardUpAtItsSpeed()
+        {
+            Play.Offline();
+            LevelPlay.Enter(1);
+            LevelPlay.Launch();
+            LevelPlay.DrawPaddle();
+            Assert.True(LevelPlay.Until(() => Object.FindObjectOfType<EndLevelPanel>() != null));
+
+            var count = Object.FindObjectOfType<EndLevelPanel>().transform.Find("winPanel/rewards/rewards1/resource0").GetComponentInChildren<TMP_Text>();
+            for (var frame = 0; frame < 60 && count.text == "0"; frame++)
+            {
+                GameHost.Run(Engine.FrameTime);
+            }
+            GameHost.Run(0.25f);
+            Assert.Equal("20", count.text);
         }
 
         [Theory]

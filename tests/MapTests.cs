@@ -208,6 +208,26 @@ namespace Welvalin.Tests
             Assert.True(Panel(ModalPanelType.ShopPanel).IsOpened);
         }
 
+        // The server's shop settings with a single pack: the shop opens at its top.
+        [Fact]
+        public void AShopOfOnePackOpensAtItsTop()
+        {
+            using var server = Play.Server();
+            server.AddPackage("c_object_Shop", "[{\"id\": 1, \"name\": \"Shop/pack1_name\", \"apple_id\": \"pack1\", \"apple_product_id_suffix\": \".pack1\", \"price\": 0.99, \"chest_type\": \"Small\", " +
+                "\"allContentVariations\": [[{\"type\": \"Resource\", \"count\": 500, \"category\": \"Coin\"}]]}]");
+            Play.Start(server.BaseUrl, Play.NewDir());
+            foreach (var id in new[] { 1, 2, 3, 4 })
+            {
+                Win(id, 300);
+            }
+            Settle();
+
+            Run("tap 10 23", "click shopItem/shopButton");
+            var shop = Panel(ModalPanelType.ShopPanel);
+            Assert.True(shop.IsOpened);
+            Assert.Equal(1f, Wiring.Get<UnityEngine.UI.ScrollRect>(shop, "_scrollRect").verticalNormalizedPosition);
+        }
+
         [Fact]
         public void TheAdvChestPaysAfterAVideoAndTheDailyChestOnTheFirstEpisodeOpeningOfTheDay()
         {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using GooglePlayGames;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Welvalin.App.Achievments;
 using Welvalin.App.Server.Managers;
 using Welvalin.Balls.Enums;
@@ -173,6 +174,20 @@ namespace Welvalin.Tests
             Play.Restart(save);
             Assert.True(Play.Read(save, "Player.json")["Dialogs"].list.First(d => d["Id"].i == 1)["DialogComplete"].b);
             Assert.StartsWith("dialog 3:", Dialog());
+        }
+
+        // Two taps while the king's bubble closes for the ball's text: the second waits for that text.
+        [Fact]
+        public void ASecondTapWhileTheSpeakerChangesSkipsNoText()
+        {
+            Play.Offline();
+            var dialog = Object.FindObjectOfType<DialogBehaviour>().gameObject;
+            ExecuteEvents.Tap(dialog);
+            ExecuteEvents.Tap(dialog);
+            GameHost.Run(1f);
+
+            Assert.Equal("dialog 1: ball: Dialogs/d1_s1_b_1_0_3", Dialog());
+            Assert.False(DialogsController.Instance.FindDialogById(1).IsComplete);
         }
 
         [Fact]

@@ -62,6 +62,7 @@ namespace Welvalin.BuyBallPanel
         public void Init(Action<BallCategory> successCallback = null, Action denyCallback = null)
         {
             _turnWasBought = false;
+            _isButtonClicked = false;
             
             _successCallback = successCallback ?? (_ => { });
             _denyCallback = denyCallback ?? (() => { });
@@ -209,6 +210,8 @@ namespace Welvalin.BuyBallPanel
                 {
                     if (!result)
                     {
+                        ResourceController.Hide();
+                        PauseModalController.ShowPauseButton();
                         _denyCallback.Invoke();
                     }
                     else

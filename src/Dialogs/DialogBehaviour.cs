@@ -119,6 +119,7 @@ namespace Welvalin.Dialogs
         private void OnClick()
         {
             if (!_isCanClick) return;
+            _isCanClick = false;
             
             if (_currentSlideIndex >= _dialog.DialogItems.Count)
             {

@@ -21,7 +21,7 @@ namespace Welvalin.EndLevelPanel
 
         private bool _isPlay;
 
-        private int _value;
+        private float _value;
         private int _targetValue;
 
         private ResourceType _resourceType;
@@ -48,8 +48,8 @@ namespace Welvalin.EndLevelPanel
                 return;
             }
 
-            _value = (int) Mathf.MoveTowards(_value, _targetValue, _speed * Time.deltaTime);
-            _text.text = _value.ToString();
+            _value = Mathf.MoveTowards(_value, _targetValue, _speed * Time.deltaTime);
+            _text.text = ((int) _value).ToString();
             if (_value != _targetValue)
             {
                 return;

@@ -18,6 +18,7 @@ namespace Welvalin.UI
         public void Init(string newVersion, string storeUrl)
         {
             _storeUrl = storeUrl;
+            _buttonClicked = false;
 
             _button.onClick.RemoveAllListeners();
             _button.onClick.AddListener(() =>

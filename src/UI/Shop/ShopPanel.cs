@@ -154,7 +154,7 @@ namespace Welvalin.UI.Shop
             if (_shopItems != null && _shopItems.Length > 0)
             {
                 _scrollRect.DOVerticalNormalizedPos(
-                    1 - (float) _chestIndexToExpandWhenOpen / (_shopItems.Length - 1), 0.5f).SetEase(Ease.OutExpo);
+                    1 - (float) Mathf.Max(_chestIndexToExpandWhenOpen, 0) / Mathf.Max(_shopItems.Length - 1, 1), 0.5f).SetEase(Ease.OutExpo);
             }
         }
 
@@ -163,7 +163,11 @@ namespace Welvalin.UI.Shop
             yield return new WaitForEndOfFrame();
             if (shopItem == _shopItems[0]) //first item
             {
-                _scrollRect.verticalNormalizedPosition = Mathf.MoveTowards(_scrollRect.verticalNormalizedPosition, 1, _speed * Time.deltaTime);
+                for (float time = 0f; _scrollRect.verticalNormalizedPosition < 1 && time < _maxTime; time += Time.deltaTime)
+                {
+                    _scrollRect.verticalNormalizedPosition = Mathf.MoveTowards(_scrollRect.verticalNormalizedPosition, 1, _speed * Time.deltaTime);
+                    yield return 0;
+                }
             }
             else
             {

@@ -143,6 +143,7 @@ namespace Welvalin.UI.Arkanoid.Combo
             }
             
             _currentLevel = 0;
+            _isMaxLevelReached = false;
             Score = 0;
         }
 
