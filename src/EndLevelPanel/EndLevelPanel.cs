@@ -277,6 +277,10 @@ namespace Welvalin.EndLevelPanel
         public override void OnOpened()
         {
             base.OnOpened();
+            if (!_winPanel.activeSelf)
+            {
+                return;
+            }
             _progressBar.SetCollectedValue(_newPoints, Level.Points);
             _rewardTemplateController.PlayAnimation();
             StartCoroutine(PlayAddScoreFromCombo());
@@ -312,6 +316,7 @@ namespace Welvalin.EndLevelPanel
             {
                 _musicEv.stop(STOP_MODE.ALLOWFADEOUT);
             }
+            _musicEv.release();
         }
 
         private void FixFmodSound()

@@ -117,7 +117,10 @@ namespace Welvalin.Music
                 return;
 
             if (_snapshot.isValid())
+            {
                 _snapshot.stop(STOP_MODE.ALLOWFADEOUT);
+                _snapshot.release();
+            }
 
             if (!IsMusicOn() && !IsEffectsOn())
                 _snapshot = RuntimeManager.CreateInstance(_muteSnapshot);
@@ -173,7 +176,7 @@ namespace Welvalin.Music
             _arkanoidEv.setParameterValue(OnStart, 0);
             _arkanoidEv.setParameterValue(OnBallLoose, 0);
             _arkanoidEv.setParameterValue(OnWin, 0);
-            _arkanoidEv.setParameterValue(OnBallLoose, 0);
+            _arkanoidEv.setParameterValue(OnLose, 0);
         }
 
         public void ExitFromArkanoid()

@@ -149,7 +149,7 @@ namespace Welvalin.SplashScreen
             {
                 _guiLoadingOperation = SceneManager.LoadSceneAsync(guiSceneName);
                 _guiLoadingOperation.allowSceneActivation = false;
-                while (_guiLoadingOperation.isDone)
+                while (_guiLoadingOperation.progress < 0.9f)
                 {
                     yield return null;
                 }

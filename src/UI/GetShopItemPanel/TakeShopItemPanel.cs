@@ -212,6 +212,7 @@ namespace Welvalin.UI.GetShopItemPanel
                 
                 _musicEv = FMODUnity.RuntimeManager.CreateInstance(_chests[i].SoundEvent);
                 _musicEv.start();
+                _musicEv.release();
             }
 
             MonoSingleton<PanelsManager>.Instance.OnOverscreenOpen(this);

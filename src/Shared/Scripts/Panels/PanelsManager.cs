@@ -39,6 +39,8 @@ namespace Shared.Scripts.Panels
 
         private MonoBehaviour _overscreen;
 
+        private int _touchBlockerEnableCount;
+
         private class PanelToShow
         {
             public PanelBase Panel;
@@ -158,6 +160,7 @@ namespace Shared.Scripts.Panels
                     case PanelState.Opening:
                         if (castedPanel.HasSameOpener())
                         {
+                            _queue.Remove(panelToShow);
                             castedPanel.OnClosed();
                             return;
                         }
@@ -201,9 +204,13 @@ namespace Shared.Scripts.Panels
             _touchBlocker.gameObject.SetActive(isEnabled);
             if (isEnabled)
             {
+                var enableCount = ++_touchBlockerEnableCount;
                 CoroutineManager.RunWithDelay(() =>
                 {
-                    _touchBlocker.gameObject.SetActive(false);
+                    if (enableCount == _touchBlockerEnableCount)
+                    {
+                        _touchBlocker.gameObject.SetActive(false);
+                    }
                 }, maxBlockTime);
             }
         }

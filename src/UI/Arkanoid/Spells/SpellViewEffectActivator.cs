@@ -101,6 +101,7 @@ namespace Welvalin.UI.Arkanoid.Spells
                         else
                         {
                             _checkHitTimer = _checkHitPeriod;
+                            _hintCount = 0;
                         }
                     }
                     break;
