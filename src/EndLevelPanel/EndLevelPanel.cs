@@ -340,8 +340,7 @@ namespace Welvalin.EndLevelPanel
 
                 if (pauseStatus)
                 {
-                    var system2 = RuntimeManager.LowlevelSystem;
-                    system2.mixerSuspend();
+                    RuntimeManager.LowlevelSystem.mixerSuspend();
                 }
                 else
                 {
