@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Welvalin.Host.Scenes;
 using Welvalin.Map.CookingSlots.UI.Modals;
 using Welvalin.Map.InteractionObjects.UI;
 using Welvalin.Map.InteractionObjects.UI.Worlds;
@@ -58,7 +59,7 @@ namespace Welvalin.Host
                 Set(p, "_closeOnFingerDown", true);
                 Set(p, "_containers", new[] { DummyPopupPanelStyle.Big, DummyPopupPanelStyle.Small }.Select(style => Container(p.transform, style)).ToArray());
             },
-            [typeof(WorldsModal)] = p => Set(p, "_items", Enumerable.Range(1, 3).Select(episode => Make<WorldsModalItem>("Episode" + episode, p.transform, item =>
+            [typeof(WorldsModal)] = p => Set(p, "_items", Enumerable.Range(1, MapSceneBuilder.Episodes).Select(episode => Make<WorldsModalItem>("Episode" + episode, p.transform, item =>
             {
                 Set(item, "_modal", p);
                 Set(item, "_episodeId", episode);

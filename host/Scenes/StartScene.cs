@@ -85,7 +85,7 @@ namespace Welvalin.Host.Scenes
             Table(manager, "_namedSprites", new[] { "Coins" }.Concat(Names(typeof(ResourceType), typeof(BallCategory), typeof(SpellCategory))), (type, name) => Row(type, "Name", name));
             Table(manager, "_spellSprites", Enum.GetValues(typeof(SpellCategory)).Cast<object>(), (type, spell) => Row(type, "SpellCategory", spell));
             Table(manager, "_chestSprites", AppWiring.Chests, (type, chest) => Data(type, ("Type", chest), ("SmallSprite", new Sprite()), ("BigSprite", new Sprite())));
-            Table(manager, "_houseSprites", Enumerable.Range(1, 3).SelectMany(episode => Enumerable.Range(0, 3).Select(level => (episode, level))),
+            Table(manager, "_houseSprites", Enumerable.Range(1, MapSceneBuilder.Episodes).SelectMany(episode => Enumerable.Range(0, 3).Select(level => (episode, level))),
                 (type, house) => Data(type, ("EpisodeId", house.episode), ("HouseLevel", house.level), ("Sprite", new Sprite())));
         }
 
