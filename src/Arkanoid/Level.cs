@@ -767,10 +767,10 @@ namespace Welvalin.Arkanoid
 
         private int CalculatePoints()
         {
-            var timeScoreBonus = Mathf.RoundToInt(_maxPointsForTime - _coefficientForTime * (float) _playTime);
+            var timeScoreBonus = Mathf.RoundToInt(_maxPointsForTime - _coefficientForTime * _playTime);
             timeScoreBonus = timeScoreBonus >= 1 ? timeScoreBonus : 1;
 
-            var paddleScoreBonus = Mathf.RoundToInt(_maxPointsFoPaddle - _coefficientForPaddle * (float) PaddleUseCount);
+            var paddleScoreBonus = Mathf.RoundToInt(_maxPointsFoPaddle - _coefficientForPaddle * PaddleUseCount);
             paddleScoreBonus = paddleScoreBonus >= 1 ? paddleScoreBonus : 1;
 
             var simpleBalls = _launchedBalls.Count(b => b == BallCategory.Simple);
@@ -1170,7 +1170,7 @@ namespace Welvalin.Arkanoid
                     float startAngle =
                         Mathf.Atan2(basisBallTransform.transform.position.z, basisBallTransform.transform.position.x) *
                         -57.29578f + Vector3.Angle(Vector3.one, basisBall.Direction);
-                    float angleStep = 360f / (float) count;
+                    float angleStep = 360f / count;
 
                     for (int i = 0; i < count; i++)
                     {
