@@ -1169,7 +1169,7 @@ namespace Welvalin.Arkanoid
                     var basisBallTransform = basisBall.gameObject;
                     float startAngle =
                         Mathf.Atan2(basisBallTransform.transform.position.z, basisBallTransform.transform.position.x) *
-                        -57.29578f + Vector3.Angle(Vector3.one, basisBall.Direction);
+                        -Mathf.Rad2Deg + Vector3.Angle(Vector3.one, basisBall.Direction);
                     float angleStep = 360f / count;
 
                     for (int i = 0; i < count; i++)
