@@ -439,8 +439,7 @@ namespace Welvalin.Arkanoid
             }
 
             _spellControllers = FindObjectsOfType<AbstractSpellController>();
-            var _resourcesController = FindObjectOfType<ResourceController>();
-            _resourcesController.Hide();
+            FindObjectOfType<ResourceController>().Hide();
 
             this._playTime = 0f;
             LevelStatistic = new LevelStatistic();

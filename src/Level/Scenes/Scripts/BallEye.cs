@@ -30,10 +30,8 @@ namespace Welvalin.Level.Scenes.Scripts
                                        + _eyeOffset, _target.position.y, _target.position.z);
                 }
                 
-                var targetPointPosition = 
-                    _target != null ? new Vector3(Transform.position.x
+                return _target != null ? new Vector3(Transform.position.x
                                                   + _eyeOffset, _target.position.y, _target.position.z) : Vector3.zero;
-                return targetPointPosition;
             }
         }
 
