@@ -120,17 +120,17 @@ public class KingJumpBehaviour : MonoBehaviour
             return;
         }
         
-        var z = (_startJumpPosition + _targetJumpPosition) * .5f;
-        z -= new Vector3(0, 1f, 0);
+        var center = (_startJumpPosition + _targetJumpPosition) * .5f;
+        center -= new Vector3(0, 1f, 0);
         
-        var firstY = _startJumpPosition - z;
-        var secondY = _targetJumpPosition - z;
+        var startRelCenter = _startJumpPosition - center;
+        var targetRelCenter = _targetJumpPosition - center;
 
         var timeDiff = Time.time - _startTime;
         var timeLength = _jumpTimeLength / _jumpSpeed;
         var key = timeDiff / timeLength;
-        Position = Vector3.Slerp(firstY, secondY, _curve.Evaluate(key));
-        Position += z;
+        Position = Vector3.Slerp(startRelCenter, targetRelCenter, _curve.Evaluate(key));
+        Position += center;
         if (key >= _jumpDownOffset)
         {
             KingBrickAnimator.IsJump = false;

@@ -328,16 +328,16 @@ namespace Welvalin.Arkanoid
             if (MapManager.CanDropResources() && LevelPhase == LevelPhase.Game &&
                 brick.BrickConfig.BrickResourceDropConfig != null)
             {
-                var level = PrefabFactory.InstantiateResource(brick.BrickConfig.BrickResourceDropConfig,
+                var resource = PrefabFactory.InstantiateResource(brick.BrickConfig.BrickResourceDropConfig,
                     new Vector3(brick.transform.position.x, 3f, brick.transform.position.z));
 
-                if (level != null)
+                if (resource != null)
                 {
                     MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(
                         new ResourceAppearedMessage(brick.BrickConfig.BrickResourceDropConfig.Type), 0f);
 
-                    level.OnResourceCatched += OnResourceCatched;
-                    level.OnResourceDestroyed += OnResourceDestroyed;
+                    resource.OnResourceCatched += OnResourceCatched;
+                    resource.OnResourceDestroyed += OnResourceDestroyed;
                 }
             }
 
@@ -1165,9 +1165,9 @@ namespace Welvalin.Arkanoid
                     RuntimeManager.PlayOneShot(_bonusTakeExtraball);
                     int count = extra.numberOfBalls;
                     var basisBall = Balls[UnityEngine.Random.Range(0, Balls.Count)];
-                    var basisBallTransform = basisBall.gameObject;
+                    var basisBallObject = basisBall.gameObject;
                     float startAngle =
-                        Mathf.Atan2(basisBallTransform.transform.position.z, basisBallTransform.transform.position.x) *
+                        Mathf.Atan2(basisBallObject.transform.position.z, basisBallObject.transform.position.x) *
                         -Mathf.Rad2Deg + Vector3.Angle(Vector3.one, basisBall.Direction);
                     float angleStep = 360f / count;
 

@@ -154,8 +154,8 @@ namespace Welvalin.BuffsDebuffs.Spells
             var startPointRect = startPoint.GetComponent<RectTransform>();
             if (startPointRect != null)
             {
-                var x = startPointRect.transform.position;
-                return new Vector3(x.x,
+                var position = startPointRect.transform.position;
+                return new Vector3(position.x,
                     _firstPointGameObject.transform.position.y,
                     _firstPointGameObject.transform.position.z);
             }
