@@ -150,7 +150,7 @@ namespace Welvalin.Bricks
 
         public virtual void Heal(int healAmount, float delay)
         {
-            System.Action b = () =>
+            System.Action heal = () =>
             {
                 if (Health <= 0)
                 {
@@ -163,7 +163,7 @@ namespace Welvalin.Bricks
                 _brickConfig.ChangeColor(BrickColorSettings.GetNextColor(_brickConfig.BrickColor));
             };
 
-            CoroutineManager.RunWithDelay(b, delay);
+            CoroutineManager.RunWithDelay(heal, delay);
         }
 
         public void Appearance()

@@ -26,13 +26,13 @@ namespace Welvalin.Bricks.LevelObjects
                 Physics.IgnoreCollision(_collider, _cannonObject.Level.Balls[i].Collider);
             }
             
-            var hcBrickObjects = FindObjectsOfType<WallSection>();
+            var wallSections = FindObjectsOfType<WallSection>();
 
-            for (var i = 0; i < hcBrickObjects.Length; i++)
+            for (var i = 0; i < wallSections.Length; i++)
             {
-                for (var j = 0; j < hcBrickObjects[i].BoxColliders.Length; j++)
+                for (var j = 0; j < wallSections[i].BoxColliders.Length; j++)
                 {
-                    Physics.IgnoreCollision(_collider, hcBrickObjects[i].BoxColliders[j]);
+                    Physics.IgnoreCollision(_collider, wallSections[i].BoxColliders[j]);
                 }
             }
         }
