@@ -328,16 +328,16 @@ namespace Welvalin.Arkanoid
             if (MapManager.CanDropResources() && LevelPhase == LevelPhase.Game &&
                 brick.BrickConfig.BrickResourceDropConfig != null)
             {
-                var level = PrefabFactory.InstantiateResource(brick.BrickConfig.BrickResourceDropConfig,
+                var resource = PrefabFactory.InstantiateResource(brick.BrickConfig.BrickResourceDropConfig,
                     new Vector3(brick.transform.position.x, 3f, brick.transform.position.z));
 
-                if (level != null)
+                if (resource != null)
                 {
                     MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(
                         new ResourceAppearedMessage(brick.BrickConfig.BrickResourceDropConfig.Type), 0f);
 
-                    level.OnResourceCatched += OnResourceCatched;
-                    level.OnResourceDestroyed += OnResourceDestroyed;
+                    resource.OnResourceCatched += OnResourceCatched;
+                    resource.OnResourceDestroyed += OnResourceDestroyed;
                 }
             }
 
@@ -439,8 +439,7 @@ namespace Welvalin.Arkanoid
             }
 
             _spellControllers = FindObjectsOfType<AbstractSpellController>();
-            var _resourcesController = FindObjectOfType<ResourceController>();
-            _resourcesController.Hide();
+            FindObjectOfType<ResourceController>().Hide();
 
             this._playTime = 0f;
             LevelStatistic = new LevelStatistic();
@@ -767,10 +766,10 @@ namespace Welvalin.Arkanoid
 
         private int CalculatePoints()
         {
-            var timeScoreBonus = Mathf.RoundToInt(_maxPointsForTime - _coefficientForTime * (float) _playTime);
+            var timeScoreBonus = Mathf.RoundToInt(_maxPointsForTime - _coefficientForTime * _playTime);
             timeScoreBonus = timeScoreBonus >= 1 ? timeScoreBonus : 1;
 
-            var paddleScoreBonus = Mathf.RoundToInt(_maxPointsFoPaddle - _coefficientForPaddle * (float) PaddleUseCount);
+            var paddleScoreBonus = Mathf.RoundToInt(_maxPointsFoPaddle - _coefficientForPaddle * PaddleUseCount);
             paddleScoreBonus = paddleScoreBonus >= 1 ? paddleScoreBonus : 1;
 
             var simpleBalls = _launchedBalls.Count(b => b == BallCategory.Simple);
@@ -1166,11 +1165,11 @@ namespace Welvalin.Arkanoid
                     RuntimeManager.PlayOneShot(_bonusTakeExtraball);
                     int count = extra.numberOfBalls;
                     var basisBall = Balls[UnityEngine.Random.Range(0, Balls.Count)];
-                    var basisBallTransform = basisBall.gameObject;
+                    var basisBallObject = basisBall.gameObject;
                     float startAngle =
-                        Mathf.Atan2(basisBallTransform.transform.position.z, basisBallTransform.transform.position.x) *
-                        -57.29578f + Vector3.Angle(Vector3.one, basisBall.Direction);
-                    float angleStep = 360f / (float) count;
+                        Mathf.Atan2(basisBallObject.transform.position.z, basisBallObject.transform.position.x) *
+                        -Mathf.Rad2Deg + Vector3.Angle(Vector3.one, basisBall.Direction);
+                    float angleStep = 360f / count;
 
                     for (int i = 0; i < count; i++)
                     {
