@@ -65,7 +65,7 @@ namespace Welvalin.Host.Scenes
         });
 
         // The finger that points at the bombing spell's button (the step completes when the button is pressed).
-        public static void Tutorial(TutorialController tutorial) => Set(tutorial, "_interpretableObjectBases", new InterpretableObjectBase[]
+        public static void Tutorial(TutorialController tutorial) => Set(tutorial, "_interpretableObjectBases", new InteractableObjectBase[]
         {
             Engine.Prefab(() => Add<FingerTapOnBombingSpellButton>(new GameObject("FingerTap", typeof(RectTransform)), f => Set(f, "_id", FingerTapAnimationId)))
         });

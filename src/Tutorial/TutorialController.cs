@@ -23,7 +23,7 @@ namespace Welvalin.Tutorial
         private RectTransform _canvasTransform;
 
         [SerializeField]
-        private InterpretableObjectBase[] _interpretableObjectBases;
+        private InteractableObjectBase[] _interpretableObjectBases;
 
         private readonly List<TutorialInfo> _tutorials = new List<TutorialInfo>();
 
@@ -109,15 +109,15 @@ namespace Welvalin.Tutorial
             }
         }
 
-        internal InterpretableObjectBase GetInterpretableObjectBase(int id, Action callback)
+        internal InteractableObjectBase GetInteractableObjectBase(int id, Action callback)
         {
-            var interpretableObject = _interpretableObjectBases.FirstOrDefault(t => t.Id == id);
-            if (interpretableObject == null)
+            var interactableObject = _interpretableObjectBases.FirstOrDefault(t => t.Id == id);
+            if (interactableObject == null)
             {
                 return null;
             }
 
-            var eventGameObject = Instantiate(interpretableObject);
+            var eventGameObject = Instantiate(interactableObject);
 
             var transform = eventGameObject.GetComponent<RectTransform>();
             transform.SetParent(_canvasTransform);

@@ -98,7 +98,7 @@ namespace Welvalin.Tutorial.Behaviour
 
                         Level.CanShowSpells = true;
                         _bombingSpell.ShowForTutorial();
-                        var tutor = (FingerTapOnBombingSpellButton) MonoSingleton<TutorialController>.Instance.GetInterpretableObjectBase(dialog.AnimationId, () => {
+                        var tutor = (FingerTapOnBombingSpellButton) MonoSingleton<TutorialController>.Instance.GetInteractableObjectBase(dialog.AnimationId, () => {
                             _bombingSpell.ActivateSpellButtonAnimator();
                             Level.Unpause();
                             foreach (Ball ball in Level.Balls)

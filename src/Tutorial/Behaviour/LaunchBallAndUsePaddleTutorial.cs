@@ -43,7 +43,7 @@ namespace Welvalin.Tutorial.Behaviour
             }
 
             var isLast = dialog == _tutorialInfo.Dialogs.Last();
-            var animation = MonoSingleton<TutorialController>.Instance.GetInterpretableObjectBase(dialog.AnimationId, () =>
+            var animation = MonoSingleton<TutorialController>.Instance.GetInteractableObjectBase(dialog.AnimationId, () =>
             {
                 if (isLast)
                 {

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 namespace Welvalin.Tutorial.Interactable
 {
-    public class FingerTapOnBombingSpellButton : InterpretableObjectBase
+    public class FingerTapOnBombingSpellButton : InteractableObjectBase
     {
         private Button _button;
 

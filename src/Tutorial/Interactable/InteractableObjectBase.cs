@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Welvalin.Tutorial.Interactable
 {
-    public class InterpretableObjectBase : MonoBehaviour
+    public class InteractableObjectBase : MonoBehaviour
     {
         [SerializeField]
         private int _id;
