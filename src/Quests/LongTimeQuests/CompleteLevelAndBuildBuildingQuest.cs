@@ -130,8 +130,8 @@ namespace Welvalin.Quests.LongTimeQuests
                 return;
             }
 
-            var level = LevelsList.Where(l => !l.IsComplete).ToArray();
-            if (level.Length == 0)
+            var levels = LevelsList.Where(l => !l.IsComplete).ToArray();
+            if (levels.Length == 0)
             {
                 var interactionObjectController = MapManager.FindInteractionObjectBaseControllerByAlias(ObjectAlias);
 
@@ -154,25 +154,25 @@ namespace Welvalin.Quests.LongTimeQuests
             }
 
 
-            if (_lastSelectIndex >= level.Length)
+            if (_lastSelectIndex >= levels.Length)
             {
                 _lastSelectIndex = 0;
             }
 
-            var levelsList = level[_lastSelectIndex];
+            var level = levels[_lastSelectIndex];
             _lastSelectIndex++;
-            var model = episode.LevelControllers[levelsList.LevelId].HouseModel;
+            var model = episode.LevelControllers[level.LevelId].HouseModel;
             if (model.Settings.EpisodeId == episode.EpisodeId)
             {
                 var scrollableCamera = Object.FindObjectOfType<ScrollableCamera>();
                 scrollableCamera.MoveCameraToTarget(
-                    episode.LevelControllers[levelsList.LevelId].transform, () =>
+                    episode.LevelControllers[level.LevelId].transform, () =>
                     {
                         var questPopUpPanel = Object.FindObjectOfType<QuestPopUpPanel>();
                         questPopUpPanel.PanelCloseHandler();
                     });
 
-                var anchorPos = episode.LevelControllers[levelsList.LevelId].View.GetIconAnchorPosition();
+                var anchorPos = episode.LevelControllers[level.LevelId].View.GetIconAnchorPosition();
                 MonoSingleton<QuestArrow>.Instance.Init(anchorPos);
                 MonoSingleton<QuestArrow>.Instance.Show();
             }
