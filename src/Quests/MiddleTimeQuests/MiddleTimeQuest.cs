@@ -70,15 +70,15 @@ namespace Welvalin.Quests.MiddleTimeQuests
         public override void UpdateQuest(Quest quest)
         {
             base.UpdateQuest(quest);
-            MiddleTimeQuest longTimeQuest = (MiddleTimeQuest) quest;
-            Trigger.UpdateTrigger(longTimeQuest.Trigger);
+            MiddleTimeQuest middleTimeQuest = (MiddleTimeQuest) quest;
+            Trigger.UpdateTrigger(middleTimeQuest.Trigger);
         }
 
         public override void CopyParams(Quest oldQuest)
         {
             base.CopyParams(oldQuest);
-            MiddleTimeQuest oldLongQuest = (MiddleTimeQuest) oldQuest;
-            Trigger = oldLongQuest.Trigger;
+            MiddleTimeQuest oldMiddleQuest = (MiddleTimeQuest) oldQuest;
+            Trigger = oldMiddleQuest.Trigger;
         }
 
         public override bool IsEqual(Quest quest)
@@ -88,8 +88,8 @@ namespace Welvalin.Quests.MiddleTimeQuests
                 return false;
             }
 
-            MiddleTimeQuest longTimeQuest = (MiddleTimeQuest) quest;
-            return Category == longTimeQuest.Category;
+            MiddleTimeQuest middleTimeQuest = (MiddleTimeQuest) quest;
+            return Category == middleTimeQuest.Category;
         }
 
         public abstract void Activate();
