@@ -42,10 +42,10 @@ namespace Welvalin.Triggers
         public override void BindListener()
         {
             MessagingSystem.Instance.AddListener(MessageType.AllInteractionObjectsConsumedForQuests,
-                HandleLevelCompleteMessage, ListenerPriority.HighLevel);
+                HandleAllInteractionObjectsConsumedForQuestsMessage, ListenerPriority.HighLevel);
         }
 
-        private bool HandleLevelCompleteMessage(IMessage msg)
+        private bool HandleAllInteractionObjectsConsumedForQuestsMessage(IMessage msg)
         {
             if (IsTriggered) return false;
             var message = (AllInteractionObjectsConsumedForQuestsMessage)msg;
@@ -55,7 +55,7 @@ namespace Welvalin.Triggers
             {
                 IsTriggered = true;
                 MessagingSystem.Instance.RemoveListener(MessageType.AllInteractionObjectsConsumedForQuests,
-                    HandleLevelCompleteMessage, ListenerPriority.HighLevel);
+                    HandleAllInteractionObjectsConsumedForQuestsMessage, ListenerPriority.HighLevel);
             }
             return false;
         }
