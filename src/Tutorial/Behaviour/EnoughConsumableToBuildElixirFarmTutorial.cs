@@ -43,9 +43,9 @@ namespace Welvalin.Tutorial.Behaviour
 
             var elixirFarmController = MapManager.FindInteractionObjectBaseControllerByAlias(InteractionObjectAlias.ElixirFarmEpisode1);
             if (elixirFarmController != null) {
-                var skipables = Object.FindObjectOfType<ScrollableCamera>();
-                skipables.SkipMoveCameraToNextLevel = true;
-                skipables.MoveCameraToTarget(elixirFarmController.IconAnchor, () => {
+                var scrollableCamera = Object.FindObjectOfType<ScrollableCamera>();
+                scrollableCamera.SkipMoveCameraToNextLevel = true;
+                scrollableCamera.MoveCameraToTarget(elixirFarmController.IconAnchor, () => {
                     Object.FindObjectOfType<QuestPopUpPanel>().PanelCloseHandler();
                 });
                 MonoSingleton<QuestArrow>.Instance.Init(elixirFarmController.IconAnchor.position);
