@@ -14,7 +14,7 @@ namespace Welvalin.App.Server.Teldevel.Requests
         {
             yield return ProcessRequest();
 
-            if (ResponsePacketStatusCode != 200 || Result != Enums.AppReponseStatus.StatusOk)
+            if (ResponsePacketStatusCode != ResponseHttpCodeOk || Result != Enums.AppReponseStatus.StatusOk)
             {
                 yield break;
             }
@@ -63,7 +63,7 @@ namespace Welvalin.App.Server.Teldevel.Requests
 
                 yield return downloadPackageRequest.Send();
 
-                if (downloadPackageRequest.ResponsePacketStatusCode != 200 || downloadPackageRequest.Result != Enums.AppReponseStatus.StatusOk)
+                if (downloadPackageRequest.ResponsePacketStatusCode != ResponseHttpCodeOk || downloadPackageRequest.Result != Enums.AppReponseStatus.StatusOk)
                 {
                     continue;
                 }
