@@ -173,10 +173,9 @@ namespace Welvalin.Shared.Scripts
                     return;
             }
 
-            var instantiatedPrefab = Instantiate(GetBonusPrefab(bonusMode));
-            if (instantiatedPrefab == null)
+            var instantiatedBonus = Instantiate(GetBonusPrefab(bonusMode));
+            if (instantiatedBonus == null)
                 return;
-            var instantiatedBonus = instantiatedPrefab as BaseBonus;
             var bonusTransform = instantiatedBonus.transform;
             bonusTransform.position = position;
             bonusTransform.localEulerAngles = Vector3.zero;
