@@ -105,9 +105,7 @@ namespace Welvalin.App.Advertising {
             }
 
             var maxTime = _watchStatistic.Max();
-            var timeLeft = Mathf.Max(0, _cooldown * 60 - (CurrentUnixTimestamp() - maxTime));
-
-            return timeLeft;
+            return Mathf.Max(0, _cooldown * 60 - (CurrentUnixTimestamp() - maxTime));
         }
     }
 }

@@ -40,9 +40,7 @@ namespace Welvalin.App.DebugInfo
         private int GetScaledFontSize(int baseFontSize)
         {
             float scaleFactor = Screen.height / UiBaseScreenHeight;
-            int scaledFontSize = Mathf.RoundToInt(baseFontSize * scaleFactor);
-
-            return scaledFontSize;
+            return Mathf.RoundToInt(baseFontSize * scaleFactor);
         }
         
         private void Awake()
@@ -80,10 +78,9 @@ namespace Welvalin.App.DebugInfo
             if (_type != PanelType.None)
                 _panels[_type].DrawGui(buttonHeight);
 
-            int fontSize = _fontSize;
             GUIStyle buttonStyle = new GUIStyle("button")
             {
-                fontSize = fontSize,
+                fontSize = _fontSize,
                 wordWrap = true,
                 normal = {textColor = Color.white},
             };

@@ -34,9 +34,7 @@ namespace Welvalin.App.Server.Teldevel.Responses
                     continue;
                 }
 
-                var run = action.Run(request);
-
-                if (!run)
+                if (!action.Run(request))
                 {
                     return false;
                 }
