@@ -13,7 +13,7 @@ namespace Welvalin.Shared.Scripts.Managers
     {
         public const string StartSceneName = "Start";
         private const string LastEpisodeKey = "LastEpisode";
-        private const string EmptySceneIndex = "Empty";
+        private const string EmptySceneName = "Empty";
         private readonly string[] _episodesSceneNames = { "Episode1", "Episode2", "Episode3" };
 
         private int _episodeCurrentId = -1;
@@ -73,7 +73,7 @@ namespace Welvalin.Shared.Scripts.Managers
             IsInArcanoid = true;
 
             CurrentLevelId = levelId;
-            LoadScene(EmptySceneIndex, string.Empty);
+            LoadScene(EmptySceneName, string.Empty);
         }
 
         public bool IsEditorSceneLoaded()
@@ -83,7 +83,7 @@ namespace Welvalin.Shared.Scripts.Managers
 
         public bool IsEmptySceneLoaded()
         {
-            return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.Equals(EmptySceneIndex);
+            return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.Equals(EmptySceneName);
         }
 
         public bool IsEpisodeSceneLoaded()
