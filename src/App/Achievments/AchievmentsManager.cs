@@ -41,10 +41,10 @@ namespace Welvalin.App.Achievments
 		/// <param name="message">Message.</param>
 		private bool OnNetworkConnected(IMessage message)
 		{
-			var startArguments = (SocialNetworkConnectedMessage)message;
-			Debug.Log($"{AchievmentLogKey}Network connected: {startArguments.SocialNetwork}");
-			if (startArguments.SocialNetwork != SocialNetworkType.GameCenter && 
-				startArguments.SocialNetwork != SocialNetworkType.GooglePlay)
+			var connectedMessage = (SocialNetworkConnectedMessage)message;
+			Debug.Log($"{AchievmentLogKey}Network connected: {connectedMessage.SocialNetwork}");
+			if (connectedMessage.SocialNetwork != SocialNetworkType.GameCenter && 
+				connectedMessage.SocialNetwork != SocialNetworkType.GooglePlay)
 			{
 				return false;
 			}

@@ -38,8 +38,8 @@ namespace Welvalin.App.NativeSharing
 
         private bool PortalCompletedHandler(IMessage message)
         {
-            var specialHouseUnlockedMessage = (PortalCompletedMessage)message;
-            var nextEpisodeId = specialHouseUnlockedMessage.EpisodeId + 1;
+            var portalCompletedMessage = (PortalCompletedMessage)message;
+            var nextEpisodeId = portalCompletedMessage.EpisodeId + 1;
             if (MapManager.SettingsController.IsEpisodeSettingsExists(nextEpisodeId))
             {
                 NewWorldPanel.Open(nextEpisodeId, () =>

@@ -30,8 +30,8 @@ namespace Welvalin.App.RateApp.Conditions
 
         private bool DialogCompleteHandler(IMessage message)
         {
-            var houseOpenedMessage = (DialogCompleteMessage)message;
-            if (houseOpenedMessage.DialogId == 3)
+            var dialogCompleteMessage = (DialogCompleteMessage)message;
+            if (dialogCompleteMessage.DialogId == 3)
             {
                 _onConditionHappened.Invoke(this);
                 Unregister();
