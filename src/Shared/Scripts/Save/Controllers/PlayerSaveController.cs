@@ -35,19 +35,19 @@ namespace Welvalin.Shared.Scripts.Save.Controllers
                 var playerManager = Game.Player;
 
                 _currentPlayerData.Resources = playerManager.Resources
-                    .Select(ball => new ResourceCategoryItem {Category = ball.Key, Count = ball.Value}).ToArray();
+                    .Select(resource => new ResourceCategoryItem {Category = resource.Key, Count = resource.Value}).ToArray();
 
                 _currentPlayerData.Balls = playerManager.Balls
                     .Select(ball => new BallCategoryItem {Category = ball.Key, Count = ball.Value}).ToArray();
 
                 _currentPlayerData.Spells = playerManager.Spells
-                    .Select(ball => new SpellCategoryItem {Category = ball.Key, Count = ball.Value}).ToArray();
+                    .Select(spell => new SpellCategoryItem {Category = spell.Key, Count = spell.Value}).ToArray();
 
                 _currentPlayerData.RewardsToTake = playerManager.RewadsItems;
 
                 _currentPlayerData.RepairConsumables = playerManager.RepairConsumables
-                    .Select(position => new Map.InteractionObjects.Json.RepairConsumable
-                        {Consumable = position.Key, Count = position.Value}).ToArray();
+                    .Select(consumable => new Map.InteractionObjects.Json.RepairConsumable
+                        {Consumable = consumable.Key, Count = consumable.Value}).ToArray();
 
                 _currentPlayerData.ShowedInfoCards = Game.Player.ShowedInfoCards;
                 _currentPlayerData.DialogsJsonData =
@@ -72,8 +72,8 @@ namespace Welvalin.Shared.Scripts.Save.Controllers
                 _currentPlayerData.TutorialJsonData = MonoSingleton<TutorialController>.Instance.ProgressToJson();
 
                 _currentPlayerData.RepairConsumables = playerManager.RepairConsumables
-                    .Select(ball => new Map.InteractionObjects.Json.RepairConsumable
-                        {Consumable = ball.Key, Count = ball.Value}).ToArray();
+                    .Select(consumable => new Map.InteractionObjects.Json.RepairConsumable
+                        {Consumable = consumable.Key, Count = consumable.Value}).ToArray();
 
                 _currentPlayerData.IsRatedApp = playerManager.IsRatedApp;
                 _currentPlayerData.IsPaying = playerManager.IsPaying;
